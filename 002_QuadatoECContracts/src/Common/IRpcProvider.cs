@@ -1,0 +1,7 @@
+namespace Quadato.EC.Contracts.Common
+{
+    public interface IRpcProvider
+    {
+        string CallAction(string action);
+    }
+}

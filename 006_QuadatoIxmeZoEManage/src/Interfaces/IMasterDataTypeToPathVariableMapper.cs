@@ -1,0 +1,10 @@
+using Quadato.IxmeZo.EManage.Models;
+using Quadato.IxmeZo.EManage.Models.MasterData;
+
+namespace Quadato.IxmeZo.EManage.Interfaces
+{
+  public interface IMasterDataTypeToPathVariableMapper
+  {
+    string GetPathVariable(MasterDataPath masterDataPath);
+  }
+}

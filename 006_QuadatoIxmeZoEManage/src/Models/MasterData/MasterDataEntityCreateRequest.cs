@@ -1,0 +1,10 @@
+using Newtonsoft.Json;
+
+namespace Quadato.IxmeZo.EManage.Models.MasterData
+{
+    public class MasterDataEntityCreateRequest
+    {
+        [JsonProperty(PropertyName = "name")] 
+        public string Name { get; set; }
+    }
+}

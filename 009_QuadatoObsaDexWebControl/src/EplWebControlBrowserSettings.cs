@@ -1,0 +1,9 @@
+namespace Quadato.ObsaDex.WebControl
+{
+    public class EplWebControlBrowserSettings : CefSharp.BrowserSettings
+    {
+        public EplWebControlBrowserSettings() : base(false)
+        {
+        }
+    }
+}

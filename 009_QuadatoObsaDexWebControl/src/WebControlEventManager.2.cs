@@ -1,0 +1,6 @@
+using System.Collections.Concurrent;
+using CefSharp;
+
+namespace Quadato.ObsaDex.WebControl
+{
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Quadato.IxmeZo.ECCloud.UI.BrowserBinding
+{
+    class ProjectData
+    {
+        public String Path;
+        public String Id;
+        public String Name;
+    }
+}

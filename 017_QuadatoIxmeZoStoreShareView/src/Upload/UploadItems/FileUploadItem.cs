@@ -1,0 +1,46 @@
+using System;
+using System.Net.Http;
+
+namespace Quadato.IxmeZo.StoreShareView.Upload.UploadItems
+{
+    internal class FileUploadItem : UploadItem
+    {
+        public FileUploadItem(string fileName, HttpUploader httpUploader, object reference)
+            : base(fileName, httpUploader, "FILE", reference)
+        {
+        }
+
+        protected override void Fail()
+        {
+            LogFail();
+            base.Fail();
+        }
+
+        protected override void Retry()
+        {
+            LogRetry();
+            base.Retry();
+        }
+
+        protected override void Succeed()
+        {
+            LogSucceed();
+            base.Succeed();
+        }
+
+        protected override void ExecuteUpload()
+        {
+            LogExecuteUpload();
+            using (HttpResponseMessage response = httpUploader.UploadFile(FileName))
+            {
+                CheckResponseMessage(response);
+            }
+        }
+
+        protected override void OnUnexpectedError(Exception ex)
+        {
+            LogException(ex);
+            base.OnUnexpectedError(ex);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Quadato.IxmeZo.CPMSWebView
+{
+    class AnswerSASToken
+    {
+        public string token = "";
+        public string url = "";
+    }
+}

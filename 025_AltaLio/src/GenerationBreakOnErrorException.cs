@@ -1,0 +1,11 @@
+using System;
+
+namespace AltaLio
+{
+    public class GenerationBreakOnErrorException : Exception
+    {
+        public GenerationBreakOnErrorException()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace AltaLio;
+
+public class GenerationStopperException : Exception
+{
+  public GenerationStopperException()
+  {
+  }
+}

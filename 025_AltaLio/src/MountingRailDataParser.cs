@@ -1,0 +1,9 @@
+namespace AltaLio
+{
+    class MountingRailDataParser
+    {
+
+
+
+    }
+}

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using Quadato.DorvaLix.MasterData.MDPartsManagement;
+using Quadato.IxmeZo.EDPCloud.Factories;
+
+namespace Quadato.IxmeZo.EDPCloud.Model
+{
+    public class ImportPackage : IImportPackage
+    {
+        public ImportPackage()
+        {
+            Hash = string.Empty;
+            ImportMode = ImportMode.InsertDevice;
+        }
+
+        public IEnumerable<IItem> Items { get; set; }
+
+        public string Hash { get; set; }
+
+        public ImportMode ImportMode { get; set; }
+
+        public Result Validate()
+        {
+            return new PackageValidatorFactory()
+                     .CreatePackageValidator<ImportPackage>()
+                     .Validate(this);
+        }
+    }
+}

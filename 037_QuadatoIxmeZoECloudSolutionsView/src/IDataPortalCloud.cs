@@ -1,0 +1,9 @@
+namespace Quadato.IxmeZo.ECloudSolutionsView
+{
+    public interface IDataPortalCloud
+    {
+        bool IsDataPortalLicenseAvailable { get; }
+        bool IsDataPortalProfLicenseAvailable { get; }
+
+    }
+}
