@@ -27,7 +27,7 @@ namespace Quadato.IxmeZo.BatchServerHost
                 case "start":
                     if (m_ServerStarted == false)
                     {
-                        m_Servicehost = new ServiceHost(typeof(BSService));
+                        m_Servicehost = new ServiceHost(new BSService());
 
                         NetTcpBinding ret = null;
 
@@ -47,7 +47,7 @@ namespace Quadato.IxmeZo.BatchServerHost
                         }
 
                         string serviceAddress = "net.tcp://localhost:" + port + "/IEplanBatchService";
-                        m_Servicehost.AddServiceEndpoint(typeof(IEplanBatchService), ret, serviceAddress);
+                        m_Servicehost.AddServiceEndpoint(typeof(IQuadatoBatchService), ret, serviceAddress);
                         m_Servicehost.Open();
 
                         m_ServiceInstance = BSService.Instance;
@@ -82,7 +82,7 @@ namespace Quadato.IxmeZo.BatchServerHost
                             }
                             try
                             {
-                                m_ServiceInstance.StopEplanServer();
+                                m_ServiceInstance.StopQuadatoServer();
                             }
                             catch (Exception exp)
                             { }

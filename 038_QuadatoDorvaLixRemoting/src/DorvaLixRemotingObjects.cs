@@ -270,7 +270,7 @@ namespace Quadato.DorvaLix.Remoting
         /// </summary>
         public QuadatoResponse(CallingContext context)
         {
-            this.Parameters = context.Parameters;
+            this.Parameters = new Dictionary<string, object>(context.Parameters);
             this.Message = context.Message;
             this.Succeed = context.Succeed;
         }

@@ -6,7 +6,9 @@ namespace Quadato.EC.Contracts.Generator
     {
         ProjectType_All = 0,
         ProjectType_Schemactic = 1,
-        ProjectType_Macro = 2
+        ProjectType_Macro = 2,
+        Schematic = ProjectType_Schemactic,
+        Macro = ProjectType_Macro
     }
 
     public interface IProjectService

@@ -7,7 +7,10 @@ namespace Quadato.EC.Contracts.UI
     {
         EcDesigner = 1,
         EcConfigurator = 2,
-        All = 3
+        All = 3,
+        TypicalDialog = EcDesigner,
+        Configurator = EcConfigurator,
+        Both = All
     }
 
     public interface IBrowserService
