@@ -183,7 +183,7 @@ namespace TraceAssertConfig
                 Binding columnBinding = headerClicked.Column.DisplayMemberBinding as Binding;
                 string header = (columnBinding != null && columnBinding.Path != null)
                     ? columnBinding.Path.Path
-                    : headerClicked.Column.Header as string;
+                    : "CBValue";
                 Sort(header, direction);
 
 

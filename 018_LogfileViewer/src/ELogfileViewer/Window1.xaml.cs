@@ -131,6 +131,7 @@ namespace ELogfileViewer
           XmlDataProvider provider = (XmlDataProvider)this.FindResource("dataxml");
 
           provider.Source = new Uri(fileToLoad);
+          provider.Refresh();
 
 
 

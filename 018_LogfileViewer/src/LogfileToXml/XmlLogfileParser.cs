@@ -101,6 +101,8 @@ namespace LogfileToXml
                         bIsFirstLine = false;
                         if (!sLine.Trim().Contains("(System Start Up"))
                             writeUnassigned(ref file, ref sLine);
+                        if (sLine == null)
+                            break;
                     }
                     writeTrace(sLine);
                 }
@@ -281,7 +283,7 @@ namespace LogfileToXml
                 m_xmlNodeSubmenuItemCall = m_xmlDoc.CreateElement("SubmenuItemCall");
                 m_xmlNodeSubmenuItemCall.Attributes.Append(attributeName);
                 m_xmlNodeSubmenuItemCall.Attributes.Append(attributeTime);
-                m_xmlNodeMainmenuItemCall.AppendChild(m_xmlNodeSubmenuItemCall);
+                (m_xmlNodeMainmenuItemCall ?? m_xmlNodeSession).AppendChild(m_xmlNodeSubmenuItemCall);
 
                 // trace trunk
                 m_eLogfileElements = LogfileElements.SubmenuItemCall;
