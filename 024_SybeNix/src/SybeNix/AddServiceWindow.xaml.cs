@@ -183,12 +183,8 @@ namespace SybeNix
                 Close();
                 if (window.CheckBox1.IsChecked == true)
                 {
-                    // Lowercases both sides so any capitalisation of the keyword matches; the
-                    // query is deferred and re-evaluated whenever the grid enumerates it.
-                    var filterData = from filter in window.MyData
-                        where filter.Service.ToLower().Contains("EPLAN".ToLower())
-                        select filter;
-                    window.Data.ItemsSource = filterData;
+                    // Rebuilds the filtered copy as the check box does, so it holds the new entry.
+                    window.CheckBox_Checked(null, null);
                 }
             }
             catch (Exception)
@@ -296,10 +292,10 @@ namespace SybeNix
                     // UPN gives "", so Name is appended followed by the empty text.
                     if (attrvalue.Length <= 1)
                     {
-                        sb.Append(string.Format(records[i].Name));
+                        sb.Append(records[i].Name);
                     }
 
-                    sb.Append(string.Format(attrvalue));
+                    sb.Append(attrvalue);
 
                     for (var j = 0; j < records[i].FetchedAttributes.Length; j++)
                     {
