@@ -95,6 +95,7 @@ namespace Quadato.FileServer.Client
                     FileServiceConnectorHelper.EndpointAddresses = cEndpointAddresses;
                     //set the last used one as endpoint address
                     eaFileService = new EndpointAddress(cAddreses[0]);
+                    FileServiceConnectorHelper.FileServiceHost = eaFileService.Uri.DnsSafeHost;
 
 
                 }
@@ -155,7 +156,7 @@ namespace Quadato.FileServer.Client
                     foreach (EndpointAddress ea in cEndpointAddresses)
                     {
                         string serviceHost = ea.Uri.DnsSafeHost;
-                        if (String.Compare(sServerOne, 2, serviceHost, 0, serviceHost.Length, true) == 0)
+                        if (String.Compare(sServerOne, 2, serviceHost + "\\", 0, serviceHost.Length + 1, true) == 0)
                         {
                             //found: this service host name is found in the local service cache
                             //set endpointaddress
@@ -268,7 +269,8 @@ namespace Quadato.FileServer.Client
                     {
                         if (cClient.State == CommunicationState.Closed)
                         {
-                            cClient.Open();
+                            cClient = new FileServiceClient();
+                            cClient.Endpoint.Address = eaFileService;
                         }
                         lErrorCode = cClient.CopyOneDirectory(sToUnc, sFromUnc, fOverwrite);
                     }
@@ -382,7 +384,8 @@ namespace Quadato.FileServer.Client
                     {
                         if (cClient.State == CommunicationState.Closed)
                         {
-                            cClient.Open();
+                            cClient = new FileServiceClient();
+                            cClient.Endpoint.Address = eaFileService;
                         }
                         lErrorCode = cClient.CopyOneFile(sToUnc, sFromUnc, fOverwrite);
                     }

@@ -89,7 +89,7 @@ namespace Quadato.FileServer.Client
         public static bool isPathOnHost(string sPath)
         {
             bool fOk = false;
-            if (string.Compare(sPath, 2, sFileServiceHost, 0, sFileServiceHost.Length, true) == 0)
+            if (string.Compare(sPath, 2, sFileServiceHost + "\\", 0, sFileServiceHost.Length + 1, true) == 0)
             {
                 //found: this path is on the file Service host
                 fOk = true;

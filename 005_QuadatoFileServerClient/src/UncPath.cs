@@ -39,10 +39,11 @@ namespace Quadato.FileServer.Client
                 int size = sb.Capacity;
                 string sDrive = sPath.Substring(0, 2);  //e.g. c:
 
-                WNetGetConnection(sDrive, sb, ref size);
+                int iResult = WNetGetConnection(sDrive, sb, ref size);
 
                 StringBuilder sbNew = new StringBuilder(sPath);
-                sbNew.Replace(sDrive, sb.ToString());
+                if (iResult == 0) //a mapped network drive, else keep the path
+                    sbNew.Replace(sDrive, sb.ToString());
                 sUncPath = sbNew.ToString();
             }
             else
