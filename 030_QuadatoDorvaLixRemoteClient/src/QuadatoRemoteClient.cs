@@ -215,7 +215,7 @@ namespace Quadato.DorvaLix.RemoteClient
 
             int nPort = 0;
             string strArgument = "";
-            int nPos = strQuadatoFullPath.IndexOf(" ", strQuadatoFullPath.IndexOf(".exe"));
+            int nPos = strQuadatoFullPath.IndexOf(" ", strQuadatoFullPath.IndexOf(".exe", StringComparison.OrdinalIgnoreCase));
             if (nPos > 0)
             {
                 strArgument = strQuadatoFullPath.Substring(nPos);
@@ -296,7 +296,7 @@ namespace Quadato.DorvaLix.RemoteClient
                     string strNameParameter = "/EPLANSERVERNAME:";
                     if (Contains(arguments, strNameParameter, StringComparison.OrdinalIgnoreCase))
                     {
-                        int nPosStart = arguments.IndexOf(strNameParameter) + strNameParameter.Length + 1;
+                        int nPosStart = arguments.IndexOf(strNameParameter, StringComparison.OrdinalIgnoreCase) + strNameParameter.Length + 1;
                         if (nPosStart <= arguments.Length)
                         {
                             int nPosEnd = arguments.IndexOf(' ', nPosStart);
@@ -309,7 +309,7 @@ namespace Quadato.DorvaLix.RemoteClient
                         }
                     }
 
-                    int nPosS = arguments.IndexOf(strPortParameter) + strPortParameter.Length + 1;
+                    int nPosS = arguments.IndexOf(strPortParameter, StringComparison.OrdinalIgnoreCase) + strPortParameter.Length + 1;
                     if (nPosS <= arguments.Length)
                     {
                         int nPosE = arguments.IndexOf(' ', nPosS);
@@ -1249,7 +1249,7 @@ namespace Quadato.DorvaLix.RemoteClient
 
                                             string strFile = strExecutable;
                                             string strArguments = "";
-                                            int nPos = strFile.IndexOf(" ", strFile.IndexOf(".exe"));
+                                            int nPos = strFile.IndexOf(" ", strFile.IndexOf(".exe", StringComparison.OrdinalIgnoreCase));
                                             if (nPos > 0)
                                             {
                                                 strFile = strFile.Remove(nPos);

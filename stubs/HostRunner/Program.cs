@@ -123,7 +123,21 @@ namespace Quadato.HostRunner
             int i = 0;
             for (; i < args.Length && args[i].EndsWith(".dll", StringComparison.OrdinalIgnoreCase); i++)
                 runner.Load(args[i]);
+            for (; i < args.Length && args[i].StartsWith("/") && args[i].Contains(":"); i++) { }   // /user: /password: /license:
+            for (; i < args.Length && args[i].EndsWith(".dll", StringComparison.OrdinalIgnoreCase); i++)
+                runner.Load(args[i]);
             runner.Init();
+            if (i < args.Length && args[i].Equals("QuadatoServer", StringComparison.OrdinalIgnoreCase))
+            {
+                var switches = new ActionCallingContext();
+                CommandLineInterpreter.Parse(string.Join(" ", args, i, args.Length - i), switches);
+                string port = "", serverName = "";
+                switches.GetParameter("EPLANSERVERPORT", ref port);
+                switches.GetParameter("EPLANSERVERNAME", ref serverName);
+                RemotingServer.Serve(int.Parse(port), serverName);
+                runner.Exit();
+                return 0;
+            }
             // The rest of the command line is one or more calls; each starts with an action name (not "/...").
             var calls = new List<string>();
             for (; i < args.Length; i++)
