@@ -1,7 +1,7 @@
 using System;
 using System.Messaging;
 
-namespace Quadato.BatchServer
+namespace Quadato.BatchServer.Common
 {
   public class BSCommon
   {

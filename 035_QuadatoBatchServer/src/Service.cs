@@ -14,7 +14,12 @@ namespace Quadato.BatchServer
     Stopped,
     Shuttingdown,
     Shutdown,
-    Error
+    Error,
+    Running,
+    NotResponding,
+    Paused,
+    Pausing,
+    ProjectChanged
   }
 
   public enum BSServerState
@@ -26,6 +31,8 @@ namespace Quadato.BatchServer
     Shuttingdown,
     Shutdown,
     Error,
+    Stopped,
+    ProcessingQuadato,
   }
 
   public enum BSCommandType
@@ -39,6 +46,9 @@ namespace Quadato.BatchServer
     StopQuadatoServer,
     ContinueQuadatoServer,
     UpdateDateTime,
+    Delete,
+    Pause,
+    Resume,
   }
 
   public enum BSJobState
@@ -52,6 +62,10 @@ namespace Quadato.BatchServer
     Canceled,
     Failed,
     Removed,
+    Back,
+    Queue,
+    FinishedWithErrors,
+    FinishedButError,
   }
 
   public enum BSJobProjectOpenMode
@@ -466,8 +480,8 @@ namespace Quadato.BatchServer
       get
       {
         Boolean bValueSet = true;
-        if (m_Job != null)
-          getParameterValue(m_Job, "CompleteProject", out bValueSet);
+        if (m_Job != null && !getParameterValue(m_Job, "CompleteProject", out bValueSet))
+          bValueSet = true;
         return bValueSet;
       }
       set
