@@ -951,7 +951,7 @@ namespace eDownloadManager
                                 lengthStartIndex = xmlRef.IndexOf('~');
                             if (lengthStartIndex > 0)
                             {
-                                string[] lengthPars = xmlRef.Substring(lengthStartIndex).Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                                string[] lengthPars = xmlRef.Substring(lengthStartIndex + 1).Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                                 if(lengthPars.Length>0)
                                     Int32.TryParse(lengthPars[0], out length);
                                 if(lengthPars.Length>1)
@@ -961,7 +961,7 @@ namespace eDownloadManager
                             if (m_dictElements.ContainsKey(xmlRef))
                             {
                                 if (start == -1)
-                                    start = m_dictElements[xmlRef].Length;
+                                    start = m_dictElements[xmlRef].Length - length;
                                 sResults[j] = sResults[j].Replace(m.Groups[0].Value, m_dictElements[xmlRef].Substring(length, start));
                             }
                             else
@@ -981,7 +981,7 @@ namespace eDownloadManager
                                     if (node.Attributes["Name"].Value.Equals(xmlRef, StringComparison.InvariantCultureIgnoreCase))
                                     {
                                         if (start == -1)
-                                            start = m_dictElements[xmlRef].Length;
+                                            start = m_dictElements[xmlRef].Length - length;
                                         sResults[j] = sResults[j].Replace(m.Groups[0].Value, m_dictElements[xmlRef].Substring(length, start));
                                         break;
                                     }
@@ -997,7 +997,7 @@ namespace eDownloadManager
                                 lengthStartIndex = envVar.IndexOf('~');
                             if (lengthStartIndex > 0)
                             {
-                                string[] lengthPars = envVar.Substring(lengthStartIndex).Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                                string[] lengthPars = envVar.Substring(lengthStartIndex + 1).Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                                 if(lengthPars.Length>0)
                                     Int32.TryParse(lengthPars[0], out length);
                                 if(lengthPars.Length>1)
@@ -1009,8 +1009,8 @@ namespace eDownloadManager
                             if (value != null)
                             {
                                 if(start==-1)
-                                    start = value.Length;
-                                sResults[j] = sResults[j].Replace(m.Groups[0].Value, value);
+                                    start = value.Length - length;
+                                sResults[j] = sResults[j].Replace(m.Groups[0].Value, value.Substring(length, start));
                             }
                         }
                         else 
@@ -1022,7 +1022,7 @@ namespace eDownloadManager
                                 lengthStartIndex = command.IndexOf('~');
                             if (lengthStartIndex > 0)
                             {
-                                string[] lengthPars = command.Substring(lengthStartIndex).Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                                string[] lengthPars = command.Substring(lengthStartIndex + 1).Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                                 if (lengthPars.Length > 0)
                                     Int32.TryParse(lengthPars[0], out length);
                                 if (lengthPars.Length > 1)
@@ -1049,15 +1049,15 @@ namespace eDownloadManager
                                     value = DateTime.Now.ToString("yyyy-MM-dd_hh.mm.ss");
                                     break;
                                 default:
-                                    value = rm.GetString(m.Groups[1].Value, m_cultureInfoDescription);
+                                    value = rm.GetString(command, m_cultureInfoDescription);
                                     break;
                             }
 
                             if (value != null)
                             {
                                 if (start == -1)
-                                    start = value.Length;
-                                sResults[j] = sResults[j].Replace(m.Groups[0].Value, value);
+                                    start = value.Length - length;
+                                sResults[j] = sResults[j].Replace(m.Groups[0].Value, value.Substring(length, start));
                             }
                         }
                     }
@@ -1069,7 +1069,7 @@ namespace eDownloadManager
                     {
                         for (int i = 0; i < matches.Count; i++)
                         {
-                            string sLanguage = matches[i].Groups[1].Value.Replace("-", "_");
+                            string sLanguage = matches[i].Value.Replace("-", "_");
                             try
                             {
                                 sResult = rm.GetString(string.Format("IDS_Language_{0}", sLanguage), m_cultureInfo);
@@ -1370,7 +1370,7 @@ namespace eDownloadManager
 
         bool ConstructorHelper_CheckDownloadPath(string SourcePath)
         {
-            string sFile = string.Empty;
+            string sFile = SourcePath;
             string sFullPath = string.Empty;
             if (!(Path.IsPathRooted(sFullPath) || sFullPath.StartsWith("http")))
             {
@@ -1562,7 +1562,7 @@ namespace eDownloadManager
         {
             FileInfo fileInfo = new FileInfo(m_sTargetFile);
 
-            if (m_iActions == DownloadItemActions.DOWNLOAD)
+            if (m_iParentActions == DownloadItemActions.DOWNLOAD)
             {
                 if (IsDownloaded)
                 {
@@ -1622,7 +1622,7 @@ namespace eDownloadManager
 
         void ConstructorHelper_CheckTargetPathAndTargetSystem()
         {
-            if (m_iActions == DownloadItemActions.INSTALL)
+            if (m_iParentActions == DownloadItemActions.INSTALL)
                 if (new Uri(m_sFullPath).Scheme.Equals("file"))
                     if (!File.Exists(m_sTargetFile) && File.Exists(m_sFullPath))
                         m_sTargetPath = m_sFullPath;

@@ -730,7 +730,7 @@ namespace eDownloadManager
         {
             string sTargetTextBox = String.Empty;
             if( e.OldFocus == null ) return;
-                if (e.OldFocus.GetType().Equals(typeof(Control)))
+                if (e.OldFocus is Control)
                 {
                     sTargetTextBox = ((Control)e.OldFocus).Name;
                 }
@@ -835,11 +835,11 @@ namespace eDownloadManager
             switch (e.Key)
             {
                 case Key.F12: // Show Attributes of selected entry
-                    MessageBox.Show(String.Format("FullPath: {0}\nTarget: {1}\n{2}", di.FullPath, di.TargetFile, di.DescriptionFile), Title, MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    if (di != null) MessageBox.Show(String.Format("FullPath: {0}\nTarget: {1}\n{2}", di.FullPath, di.TargetFile, di.DescriptionFile), Title, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     break;
                 case Key.Oem5:
                     KeyStates keyState = e.KeyStates;
-                    if (keyState.Equals(KeyStates.Toggled))
+                    if (keyState.Equals(KeyStates.Toggled) && di != null)
                     {
                         string sFileName = System.IO.Path.ChangeExtension(di.TargetFile, ".xml");
                         try
@@ -1519,7 +1519,7 @@ namespace eDownloadManager
             {
                 if (DownloadLocalRadioButton.IsChecked == true)
                 {
-                    if (s_DownloadFolder.Equals(String.Empty) || (File.Exists(s_DownloadFolder) && (m_currentDownloadList.Items.Count == 0 || !System.IO.Path.GetDirectoryName(m_currentDownloadList.Items[0].TargetFile).Equals(s_DownloadFolder))))
+                    if (s_DownloadFolder.Equals(String.Empty) || (Directory.Exists(s_DownloadFolder) && (m_currentDownloadList.Items.Count == 0 || !System.IO.Path.GetDirectoryName(m_currentDownloadList.Items[0].TargetFile).Equals(s_DownloadFolder))))
                     {
                         m_currentDownloadList.Items.Clear();
                         SetStatusText();
@@ -1554,7 +1554,7 @@ namespace eDownloadManager
             {
                 if( NoDownloadRadioButton.IsChecked == true ) 
                 { 
-                    if(s_InstallFolder.Equals(String.Empty) || (File.Exists(s_InstallFolder) && (m_currentDownloadList.Items.Count == 0 || !Path.GetDirectoryName(m_currentDownloadList.Items[0].FullPath).Equals(s_InstallFolder))))
+                    if(s_InstallFolder.Equals(String.Empty) || (Directory.Exists(s_InstallFolder) && (m_currentDownloadList.Items.Count == 0 || !Path.GetDirectoryName(m_currentDownloadList.Items[0].FullPath).Equals(s_InstallFolder))))
                     {
                         m_currentDownloadList.Items.Clear();
                         SetStatusText();

@@ -12,6 +12,8 @@ namespace Quadato.MiveVio.EMultiuserMonitor
         fAll = 7,
         fGetClientStatus = 8,
         fTest = 9,
-        fEditingArea = 10
+        fEditingArea = 10,
+        Login = 11,
+        Logout = 12
     }
 }

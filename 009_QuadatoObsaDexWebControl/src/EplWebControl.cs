@@ -188,10 +188,7 @@ namespace Quadato.ObsaDex.WebControl
 
             m_connErrMsg = string.Format(sLogWebControlFormat, e.ErrorText, e.FailedUrl, e.ErrorCode);
 
-            var sLoadError = string.Format(
-                            WebErrHtml(m_connErrMsg, e.FailedUrl),
-                            WebUtility.HtmlEncode(e.FailedUrl),
-                            e.ErrorCode);
+            var sLoadError = WebErrHtml(m_connErrMsg, e.FailedUrl);
 
             e.Frame.LoadHtml(sLoadError, false);
         }
@@ -422,7 +419,7 @@ namespace Quadato.ObsaDex.WebControl
             {
                 var oMainThreadDispatcher = EMainThreadDispatcher.GetMainThreadDispatcher();
                 oMainThreadDispatcher?.Invoke(delegate {
-                    m_FindBar.Show(this);
+                    m_FindBar?.Show(this);
                 });
             }
             catch (Exception exception)

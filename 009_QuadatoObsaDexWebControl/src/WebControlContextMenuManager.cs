@@ -41,7 +41,8 @@ namespace Quadato.ObsaDex.WebControl
                 contextMenu.Items.Add(new Separator());
             }
 
-            contextMenu.Items.Add(new MenuItem() { Header = _menuItem.Header, Command = _menuItem.Command });
+            if (_menuItem.Header != null)
+                contextMenu.Items.Add(new MenuItem() { Header = _menuItem.Header, Command = _menuItem.Command });
             return contextMenu;
         }
         #endregion

@@ -16,7 +16,7 @@ namespace Quadato.ObsaDex.WebControl
         public int WindowsKeyCode { get; set; }
         public int NativeKeyCode { get; set; }
 
-        public WebKeyboardManager(Boolean bDialogBar = false) : base(false) { _isDialogBar = bDialogBar; }
+        public WebKeyboardManager(Boolean bDialogBar = false) : base(bDialogBar) { _isDialogBar = bDialogBar; }
 
         internal WebKeyboardManager() : base(_isDialogBar) { }
 

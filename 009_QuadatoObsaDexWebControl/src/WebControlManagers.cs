@@ -52,7 +52,7 @@ namespace Quadato.ObsaDex.WebControl
 
     public class WebControlScriptManager
     {
-        public static void WebControlExecuteScriptAsync(IWebBrowser webBrowser, string script) { }
+        public static void WebControlExecuteScriptAsync(IWebBrowser webBrowser, string script) { webBrowser.ExecuteScriptAsync(script); }
         public static void WebControlExecuteScriptAsync(IWebBrowser webBrowser, string methodName, params object[] args)
         {
             webBrowser.ExecuteScriptAsync(methodName, args);
@@ -66,7 +66,7 @@ namespace Quadato.ObsaDex.WebControl
         public static async Task<EplJavascriptResponse> WebControlEvaluateScriptAsync(IWebBrowser webBrowser, string script,
             TimeSpan? timeout = null, bool useImmediatelyInvokedFuncExpression = false)
         {
-            return (object)await webBrowser.EvaluateScriptAsync(script, timeout, useImmediatelyInvokedFuncExpression) as EplJavascriptResponse;
+            return new EplJavascriptResponse(await webBrowser.EvaluateScriptAsync(script, timeout, useImmediatelyInvokedFuncExpression));
         }
 
         public static bool TryGetCallbackFromObject(object objCallback, out EplJavascriptCallback eplJavascriptCallback)

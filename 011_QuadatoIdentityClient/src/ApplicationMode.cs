@@ -10,6 +10,8 @@ namespace Quadato.IdentityClient
 	public enum ApplicationMode
 	{
 		Interactive,
-		Batch
+		Batch,
+		SystemBrowser,
+		Embedded
 	}
 }

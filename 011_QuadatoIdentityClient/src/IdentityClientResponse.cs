@@ -42,6 +42,7 @@ namespace Quadato.IdentityClient
 
 			AccessToken = string.Copy(data.AccessToken);
 			RefreshToken = string.Copy(data.RefreshToken);
+			StatusCode = data.StatusCode;
 		}
 
 		public IdentityStatusCode StatusCode { get; set; }

@@ -72,7 +72,7 @@ namespace Quadato.ObsaDex.WPF.Controls
 
         public void SetDialogModified(object sender, System.Windows.RoutedEventArgs e)
         {
-            if (m_IDialogState != null && m_IDialogState.DialogStateManager != null)
+            if (!m_bUpdateRuning && m_IDialogState != null && m_IDialogState.DialogStateManager != null)
             {
                 if (sender == this)
                 {
@@ -125,10 +125,18 @@ namespace Quadato.ObsaDex.WPF.Controls
                 bind.UpdateSourceTrigger = updateTrigger;
                 bind.ValidatesOnDataErrors = true;
                 bind.Converter = new BoolToUpperStringValueConverter();
-                SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, bind);
-                DataContext = Model;
-                IsEnabled = Model.CanSet();
-                GetBindingExpression(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty).UpdateTarget();
+                m_bUpdateRuning = true;
+                try
+                {
+                    SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, bind);
+                    DataContext = Model;
+                    IsEnabled = Model.CanSet();
+                    GetBindingExpression(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty).UpdateTarget();
+                }
+                finally
+                {
+                    m_bUpdateRuning = false;
+                }
             }
         }
 
@@ -233,10 +241,11 @@ namespace Quadato.ObsaDex.WPF.Controls
         {
             if (Model.CanGetDefault())
             {
-                System.Windows.Data.BindingExpression be = GetBindingExpression(TextBox.TextProperty);
+                System.Windows.Data.BindingExpression be = GetBindingExpression(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty);
+                bool bActive = be != null && (be.Status == System.Windows.Data.BindingStatus.Active || be.Status == System.Windows.Data.BindingStatus.AsyncRequestPending);
 
-                // update Value (inref param) from TextBox.Text
-                if (be != null && be.Status == System.Windows.Data.BindingStatus.AsyncRequestPending)
+                // update Value (inref param) from IsChecked
+                if (bActive)
                 {
                     be.UpdateSource();
                 }
@@ -244,8 +253,8 @@ namespace Quadato.ObsaDex.WPF.Controls
                 // edit Value (inref param)
                 Model.Value = Model.Default;
 
-                // update TextBox.Text from Value (inref param)
-                if (be != null && be.Status == System.Windows.Data.BindingStatus.AsyncRequestPending)
+                // update IsChecked from Value (inref param)
+                if (bActive)
                 {
                     be.UpdateTarget();
                 }

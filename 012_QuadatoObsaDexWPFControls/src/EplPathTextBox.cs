@@ -1,4 +1,5 @@
 using Quadato.ObsaDex.WPF.Interfaces;
+using Quadato.ObsaDex.WPF.Interfaces.DialogServices;
 using System.Windows;
 using System.Windows.Controls;
 

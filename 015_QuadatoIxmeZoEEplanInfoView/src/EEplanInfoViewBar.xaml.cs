@@ -63,11 +63,11 @@ namespace Quadato.IxmeZo.EEplanInfoView
             m_emergencyAction.Load += new LoadEventHandler(LoadStartPage);
             WebBrowser.Loaded += new RoutedEventHandler(WebBrowser_Loaded);
             // CoreWebView2 exists only after initialization completes, so the host object is
-            // registered here; page scripts reach a new EmergencyAction instance under the name
+            // registered here; page scripts reach the bar's EmergencyAction under the name
             // "emergencyAction".
             WebBrowser.CoreWebView2InitializationCompleted += (sender, e) =>
             {
-                WebBrowser.CoreWebView2.AddHostObjectToScript("emergencyAction", new EmergencyAction());
+                WebBrowser.CoreWebView2.AddHostObjectToScript("emergencyAction", m_emergencyAction);
             };
         }
 

@@ -306,8 +306,8 @@ namespace Quadato.BatchServer.Client
                     // Register for response notifications .
                     m_pProcessResponseCallBack = new AsyncCallback(OnPeekResponse);
                     m_ResponseQueueCursor = m_ResponseQueue.CreateCursor();
-                    m_ResponseQueue.BeginPeek(m_QueueReceiveTimeOut, m_ResponseQueueCursor, PeekAction.Current, null, m_pProcessResponseCallBack);
                     m_bInit = true;
+                    m_ResponseQueue.BeginPeek(m_QueueReceiveTimeOut, m_ResponseQueueCursor, PeekAction.Current, null, m_pProcessResponseCallBack);
                 }
                 catch (System.Exception ex)
                 {
@@ -392,6 +392,7 @@ namespace Quadato.BatchServer.Client
                         m_ResponseQueueCursor.Close();
                         m_ResponseQueueCursor = null;
                     }
+                    m_ResponseQueue = m_JobQueue = m_CommandQueue = null;
                 }
                 catch (Exception)
                 {

@@ -6,7 +6,7 @@
  * JSON, adds them to the control's cookie store and keeps the identity server URL in a static
  * field. Shutdown uses that field to delete the server's cookies after sign-out and then disposes
  * the control. Initialize and Shutdown both run their work on the main thread and block until it
- * finishes; the static _webView2 that Shutdown disposes is set only by InitializeAsync.
+ * finishes; the static _webView2 that Shutdown disposes is the control last initialized.
  */
 using Quadato.DorvaLix.Base;
 using Quadato.ObsaDex.WebView2WebControl.Helper;
@@ -22,7 +22,6 @@ using System.Threading.Tasks;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;
 using Newtonsoft.Json;
-using Quadato.IdentityClient.LogOn;
 
 namespace Quadato.ObsaDex.WebView2WebControl
 {
@@ -55,12 +54,12 @@ namespace Quadato.ObsaDex.WebView2WebControl
 		/// </summary>
 		public static void Initialize(WebView2 webView2)
 		{
+			_webView2 = webView2;
             EMainThreadDispatcher.ExecuteInMainThreadSync(InitializeInMainThreadSync, webView2);
 		}
 
 		public static void Shutdown()
 		{
-            // Works on the control saved by InitializeAsync, not on one passed to Initialize.
             EMainThreadDispatcher.ExecuteInMainThreadSync(ShutdownInMainThreadSync, _webView2);
 		}
 
@@ -127,7 +126,7 @@ namespace Quadato.ObsaDex.WebView2WebControl
 			string strLogFile = "";
 			// A folder of C:\Logs in this setting gives C:\Logs\EplWebControl.log; without the
 			// setting the path stays empty and no logging arguments are built.
-			Settings settings = new Settings();
+			Quadato.DorvaLix.Base.Settings settings = new Quadato.DorvaLix.Base.Settings();
 			string strLogFileSetting = "STATION.SystemError.LogFilePath";
 			if (settings.ExistSetting(strLogFileSetting))
 			{
@@ -294,7 +293,7 @@ namespace Quadato.ObsaDex.WebView2WebControl
 			}
 
 			// The control is disposed whether or not cookies were removed; it is null when
-			// InitializeAsync never stored one.
+			// no control was initialized.
 			webView2?.Dispose();
 			_bShutdown = true;
 			return _bShutdown;

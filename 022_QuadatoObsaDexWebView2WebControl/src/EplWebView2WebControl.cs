@@ -151,7 +151,7 @@ namespace Quadato.ObsaDex.WebView2WebControl
             string downloadsDirPath = KnownFolders.GetPath(KnownFolder.Downloads);
 
             // Get the filename part from the path
-            string fileName = e.ResultFilePath.Remove(0, downloadsDirPath.Length + 1);
+            string fileName = Path.GetFileName(e.ResultFilePath);
             string extension = System.IO.Path.GetExtension(fileName);
             string typeName = string.IsNullOrEmpty(extension) ? "All Files (*.*)|*.*" : extension.ToUpper().Remove(0, 1) + " Files (*" + extension + ")|*" + extension;
 
@@ -209,14 +209,14 @@ namespace Quadato.ObsaDex.WebView2WebControl
                 }
 
                 if (e.WebErrorStatus == CoreWebView2WebErrorStatus.ValidAuthenticationCredentialsRequired
-                    || e.WebErrorStatus == CoreWebView2WebErrorStatus.ValidProxyAuthenticationCredentialsRequired)
+                    || e.WebErrorStatus == CoreWebView2WebErrorStatus.ValidProxyAuthenticationRequired)
                 {
                     // Authentication is required, no error page is shown.
                     return;
                 }
 
                 string ErrMessage = "A WebException occured, \r\n while trying to open page:  " + url + " \r\n\r\n Message Status: " + e.WebErrorStatus.ToString() + " \r\n\r\n";
-                string HTML = string.Format(WebErrHtml(ErrMessage, url), url, e.WebErrorStatus.ToString());
+                string HTML = WebErrHtml(ErrMessage, url);
                 NavigateToString(HTML);
             }
         }

@@ -108,7 +108,7 @@ namespace AltaLio
             var exception = new BaseException(messageText, messageLevel);
             exception.FixMessage();
 
-            var dateTime = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss,fff");
+            var dateTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss,fff");
 
             GeneratorMessage message =
                 new GeneratorMessage(dateTime, errorCode, messageLevel, messageText);

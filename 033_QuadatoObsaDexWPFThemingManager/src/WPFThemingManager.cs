@@ -64,7 +64,7 @@ namespace Quadato.ObsaDex.WPF.ThemingManager
 			bool fThemeExists = false;
 			foreach (ResourceDictionary resDict in control.Resources.MergedDictionaries)
 			{
-				if (resDict.Source.OriginalString.Contains ("DefaultBrushes"))
+				if (resDict.Source != null && resDict.Source.OriginalString.Contains ("DefaultBrushes"))
 				{
 					fThemeExists = true;
 					break;

@@ -140,6 +140,7 @@ namespace Quadato.IdentityClient.Management
                     if (response.IsSuccess)
                     {
                         initializationData.UserAuthData = new AuthenticationData(); //clear user auth data
+                        UserAuthenticationData = null;
                     }
                 }
                 else

@@ -146,7 +146,7 @@ namespace Quadato.IdentityClient
             {
                 try
                 {
-                    _authInstance.Exit(IntPtr.Zero, _eplAuthOptions.ClientId, readCallParamResponse);
+                    _authInstance.Exit(IntPtr.Zero, _eplAuthOptions?.ClientId, readCallParamResponse);
                 }
                 catch (Exception) { }
 
@@ -398,8 +398,8 @@ namespace Quadato.IdentityClient
                         try
                         {
                             // Each known command calls Init first and runs only if Init succeeds;
-                            // an exception keeps the last response, such as the Init result or the
-                            // initial Authentication error.
+                            // an exception keeps the last response, such as the initial Authentication
+                            // error, with the status ExitFaild.
                             switch (_eplAuthOptions.Command)
                             {
                                 case "signin":
@@ -415,7 +415,7 @@ namespace Quadato.IdentityClient
                                                 response = _authInstance.Signin(IntPtr.Zero, _eplAuthOptions.ClientId, _eplAuthOptions.Mode).Result;
                                             }
                                         }
-                                        catch (Exception) { }
+                                        catch (Exception) { response.StatusCode = IdentityStatusCode.ExitFaild; }
                                         break;
                                     }
                                 case "signout":
@@ -428,7 +428,7 @@ namespace Quadato.IdentityClient
                                                 response = _authInstance.Signout(IntPtr.Zero, _eplAuthOptions.ClientId, _eplAuthOptions.Mode).Result;
                                             }
                                         }
-                                        catch (Exception) { }
+                                        catch (Exception) { response.StatusCode = IdentityStatusCode.ExitFaild; }
                                         break;
                                     }
                                 case "getAuthData":
@@ -441,7 +441,7 @@ namespace Quadato.IdentityClient
                                                 response = _authInstance.GetAuthData(IntPtr.Zero, _eplAuthOptions.ClientId, _eplAuthOptions.Mode).Result;
                                             }
                                         }
-                                        catch (Exception) { }
+                                        catch (Exception) { response.StatusCode = IdentityStatusCode.ExitFaild; }
                                         break;
                                     }
                                 case "deleteBrowserCookies":
@@ -456,7 +456,7 @@ namespace Quadato.IdentityClient
                                                 response = _authInstance.DeleteBrowserCookies(IntPtr.Zero);
                                             }
                                         }
-                                        catch (Exception) { }
+                                        catch (Exception) { response.StatusCode = IdentityStatusCode.ExitFaild; }
                                         break;
                                     }
                                 // An unknown command returns before Exit is called; the finally

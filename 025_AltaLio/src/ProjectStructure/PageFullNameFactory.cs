@@ -60,7 +60,7 @@ namespace AltaLio.ProjectStructure
         {
             PropertyValue hierarchyStructureSeparatorsPropertyValue = new PropertyValue();
             hierarchyStructureSeparatorsPropertyValue.Set("");
-            if(_eplanProject.Properties.Exists(Properties.Project.PROJ_HIERARCHY_CODEDSEPARATORS)) // 10018
+            if(_eplanProject.Properties.Exists(Quadato.DorvaLix.DataModel.Properties.Project.PROJ_HIERARCHY_CODEDSEPARATORS)) // 10018
             {
                 if(!_eplanProject.Properties.PROJ_HIERARCHY_CODEDSEPARATORS.IsEmpty)
                     hierarchyStructureSeparatorsPropertyValue = _eplanProject.Properties.PROJ_HIERARCHY_CODEDSEPARATORS;
@@ -77,7 +77,7 @@ namespace AltaLio.ProjectStructure
 
         private static void AssignPageCounterFromMacroPage(Page pageFromMacro, PagePropertyList retPropertyList)
         {
-            IProjectStructureElement pageStructureElement = ProjectStructureFactory.Get(Properties.Project.PROJ_HIERARCHY_COUNTER, _generationInfoManager);
+            IProjectStructureElement pageStructureElement = ProjectStructureFactory.Get(Quadato.DorvaLix.DataModel.Properties.Project.PROJ_HIERARCHY_COUNTER, _generationInfoManager);
             pageStructureElement.CopyPageStructurePropertiesFromTo(pageFromMacro.Properties, retPropertyList);
         }
 
@@ -103,7 +103,7 @@ namespace AltaLio.ProjectStructure
         private static void AssignPageCounterFromTypical(PageStructureType pageStructure, PagePropertyList retPropertyList)
         {
             PropertyValue hierarchyStructureSeparators = GetProjectHierarchyStructureSeparators();
-            IProjectStructureElement pageStructureElement = ProjectStructureFactory.Get(Properties.Project.PROJ_HIERARCHY_COUNTER, hierarchyStructureSeparators.ToString(), _generationInfoManager);
+            IProjectStructureElement pageStructureElement = ProjectStructureFactory.Get(Quadato.DorvaLix.DataModel.Properties.Project.PROJ_HIERARCHY_COUNTER, hierarchyStructureSeparators.ToString(), _generationInfoManager);
             pageStructureElement.ReAssignPageStructureDataFromTypicalToPropertiesList(pageStructure, retPropertyList);
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Windows;
+using AltaLio.Schematic.Generator;
 
 namespace AltaLio.Schematic
 {

@@ -99,7 +99,7 @@ namespace Quadato.IdentityClient.Common
         /// <param name="data"/>Authentication data.</param>
         private static void GetClientAuthenticationData(string authData, string clientId, bool bAuthDataFromCache, out AuthenticationData data)
         {
-            data = new AuthenticationData() { ClientId = clientId };
+            data = new AuthenticationData() { ClientId = clientId, StatusCode = IdentityStatusCode.IntegrityCheckFailed };
 
             string strEncryptedEntropy = string.Empty;
             if (!string.IsNullOrWhiteSpace(authData))
@@ -128,7 +128,7 @@ namespace Quadato.IdentityClient.Common
                 {
                     if (data == null)
                     {
-                        data = new AuthenticationData();
+                        data = new AuthenticationData { StatusCode = IdentityStatusCode.IntegrityCheckFailed };
                     }
 
                     data.ClientId = clientId;

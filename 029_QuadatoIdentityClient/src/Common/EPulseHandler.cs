@@ -194,7 +194,7 @@ namespace Quadato.IdentityClient.Common
             }
             catch (Exception ex)
             {
-                Global.Logger.Error(ex.Message);
+                Global.Logger?.Error(ex.Message);
 
                 if (String.Equals(configuration.ConfigurationServiceUrl, configuration.FallbackConfigurationServiceUrl, StringComparison.InvariantCultureIgnoreCase))
                 {

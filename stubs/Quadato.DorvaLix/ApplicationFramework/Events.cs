@@ -90,6 +90,7 @@ namespace Quadato.DorvaLix.ApplicationFramework
 
     public enum LicenseOptions
     {
+        EPLAN_PROTECT_PRO, EPLAN_PROTECT_PREMIUM
     }
 
     /// <summary>The host's licence: this stand-in grants no option.</summary>

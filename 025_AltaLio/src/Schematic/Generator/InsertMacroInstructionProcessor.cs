@@ -15,7 +15,6 @@ using Quadato.DorvaLix.HEServices;
 using AltaLio.Properties;
 using AltaLio.ProjectStructure;
 using AltaLio.Schematic.Serializers;
-using ResourcesUtilities = Fenrivik.Schematic.Generator.EplanEecGeneratorResources;
 
 namespace AltaLio.Schematic.Generator
 {
@@ -222,7 +221,7 @@ namespace AltaLio.Schematic.Generator
             var dictionary = new Dictionary<Placement, Placement>(new PlacementComparer<Placement>());
             foreach (Placement placementObject in placementToDelete)
             {
-                dictionary.Add(placementObject, placementObject);
+                dictionary[placementObject] = placementObject;
             }
             foreach (Placement placement in pageToClean.AllPlacements)
             {
@@ -255,7 +254,7 @@ namespace AltaLio.Schematic.Generator
                 var planningSegment = tempObject as PlanningSegment;
                 if (planningSegment != null)
                 {
-                    planningSegment.Properties.DMPLAOBJECT_AUTO_CREATED_INFO = Settings.Default.PAGE_CREATED_BY_EEC;
+                    planningSegment.Properties.DMPLAOBJECT_AUTO_CREATED_INFO = Properties.Settings.Default.PAGE_CREATED_BY_EEC;
                 }
             }
         }

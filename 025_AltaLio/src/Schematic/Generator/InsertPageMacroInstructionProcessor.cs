@@ -67,16 +67,13 @@ namespace AltaLio.Schematic.Generator
             pageMacro.Open(macroFilePath, _projectPagesAssistance.EplanProject);
             int[] pageDistances = pageNameProcessor.CalculateDistancesFromFirstPages(pageMacro.Pages);
             int i = 0;
-            PagePropertyList pagePropertyList = PageFullNameFactory.Get(_insertMacroInstruction.PageStructure, pageMacro.Pages[0], _projectPagesAssistance.EplanProject, _generationInfoManager);
+            PagePropertyList pagePropertyList;
             var isZeroPage = _insertMacroInstruction.PageStructure.IsZeroPage;
             int distance = 0;
             foreach (Page pageMacroPage in pageMacro.Pages)
             {
-                if (isZeroPage)
-                {
-                    pagePropertyList = PageFullNameFactory.Get(_insertMacroInstruction.PageStructure, pageMacroPage, _projectPagesAssistance.EplanProject, _generationInfoManager);
-                }
-                else
+                pagePropertyList = PageFullNameFactory.Get(_insertMacroInstruction.PageStructure, pageMacroPage, _projectPagesAssistance.EplanProject, _generationInfoManager);
+                if (!isZeroPage)
                 {
                     distance = pageDistances[i++];
                 }

@@ -1,7 +1,6 @@
 using System;
 using Quadato.DorvaLix.DataModel;
 using Quadato.DorvaLix.DataModel.MasterData;
-using EplStringResources = AltaLio.Properties.Resources;
 
 namespace AltaLio.Schematic.Generator
 {
@@ -67,7 +66,7 @@ namespace AltaLio.Schematic.Generator
                 else
                 {
                     string frameName = oPageFrame != null ? oPageFrame.Name : string.Empty;
-                    _generationInfoManager.AddMessage(Serializers.APIError.WM_LADDER_NOT_FOUND, new []{frameName, _lastLadder});
+                    _generationInfoManager.AddMessage(APIError.WM_LADDER_NOT_FOUND, new []{frameName, _lastLadder});
                     break;
                 }
             }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Quadato.DorvaLix.DataModel;
-using APIError = AltaLio.Schematic.Generator.GenerationInfoManager.APIError;
 
 namespace AltaLio.Schematic.Generator
 {

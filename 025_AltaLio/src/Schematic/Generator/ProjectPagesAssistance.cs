@@ -7,6 +7,8 @@ using Quadato.DorvaLix.DataModel.Properties;
 using AltaLio.ProjectStructure;
 using AltaLio.Schematic.Serializers;
 using Properties = AltaLio.Properties;
+using Page = Quadato.DorvaLix.DataModel.Page;
+using Project = Quadato.DorvaLix.DataModel.Project;
 
 namespace AltaLio.Schematic.Generator
 {
@@ -115,9 +117,9 @@ namespace AltaLio.Schematic.Generator
             {
                 PageNameProcessor pageNameProcessor = new PageNameProcessor();
                 int[] distances = pageNameProcessor.CalculateDistancesFromFirstPages(pageMacro.Pages);
-                PagePropertyList pagePropertyList = PageFullNameFactory.Get(pageStructure, pageMacro.Pages[0], _eplanProject, _generationInfoManager);
                 foreach (int distanceFromPage in distances)
                 {
+                    PagePropertyList pagePropertyList = PageFullNameFactory.Get(pageStructure, pageMacro.Pages[0], _eplanProject, _generationInfoManager);
                     PageNameProcessor _pageNameProcessor = new PageNameProcessor();
                     PageNameData macroPageNameData = _pageNameProcessor.GetPageNameFrom(pagePropertyList);
                     PageNameData calculatedPageNameData = _pageNameProcessor.CalculatePageNameDataFor(macroPageNameData, distanceFromPage);
@@ -303,7 +305,7 @@ namespace AltaLio.Schematic.Generator
             PageNameProcessor pageNameProcessor = new PageNameProcessor();
             PageNameData macroPageNameData = pageNameProcessor.GetPageNameFrom(pagePropertyList);
             PageNameData calculatedPageNameData =
-                pageNameProcessor.CalculatePageNameDataFor(macroPageNameData, distanceFromPage: distanceFromFirstPage);
+                pageNameProcessor.CalculatePageNameDataFor(macroPageNameData, distance: distanceFromFirstPage);
             pagePropertyList.PAGE_COUNTER = calculatedPageNameData.PageNameCounter;
             pagePropertyList.PAGE_SUBCOUNTER = calculatedPageNameData.PageNameSubCounter;
             Page foundPage = FindPage(_eplanProject, pagePropertyList);

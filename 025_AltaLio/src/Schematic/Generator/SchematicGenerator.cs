@@ -55,7 +55,13 @@ namespace AltaLio.Schematic.Generator
                 }
                 catch (GenerationBreakOnErrorException)
                 {
-                    _generationInfoManager.AddMessageWithoutSourceInformation(APIError.GENERATION_WAS_CANCELLED_ON_FIRST_ERROR);
+                    try
+                    {
+                        _generationInfoManager.AddMessageWithoutSourceInformation(APIError.GENERATION_WAS_CANCELLED_ON_FIRST_ERROR);
+                    }
+                    catch (GenerationBreakOnErrorException)
+                    {
+                    }
                     break;
                 }
                 catch (GenerationStopperException)
@@ -64,7 +70,13 @@ namespace AltaLio.Schematic.Generator
                 }
                 catch (Exception e)
                 {
-                    _generationInfoManager.AddMessageWithoutSourceInformation(APIError.API_EXCEPTION, e.Message);
+                    try
+                    {
+                        _generationInfoManager.AddMessageWithoutSourceInformation(APIError.API_EXCEPTION, e.Message);
+                    }
+                    catch (Exception stop) when (stop is GenerationStopperException || stop is GenerationBreakOnErrorException)
+                    {
+                    }
                     throw;
                 }
             }

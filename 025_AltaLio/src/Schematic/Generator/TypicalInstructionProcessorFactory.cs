@@ -1,7 +1,6 @@
 using System.IO;
 using System.Xml.Serialization;
 using Quadato.DorvaLix.DataModel;
-using AltaLio.Resources;
 using AltaLio.Schematic.Serializers;
 
 namespace AltaLio.Schematic.Generator

@@ -25,6 +25,26 @@ namespace Quadato.IdentityClient.Core.Common
 
 
         /// <summary>
+        /// Named memory maps do not cross processes under Mono: there the map is a file in the temp folder.
+        /// </summary>
+        private static MemoryMappedFile CreateOrOpenMap(string name, long capacity)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            {
+                return MemoryMappedFile.CreateOrOpen(name, capacity);
+            }
+            File.Delete(Path.Combine(Path.GetTempPath(), name));
+            return MemoryMappedFile.CreateFromFile(Path.Combine(Path.GetTempPath(), name), FileMode.CreateNew, null, capacity);
+        }
+
+        private static MemoryMappedFile OpenExistingMap(string name)
+        {
+            return Environment.OSVersion.Platform == PlatformID.Win32NT ? MemoryMappedFile.OpenExisting(name) :
+                MemoryMappedFile.CreateFromFile(Path.Combine(Path.GetTempPath(), name), FileMode.Open, null, 0);
+        }
+
+
+        /// <summary>
         /// Send the calling pqrameter.
         /// </summary>
         public static IdentityStatusCode SendCallingParameter(string strCallingParameter)
@@ -35,7 +55,7 @@ namespace Quadato.IdentityClient.Core.Common
             {
                 try
                 {
-                    using (var quadatoCallingParameterMemoryMappedFile = MemoryMappedFile.OpenExisting(Global.QuadatoMemoryMappedCallingParameterName + Quadato.IdentityClient.Common.Global.SharedMemoryId))
+                    using (var quadatoCallingParameterMemoryMappedFile = OpenExistingMap(Global.QuadatoMemoryMappedCallingParameterName + Quadato.IdentityClient.Common.Global.SharedMemoryId))
                     {
                         using (MemoryMappedViewStream viewstream = quadatoCallingParameterMemoryMappedFile.CreateViewStream())
                         {
@@ -67,7 +87,7 @@ namespace Quadato.IdentityClient.Core.Common
             strAuthData = string.Empty;
             try
             {
-                using (var quadatoCallingParameterMemoryMappedFile = MemoryMappedFile.OpenExisting(Global.QuadatoMemoryMappedCallingParameterName + Global.SharedMemoryId))
+                using (var quadatoCallingParameterMemoryMappedFile = OpenExistingMap(Global.QuadatoMemoryMappedCallingParameterName + Global.SharedMemoryId))
                 {
                     using (MemoryMappedViewStream viewstream = quadatoCallingParameterMemoryMappedFile.CreateViewStream())
                     {
@@ -110,7 +130,7 @@ namespace Quadato.IdentityClient.Core.Common
                     Global.SharedMemoryId = Guid.NewGuid().ToString();
                 }
 
-                m_memoryMappedCallingParameter = MemoryMappedFile.CreateOrOpen(Global.QuadatoMemoryMappedCallingParameterName + Global.SharedMemoryId, Global.SharedMemoryCapacity);
+                m_memoryMappedCallingParameter = CreateOrOpenMap(Global.QuadatoMemoryMappedCallingParameterName + Global.SharedMemoryId, Global.SharedMemoryCapacity);
             }
             catch (Exception) { }
 
@@ -156,7 +176,7 @@ namespace Quadato.IdentityClient.Core.Common
             {
                 try
                 {
-                    using (var quadatoAuthDataMemoryMappedFile = MemoryMappedFile.OpenExisting(Global.QuadatoMemoryMappedAuthDataName + Quadato.IdentityClient.Common.Global.SharedMemoryId))
+                    using (var quadatoAuthDataMemoryMappedFile = OpenExistingMap(Global.QuadatoMemoryMappedAuthDataName + Quadato.IdentityClient.Common.Global.SharedMemoryId))
                     {
                         using (MemoryMappedViewStream viewstream = quadatoAuthDataMemoryMappedFile.CreateViewStream())
                         {
@@ -188,7 +208,7 @@ namespace Quadato.IdentityClient.Core.Common
             strAuthData = string.Empty;
             try
             {
-                using (var quadatoAuthDataMemoryMappedFile = MemoryMappedFile.OpenExisting(Global.QuadatoMemoryMappedAuthDataName + Global.SharedMemoryId))
+                using (var quadatoAuthDataMemoryMappedFile = OpenExistingMap(Global.QuadatoMemoryMappedAuthDataName + Global.SharedMemoryId))
                 {
                     using (MemoryMappedViewStream viewstream = quadatoAuthDataMemoryMappedFile.CreateViewStream())
                     {
@@ -231,7 +251,7 @@ namespace Quadato.IdentityClient.Core.Common
                 {
                     Global.SharedMemoryId = Guid.NewGuid().ToString();
                 }
-                m_memoryMappedAuthData = MemoryMappedFile.CreateOrOpen(Global.QuadatoMemoryMappedAuthDataName + Global.SharedMemoryId, Global.SharedAuthDataMemoryCapacity);
+                m_memoryMappedAuthData = CreateOrOpenMap(Global.QuadatoMemoryMappedAuthDataName + Global.SharedMemoryId, Global.SharedAuthDataMemoryCapacity);
             }
             catch (Exception) { }
 

@@ -1,0 +1,75 @@
+using IdentityServices;
+using Microsoft.Win32;
+using Newtonsoft.Json;
+using Quadato.IdentityClient;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Identity.Tests
+{
+    /// <summary>
+    /// One setting for the process: home of the DPAPI keys and the cache, the registry with the
+    /// identity-client folder (034's file and the helper stand-in), the local services on 127.0.0.1.
+    /// </summary>
+    static class Setup
+    {
+        public static readonly IdentityServicesServer Server;
+        public static readonly IdentityServicesServer.User User;
+
+        static Setup()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "identity-tests");
+            if (Directory.Exists(root))
+            {
+                Directory.Delete(root, true);
+            }
+            foreach (string map in Directory.GetFiles(Path.GetTempPath(), "QuadatoIdentityClient*"))
+            {
+                File.Delete(map);
+            }
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(root, "registry"));
+            Environment.SetEnvironmentVariable("EIC_SIGNIN_DATA", null);
+            // The helper program is started as <root>/IdentityClient\Quadato.IdentityClient.exe: Mono takes <root> as its
+            // folder, so it is told where its assemblies are.
+            Environment.SetEnvironmentVariable("MONO_PATH", Path.Combine(root, "IdentityClient"));
+            using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\QUADATO\License\InstallInfo\Directories"))
+            {
+                key.SetValue("ProgramRoot", root + Path.DirectorySeparatorChar);
+            }
+            Directory.CreateDirectory(Shared.IdentityClientProgramRoot);
+            foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
+            {
+                if (file.EndsWith(".dll") || file.EndsWith(".exe") || file.EndsWith(".config"))
+                {
+                    File.Copy(file, Shared.IdentityClientProgramRoot + Path.GetFileName(file));
+                }
+            }
+
+            Server = new IdentityServicesServer();
+            User = new IdentityServicesServer.User
+            {
+                Sub = Guid.NewGuid().ToString(), OrganizationId = Guid.NewGuid().ToString(), DisplayName = "Ann Lee",
+                Email = "ann@example.org", CompanyName = "Lee Engineering", RefreshToken = Guid.NewGuid().ToString("N")
+            };
+            Server.Users.Add(User);
+        }
+
+        public static AuthenticationData SigninRecord()
+        {
+            return new AuthenticationData
+            {
+                StatusCode = IdentityStatusCode.Success, AccessToken = Guid.NewGuid().ToString("N"), RefreshToken = User.RefreshToken,
+                IdentityToken = Guid.NewGuid().ToString("N"), Sub = User.Sub, OrganizationId = User.OrganizationId,
+                IdentityServiceUrl = Server.IdentityServiceUrl, ConfigurationServiceUrl = Server.ConfigurationServiceUrl,
+                ConfigurationServiceApiVersion = Server.ApiVersion,
+                Cookies = JsonConvert.SerializeObject(new List<Cookie> { new Cookie("idsrv", Guid.NewGuid().ToString("N"), "/", "127.0.0.1") }),
+            };
+        }
+    }
+}
