@@ -30,7 +30,7 @@ namespace Quadato.QuariLio.EData
 
             oActionCallingContext.GetParameter("Link", ref url);
 
-            UrlQuery urlQuery = new UrlQuery(new Uri(url), withoutPhpSessId: true);
+            UrlQuery urlQuery = new UrlQuery(new Uri(url), true);
 
             string downloadlink = urlQuery.getValue("manifest");
             string phpsessid = urlQuery.getValue("PHPSESSID");

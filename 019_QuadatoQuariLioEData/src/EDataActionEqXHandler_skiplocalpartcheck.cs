@@ -26,7 +26,7 @@ namespace Quadato.QuariLio.EData
 
             oActionCallingContext.GetParameter("Link", ref url);
 
-            string edpDataVersion = HttpUtility.ParseQueryString(url).Get(Protocol.LocalDataportalVersionParameter);
+            string edpDataVersion = HttpUtility.ParseQueryString(new Uri(url).Query).Get(Protocol.LocalDataportalVersionParameter);
 
             ActionCallingContext callingContext = new ActionCallingContext();
             callingContext.AddParameter("action", "SetEdpDataVersion");

@@ -76,7 +76,7 @@ namespace Quadato.QuariLio.EData
 
                 oActionCallingContext.GetParameter("Link", ref url);
 
-                string edpDataVersion = HttpUtility.ParseQueryString(url).Get(Protocol.LocalDataportalVersionParameter);
+                string edpDataVersion = HttpUtility.ParseQueryString(new Uri(url).Query).Get(Protocol.LocalDataportalVersionParameter);
 
                 if (edpDataVersion != null)
                 {

@@ -13,7 +13,7 @@ namespace Quadato.QuariLio.EData
         {
             try
             {
-                if (!(bool)PortalLogin.loginSuccessful())
+                if (PortalLogin.loginSuccessful() != true)
                 {
                     try
                     {
@@ -24,7 +24,7 @@ namespace Quadato.QuariLio.EData
                         throw new Exception(QuariLio.EData.Properties.Resources.LoginFailed + ' ' + loginException.Message);
                     }
 
-                    if (!(bool)PortalLogin.loginSuccessful())
+                    if (PortalLogin.loginSuccessful() != true)
                     {
                         throw new Exception(QuariLio.EData.Properties.Resources.LoginFailed);
                     }

@@ -36,7 +36,7 @@ namespace Quadato.QuariLio.EData
 
                 oActionCallingContext.GetParameter("FILEPATH", ref tempFilePath);
 
-                if (!(bool)PortalLogin.loginSuccessful())
+                if (PortalLogin.loginSuccessful() != true)
                 {
                     try
                     {
@@ -47,7 +47,7 @@ namespace Quadato.QuariLio.EData
                         throw new Exception(QuariLio.EData.Properties.Resources.LoginFailed + ' ' + loginException.Message);
                     }
 
-                    if (!(bool)PortalLogin.loginSuccessful())
+                    if (PortalLogin.loginSuccessful() != true)
                     {
                         throw new Exception(QuariLio.EData.Properties.Resources.LoginFailed);
                     }

@@ -29,7 +29,7 @@ namespace Quadato.QuariLio.EData
 
                 progress.BeginPart(20, Resources.Initalization);
 
-                if (!(bool)PortalLogin.loginSuccessful())
+                if (PortalLogin.loginSuccessful() != true)
                 {
                     try
                     {
@@ -41,7 +41,7 @@ namespace Quadato.QuariLio.EData
                         return false;
                     }
 
-                    if (!(bool)PortalLogin.loginSuccessful())
+                    if (PortalLogin.loginSuccessful() != true)
                     {
                         EMessageBox.ShowError(null, QuariLio.EData.Properties.Resources.LoginFailed, QuariLio.EData.Properties.Resources.UpdateViaDataPortal);
                         return false;

@@ -375,7 +375,7 @@ namespace Quadato.QuariLio.EData
          saveFields(this, out bChanged);
          if (bChanged == true)
          { 
-            EMessageBox.ShowInformation(null, Properties.Resources.SettingsProxyChanged);
+            EMessageBox.ShowInformation(null, Properties.Resources.SettingsProxyChanged, mInfoTitle);
             PortalLogin.changedLoginData();
             var eventManager = new EventManager();
             IEventParameter eventParam = new EventParameterString();

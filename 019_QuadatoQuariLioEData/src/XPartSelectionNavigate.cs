@@ -13,7 +13,7 @@ namespace Quadato.QuariLio.EData
             bool close_self = false;
             bool result = false;
 
-            Context ctx = oActionCallingContext;
+            Context ctx = new Context();
             using (OnlyOnce lck = new OnlyOnce())
             {
                 if (lck.allowEntry())
@@ -37,7 +37,7 @@ namespace Quadato.QuariLio.EData
                         
                         String partno = original_url.getValue("partnr");
                         String manifestloc = original_url.getValue("manifest");
-                        string pt = original_url.getValue("parttype");
+                        string pt = original_url.contains("parttype") ? original_url.getValue("parttype") : "";
                         int pt_as_int = 1; //default to 1, article
                         int pt_tmp = 1; //default to 1, article
                         if (Int32.TryParse(pt, out pt_tmp))
@@ -48,6 +48,7 @@ namespace Quadato.QuariLio.EData
                         {
                             close_self = true;
                         }
+                        foreach (string name in ctx.GetParameters()) { string value = ""; ctx.GetParameter(name, ref value); oActionCallingContext.AddParameter(name, value); }
                     }
                     else if (original_url.contains("action", "api-importPart"))
                     {

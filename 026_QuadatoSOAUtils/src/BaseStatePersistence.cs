@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 
 using Quadato.DorvaLix.Base;
+using EplApi = Quadato.DorvaLix;
 
 using System.ComponentModel;
 
@@ -256,31 +257,31 @@ namespace Quadato.SOA.Utils
         //  Objekte für ShowError-MessageBox
         public static DialogResult ShowError(System.Windows.Forms.IWin32Window parent, String message, String title)
         {
-            return new EplApi.Base.Decider().Decide((EplApi.Base.EnumDecisionType)6, message, title, (EplApi.Base.EnumDecisionReturn)1, (EplApi.Base.EnumDecisionReturn)1, "", false, (EplApi.Base.EnumDecisionIcon)((int)Decider.EnumDecisionIcon.ERROR_ICON));
+            return (DialogResult)new EplApi.Base.Decider().Decide((EplApi.Base.EnumDecisionType)6, message, title, (EplApi.Base.EnumDecisionReturn)1, (EplApi.Base.EnumDecisionReturn)1, "", false, (EplApi.Base.EnumDecisionIcon)((int)Decider.EnumDecisionIcon.ERROR_ICON));
         }
         // Objekte für die ShowWarning-Methode
         public static DialogResult ShowWarning(System.Windows.Forms.IWin32Window parent, String message, String title)
         {
-            return new EplApi.Base.Decider().Decide((EplApi.Base.EnumDecisionType)6, message, title, (EplApi.Base.EnumDecisionReturn)1, (EplApi.Base.EnumDecisionReturn)1, "", false, (EplApi.Base.EnumDecisionIcon)((int)Decider.EnumDecisionIcon.ERROR_ICON));
+            return (DialogResult)new EplApi.Base.Decider().Decide((EplApi.Base.EnumDecisionType)6, message, title, (EplApi.Base.EnumDecisionReturn)1, (EplApi.Base.EnumDecisionReturn)1, "", false, (EplApi.Base.EnumDecisionIcon)((int)Decider.EnumDecisionIcon.ERROR_ICON));
         }
         public static DialogResult ShowStop(System.Windows.Forms.IWin32Window parent, String message, String title)
         {
-            return new EplApi.Base.Decider().Decide((EplApi.Base.EnumDecisionType)6, message, title, (EplApi.Base.EnumDecisionReturn)1, (EplApi.Base.EnumDecisionReturn)1, "", false, (EplApi.Base.EnumDecisionIcon)((int)Decider.EnumDecisionIcon.STOP_ICON));
+            return (DialogResult)new EplApi.Base.Decider().Decide((EplApi.Base.EnumDecisionType)6, message, title, (EplApi.Base.EnumDecisionReturn)1, (EplApi.Base.EnumDecisionReturn)1, "", false, (EplApi.Base.EnumDecisionIcon)((int)Decider.EnumDecisionIcon.STOP_ICON));
         }
         // Objekte für die ShowInformation-Methode
         public static DialogResult ShowInformation(System.Windows.Forms.IWin32Window parent, String message, String title)
         {
-            return new EplApi.Base.Decider().Decide((EplApi.Base.EnumDecisionType)6, message, title, (EplApi.Base.EnumDecisionReturn)1, (EplApi.Base.EnumDecisionReturn)1, "", false, (EplApi.Base.EnumDecisionIcon)((int)Decider.EnumDecisionIcon.ERROR_ICON));
+            return (DialogResult)new EplApi.Base.Decider().Decide((EplApi.Base.EnumDecisionType)6, message, title, (EplApi.Base.EnumDecisionReturn)1, (EplApi.Base.EnumDecisionReturn)1, "", false, (EplApi.Base.EnumDecisionIcon)((int)Decider.EnumDecisionIcon.ERROR_ICON));
         }
         // OK oder Abbrechen
         public static DialogResult ShowOKCancel(System.Windows.Forms.IWin32Window parent, String message, String title)
         {
-            return new EplApi.Base.Decider().Decide((EplApi.Base.EnumDecisionType)1, message, title, (EplApi.Base.EnumDecisionReturn)1, (EplApi.Base.EnumDecisionReturn)1, "", false, (EplApi.Base.EnumDecisionIcon)((int)Decider.EnumDecisionIcon.QUESTION_ICON));
+            return (DialogResult)new EplApi.Base.Decider().Decide((EplApi.Base.EnumDecisionType)1, message, title, (EplApi.Base.EnumDecisionReturn)1, (EplApi.Base.EnumDecisionReturn)1, "", false, (EplApi.Base.EnumDecisionIcon)((int)Decider.EnumDecisionIcon.QUESTION_ICON));
         }
         // Nochmal versuchen oder abbrechen
         public static DialogResult ShowRetryCancel(System.Windows.Forms.IWin32Window parent, String message, String title)
         {
-            return new EplApi.Base.Decider().Decide((EplApi.Base.EnumDecisionType)4, message, title, (EplApi.Base.EnumDecisionReturn)4, (EplApi.Base.EnumDecisionReturn)2, "", false, (EplApi.Base.EnumDecisionIcon)((int)Decider.EnumDecisionIcon.QUESTION_ICON));
+            return (DialogResult)new EplApi.Base.Decider().Decide((EplApi.Base.EnumDecisionType)4, message, title, (EplApi.Base.EnumDecisionReturn)4, (EplApi.Base.EnumDecisionReturn)2, "", false, (EplApi.Base.EnumDecisionIcon)((int)Decider.EnumDecisionIcon.QUESTION_ICON));
         }
     }
 

@@ -35,8 +35,6 @@ namespace Quadato.SOA.Utils
 
         private void DownloadFileCompletedCallback(object sender, AsyncCompletedEventArgs e)
         {
-            finished.Set();
-
             if (e.Error != null && e.Error.Message != null)
             {
                 retVal = -1;

@@ -4,7 +4,7 @@ using System.IO;
 using Quadato.DorvaLix.DataModel;
 using Quadato.DorvaLix.DataModel.Graphics;
 using Quadato.DorvaLix.DataModel.EObjects;
-using Eplan;
+using Net = Eplan.Net;
 
 namespace LorroVo.Utils
 {

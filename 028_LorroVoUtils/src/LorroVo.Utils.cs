@@ -155,7 +155,7 @@ namespace LorroVo.Utils
                 if (!partFound)
                 {
                     EMessageBox.ShowWarning(null,
-                        Resources.ManifestContainsNotPartXEM, partNumber);
+                        string.Format(Resources.ManifestContainsNotPartXEM, partNumber), Resources.ErrorTitle);
                 }
             }
 
@@ -431,6 +431,21 @@ namespace LorroVo.Utils
 
             CommandLineInterpreter cli = new CommandLineInterpreter();
             cli.Execute("XGedStartInteractionAction", ctx);
+        }
+
+        /// <summary>
+        /// Fills the calling context with the selected part as the host's part selection reads it:
+        /// "count", then property 22001 (part number) and 22002 (variant) of entry 1, joined by the context's "Separator".
+        /// The part number is the one the parts database holds under the unique id, if any.
+        /// </summary>
+        public void createPartFillContext(ref string partNr, string uniqueId, int partType, bool createUniqueId, ref Context ctx)
+        {
+            new PartsDatabaseAdapter().findPartByUniqeId(uniqueId, ref partNr);
+            string separator = "";
+            ctx.GetParameter("Separator", ref separator);
+            ctx.AddParameter("count", "1");
+            ctx.AddParameter("22001" + separator + "1", partNr);
+            ctx.AddParameter("22002" + separator + "1", "1");
         }
 
         private bool askToOverwrite(string strFileName)

@@ -306,7 +306,7 @@ namespace LorroVo.Utils
 		// Get a possible target file path for this package item ("C:\test xml src\angle_valve_clinch.xml"; ...)
 		public string getTargetFilePath(bool substitutePath)
 		{
-			string fileName = m_locator == "partxml" ? Web.fileify(m_locator) : m_locator;
+			string fileName = m_type == "partxml" ? Web.fileify(m_locator) : m_locator;
 			string directory = getTargetDirectory(false);
 			string filePath = System.IO.Path.Combine(directory, fileName);
 

@@ -59,12 +59,18 @@ namespace Quadato.DorvaLix.ApplicationFramework
             return Execute(name, ctx);
         }
 
+        /// <summary>Runs the action of that name, else opens the dialog registered under it (DialogModalResult "1" on OK).</summary>
         public bool Execute(string strAction, ActionCallingContext ctx)
         {
             Action action = new ActionManager().FindAction(strAction);
-            if (action == null)
+            if (action != null)
+                return action.Execute(ctx);
+            if (Quadato.ObsaDex.WPF.DialogBars.DialogRegistry.Find(strAction) == null)
                 throw new Quadato.DorvaLix.Base.BaseException("Action not found: " + strAction, Quadato.DorvaLix.Base.MessageLevel.Error);
-            return action.Execute(ctx);
+            ctx.AddParameter("DialogName", strAction);
+            bool bOk = new Quadato.ObsaDex.WPF.DialogManager().DoModal(ctx);
+            ctx.AddParameter("DialogModalResult", bOk ? "1" : "2");
+            return bOk;
         }
 
         public bool IsExecutable(string strAction)

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using Quadato.DorvaLix.Base;
 using Quadato.DorvaLix.DataModel;
 
@@ -22,15 +23,20 @@ namespace Quadato.DorvaLix.ApplicationFramework
                 return false;
             }
             string archive = Path.Combine(Get(ctx, "DESTINATIONPATH"), Get(ctx, "ARCHIVENAME"));
+            string staging = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(staging);
+            File.Copy(projectFile, Path.Combine(staging, Path.GetFileName(projectFile)));
+            if (Directory.Exists(projectFolder))
+                foreach (string file in Directory.GetFiles(projectFolder, "*", SearchOption.AllDirectories))
+                {
+                    string target = Path.Combine(staging, Path.GetFileName(projectFolder), file.Substring(projectFolder.Length + 1));
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    File.Copy(file, target);
+                }
             if (File.Exists(archive))
                 File.Delete(archive);
-            using (ZipArchive zip = ZipFile.Open(archive, ZipArchiveMode.Create))
-            {
-                zip.CreateEntryFromFile(projectFile, Path.GetFileName(projectFile));
-                if (Directory.Exists(projectFolder))
-                    foreach (string file in Directory.GetFiles(projectFolder, "*", SearchOption.AllDirectories))
-                        zip.CreateEntryFromFile(file, Path.GetFileName(projectFolder) + "/" + file.Substring(projectFolder.Length + 1).Replace('\\', '/'));
-            }
+            ZipFile.CreateFromDirectory(staging, archive);
+            Directory.Delete(staging, true);
             Quadato.BackupRestore.XBackupRestoreWrapper.BackupDone(Path.Combine(projectFolder, "Documents"));
             return true;
         }
@@ -44,16 +50,8 @@ namespace Quadato.DorvaLix.ApplicationFramework
             try
             {
                 string folder = PathMap.SubstitutePath("$(MD_PROJECTS)");
-                string projectFile = null;
-                using (ZipArchive zip = ZipFile.OpenRead(Get(ctx, "RESTORE")))
-                    foreach (ZipArchiveEntry entry in zip.Entries)
-                    {
-                        string target = Path.Combine(folder, entry.FullName);
-                        Directory.CreateDirectory(Path.GetDirectoryName(target));
-                        entry.ExtractToFile(target, true);
-                        if (entry.FullName == entry.Name && Path.GetExtension(entry.Name) == ".elk")
-                            projectFile = target;
-                    }
+                string projectFile = Quadato.DorvaLix.HEServices.Backup.Archives.Extract(Get(ctx, "RESTORE"), folder)
+                    .FirstOrDefault(f => Path.GetExtension(f) == ".elk" && Path.GetDirectoryName(f) == folder.TrimEnd('/', '\\'));
                 if (projectFile == null)
                     throw new InvalidDataException("No project in " + Get(ctx, "RESTORE"));
                 if (Get(ctx, "Open") == "1")

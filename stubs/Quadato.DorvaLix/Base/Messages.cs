@@ -3,16 +3,15 @@ using System;
 
 namespace Quadato.DorvaLix.Base
 {
-    /// <summary>Message levels under the names the parts use.</summary>
+    /// <summary>Message levels under the names the parts use; higher is more severe.</summary>
     public enum MessageLevel
     {
-        Message = 0, Message00 = 0, MessageLevel_Info = 0, eInformation = 0, eL_INFO = 0,
-        Trace = 1, eTrace = 1, eL_DEBUG = 1,
-        Message0002 = 2,
-        Warning = 3, MessageLevel_Warning = 3, eL_WARNING = 3,
-        Error = 4, mlError = 4, eError = 4, eL_ERROR = 4, LL_ERROR = 4, LVL_ERROR = 4,
-        Exception = 5, eFatalError = 5, LL_FATALERROR = 5,
-        Cancel = 6
+        Trace = 0, eTrace = 0, eL_DEBUG = 0,
+        Message = 1, Message00 = 1, Message0002 = 1, MessageLevel_Info = 1, eInformation = 1, eL_INFO = 1,
+        Warning = 2, MessageLevel_Warning = 2, eL_WARNING = 2,
+        Error = 3, mlError = 3, eError = 3, eL_ERROR = 3, LL_ERROR = 3, LVL_ERROR = 3,
+        Exception = 4, eFatalError = 4, LL_FATALERROR = 4,
+        Cancel = 5
     }
 
     public partial class BaseException : Exception

@@ -45,17 +45,10 @@ namespace Quadato.DorvaLix.DataModel
     {
         internal readonly List<Article> m_articles = new List<Article>();
 
-        public bool IsReadOnly { get; set; }
-
         public Article[] Articles
         {
             get { return m_articles.ToArray(); }
         }
-    }
-
-    public partial class ProjectManager
-    {
-        public bool LockProjectByDefault { get; set; }
     }
 
     /// <summary>A part used in a project.</summary>
@@ -83,7 +76,7 @@ namespace Quadato.DorvaLix.DataModel
         /// <summary>Takes the part's data (its unique id) from the parts database.</summary>
         public void LoadFromMasterdata()
         {
-            MDPart part = MDPartsDatabase.Parts.FirstOrDefault(p => p.PartNr == PartNr);
+            MDPart part = MDPartsDatabase.AllParts.FirstOrDefault(p => p.PartNr == PartNr);
             if (part != null)
                 Properties.ARTICLE_UNIQUEID = part.Properties.ARTICLE_UNIQUEID;
         }

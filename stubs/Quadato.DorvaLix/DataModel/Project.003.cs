@@ -1,30 +1,18 @@
-// Host stand-in: project types, database ids, closing, project settings and the project manager's lookups
+// Host stand-in: project types, closing, project settings and the project manager's lookups
 // (part 003; not the real platform).
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using System.Threading;
 using Quadato.DorvaLix.Base;
 
 namespace Quadato.DorvaLix.DataModel
 {
     public partial class Project
     {
-        public enum ProjectType { Schematic = 0, Macro = 1, Template = 2 }
+        /// <summary>The kinds of project (TypeOfProject).</summary>
+        public enum ProjectType { Schematic = 1, Macro = 2 }
 
-        private static int s_nextDatabaseId;
-        private readonly int m_databaseId = Interlocked.Increment(ref s_nextDatabaseId);
         internal readonly Dictionary<string, List<string>> m_settings = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
-
-        /// <summary>The id of the project's database while it is open.</summary>
-        public int DatabaseIdentifier
-        {
-            get { return m_databaseId; }
-        }
-
-        /// <summary>Schematic unless the host side sets another type.</summary>
-        public ProjectType TypeOfProject { get; set; }
 
         public void Close()
         {
@@ -44,13 +32,6 @@ namespace Quadato.DorvaLix.DataModel
         }
 
         public ProjectPaths Paths { get; } = new ProjectPaths();
-
-        /// <summary>The open project with this project file, else null.</summary>
-        public Project GetProject(string strProjectLinkFile)
-        {
-            string path = Path.GetFullPath(strProjectLinkFile);
-            return OpenProjects.FirstOrDefault(p => string.Equals(p.ProjectLinkFilePath, path, StringComparison.OrdinalIgnoreCase));
-        }
 
         public Project OpenProject(string strProjectLinkFile, OpenMode mode)
         {

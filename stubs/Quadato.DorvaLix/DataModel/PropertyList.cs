@@ -76,7 +76,7 @@ namespace Quadato.DorvaLix.DataModel
 
         public PropertyValue[] ExistingValues
         {
-            get { return m_values.Values.Where(v => v.Length > 0).Select(v => (PropertyValue)v).ToArray(); }
+            get { return m_values.Where(v => v.Value.Length > 0).Select(v => Bound(v.Key.Item1, v.Value)).ToArray(); }
         }
 
         internal IEnumerable<(int, int)> Keys { get { return m_values.Keys; } }

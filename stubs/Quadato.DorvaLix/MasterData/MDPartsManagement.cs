@@ -27,11 +27,11 @@ namespace Quadato.DorvaLix.MasterData
             foreach (XmlElement node in doc.SelectNodes("//partsmanagement/part"))
             {
                 string partNr = node.GetAttribute("P_ARTICLE_PARTNR");
-                lock (MDPartsDatabase.Parts)
+                lock (MDPartsDatabase.AllParts)
                 {
-                    MDPart part = MDPartsDatabase.Parts.FirstOrDefault(p => p.PartNr == partNr);
+                    MDPart part = MDPartsDatabase.AllParts.FirstOrDefault(p => p.PartNr == partNr);
                     if (part == null && mode != ImportMode.UpdateExisting)
-                        MDPartsDatabase.Parts.Add(part = new MDPart(partNr));
+                        MDPartsDatabase.AllParts.Add(part = new MDPart(partNr));
                     else if (part != null && mode == ImportMode.CreateNew)
                         part = null;
                     if (part != null)
@@ -43,13 +43,13 @@ namespace Quadato.DorvaLix.MasterData
 
     public partial class MDPartsDatabase : IDisposable
     {
-        internal static readonly List<MDPart> Parts = new List<MDPart>();
+        internal static readonly List<MDPart> AllParts = new List<MDPart>();
 
         /// <summary>The parts whose set search properties all match.</summary>
         public MDPart[] GetParts(MDPartsDatabaseItemPropertyList search)
         {
-            lock (Parts)
-                return Parts.Where(p => (search.ARTICLE_PARTNR == null || p.PartNr == search.ARTICLE_PARTNR)
+            lock (AllParts)
+                return AllParts.Where(p => (search.ARTICLE_PARTNR == null || p.PartNr == search.ARTICLE_PARTNR)
                     && (search.ARTICLE_UNIQUEID == null || p.Properties.ARTICLE_UNIQUEID == search.ARTICLE_UNIQUEID)).ToArray();
         }
 

@@ -193,7 +193,7 @@ namespace Quadato.ObsaDex.WPF
             return StartDialogModal(strName, new Context());
         }
 
-        /// <summary>Opens the dialog named by the parameter "DialogName", handing it the other parameters.</summary>
+        /// <summary>Opens the dialog named by the parameter "DialogName", handing it the other parameters and taking back its own.</summary>
         public bool DoModal(ActionCallingContext ctx)
         {
             string strName = "";
@@ -205,7 +205,14 @@ namespace Quadato.ObsaDex.WPF
                 ctx.GetParameter(name, ref value);
                 context.AddParameter(name, value);
             }
-            return StartDialogModal(strName, context) == 1;
+            bool bOk = StartDialogModal(strName, context) == 1;
+            foreach (string name in context.GetParameters())   // the dialog's context is shared with the caller's
+            {
+                string value = "";
+                context.GetParameter(name, ref value);
+                ctx.AddParameter(name, value);
+            }
+            return bOk;
         }
 
         private int StartDialogModal(string strName, Context context)
