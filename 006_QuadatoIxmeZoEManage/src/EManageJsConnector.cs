@@ -37,6 +37,7 @@ namespace Quadato.IxmeZo.EManage
         {
             dispatcher = EMainThreadDispatcher.GetMainThreadDispatcher();
             masterDataProgressService = new MasterDataProgressService();
+            SetWebBrowser(webBrowser);
 
             projectEventHandler ??= new ProjectEventHandler(this);
         }

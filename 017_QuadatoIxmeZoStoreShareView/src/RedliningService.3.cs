@@ -79,6 +79,19 @@ namespace Quadato.IxmeZo.StoreShareView
 			return null;
 		}
 
+		Project GetProject(string projectName)
+		{
+			return new ProjectManager().GetProject(projectName);
+		}
+
+		void OpenPage(Type wrapper, uint databaseId, string pageName, string id, List<Placement> placements)
+		{
+			lock (lockObject)
+			{
+				wrapper.GetMethod(nameof(OpenPage)).Invoke(null, new object[] { databaseId, pageName, id, placements });
+			}
+		}
+
 		void SetPlacements(uint databaseId, string pageName, List<Placement> placements)
 		{
 			lock (lockObject)

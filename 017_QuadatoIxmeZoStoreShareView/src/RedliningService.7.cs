@@ -9,8 +9,6 @@ using System.Runtime.InteropServices;
 
 namespace Quadato.IxmeZo.StoreShareView
 {
-    [ClassInterface(ClassInterfaceType.AutoDual)]
-    [ComVisible(true)]
     internal partial class RedliningService
     {
         private EplApi.DataModel.Graphics.Line CreateLine(dynamic rlObject, Project project, double dScale)

@@ -138,7 +138,7 @@ namespace Quadato.IxmeZo.CPMSWebView
                 }
 
                 string tempFileWithPart = GetPartFromCPMS(guid, accessToken, backendUrl);
-                if (!ImportPart(tempFileWithPart, oProject, out List<string> vals)) return;
+                if (tempFileWithPart == string.Empty || !ImportPart(tempFileWithPart, oProject, out List<string> vals)) return;
                 if (insertToPage)
                 {
                     ExecuteInsert(vals, GetParameterForInsertion(), oProject);

@@ -5,7 +5,7 @@ using Quadato.DorvaLix.DataModel;
 using Quadato.DorvaLix.ApplicationFramework;
 using Quadato.IxmeZo.ECloudSolutionsView;
 using Quadato.DorvaLix.DataModel.E3D;
-using static Quadato.IxmeZo.ECloudSolutionsView.EStockService;
+using static Quadato.IxmeZo.CPMSWebView.EStockService;
 
 namespace Quadato.IxmeZo.CPMSWebView
 {

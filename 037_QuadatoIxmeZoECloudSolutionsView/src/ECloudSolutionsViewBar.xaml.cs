@@ -268,7 +268,7 @@ namespace Quadato.IxmeZo.ECloudSolutionsView
 
             if (!m_bAppLoaded)
             {
-                foreach (var app in ECloudAppService.Apps)
+                foreach (var app in ECloudAppService.Apps ?? Array.Empty<ECloudAppInfo>())
                 {
                     if (app.url == url)
                     {
@@ -373,7 +373,7 @@ namespace Quadato.IxmeZo.ECloudSolutionsView
                     && !string.IsNullOrEmpty(m_sSavedAddress)
                     && WebBrowser.Source.ToString() == m_sSavedAddress)
                 {
-                    foreach (var app in ECloudAppService.Apps)
+                    foreach (var app in ECloudAppService.Apps ?? Array.Empty<ECloudAppInfo>())
                     {
                         if (m_sSavedAddress.Contains(app.url))
                         {
@@ -401,7 +401,7 @@ namespace Quadato.IxmeZo.ECloudSolutionsView
                     {
                         WebBrowser.Source = new Uri(url);
 
-                        foreach (var app in ECloudAppService.Apps)
+                        foreach (var app in ECloudAppService.Apps ?? Array.Empty<ECloudAppInfo>())
                         {
                             if (app.url == url)
                             {

@@ -8,7 +8,7 @@ namespace Quadato.IxmeZo.ECloudSolutionsView
         {
             System.String strMessage = "This action is no longer supported.\n\nPlease consult the internal wiki.";
             Quadato.DorvaLix.Base.Decider oDecider = new Quadato.DorvaLix.Base.Decider();
-            int ret =  oDecider.Decide(Quadato.DorvaLix.Base.EnumDecisionType.eOkDecision, // eType
+            int ret =  (int)oDecider.Decide(Quadato.DorvaLix.Base.EnumDecisionType.eOkDecision, // eType
                                        strMessage                                 , // strMessage
                                        "Function Deprecated"                      , // strTitle
                                        Quadato.DorvaLix.Base.EnumDecisionReturn.eCancel    , // eFirstButton - 1

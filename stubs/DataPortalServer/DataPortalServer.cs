@@ -9,7 +9,8 @@
  *   item-get            -> for a logged-in session: type=manifest: "<folder>/manifests/<locator>", other types:
  *                          "<folder>/items/<locator>"; else an <indoc><message type="error"> document
  *   basket-deleteAll    -> empties the session's basket
- *   part-setlocalparts, part-setdifferences -> holds the uploaded body for the session; part-listlocalparts lists them
+ *   part-setlocalparts, part-setdifferences, rittalthermselector-put -> holds the uploaded body for the session (Uploads);
+ *                          part-listlocalparts lists them
  * Run: mono DataPortalServer.exe <folder> [port]; the base URL setting is then http://127.0.0.1:<port>/
  */
 using System;
@@ -57,6 +58,13 @@ namespace DataPortalServer
         }
 
         public string BaseUrl { get; private set; }
+
+        /// <summary>The bodies uploaded in a session.</summary>
+        public List<string> Uploads(string session)
+        {
+            lock (m_uploads)
+                return m_uploads.TryGetValue(session, out List<string> uploads) ? uploads.ToList() : new List<string>();
+        }
 
         private void Serve()
         {
@@ -143,6 +151,7 @@ namespace DataPortalServer
                     return;
                 case "part-setlocalparts":
                 case "part-setdifferences":
+                case "rittalthermselector-put":
                     lock (m_uploads)
                     {
                         if (!m_uploads.ContainsKey(session)) m_uploads[session] = new List<string>();

@@ -37,26 +37,40 @@ namespace Quadato.HostRunner
             Type[] types;
             try { types = assembly.GetTypes(); }
             catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-            foreach (Type type in types.Where(t => !t.IsAbstract && !t.IsInterface && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null))
+            foreach (Type type in types)
             {
-                if (typeof(IQuariLio).IsAssignableFrom(type))
+                try
                 {
-                    var addIn = (IQuariLio)Activator.CreateInstance(type, true);
-                    bool loadOnStart = true;
-                    Call(type.Name + ".OnRegister", () => addIn.OnRegister(ref loadOnStart));
-                    m_addIns.Add(addIn);
+                    Register(type);
                 }
-                if (typeof(IEplAction).IsAssignableFrom(type))
+                catch (Exception e)   // e.g. a WPF type, which Mono cannot load
                 {
-                    IEplAction action = null;
-                    Call(type.Name + " (action)", () => (action = (IEplAction)Activator.CreateInstance(type, true)) != null);
-                    if (action == null)
-                        continue;
-                    string name = "";
-                    int ordinal = 0;
-                    if (action.OnRegister(ref name, ref ordinal) && !string.IsNullOrEmpty(name))
-                        ActionManager.Register(name, action);
+                    m_out.WriteLine(type.Name + " not loaded: " + e.Message);
                 }
+            }
+        }
+
+        private void Register(Type type)
+        {
+            if (type.IsAbstract || type.IsInterface || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+                return;
+            if (typeof(IQuariLio).IsAssignableFrom(type))
+            {
+                var addIn = (IQuariLio)Activator.CreateInstance(type, true);
+                bool loadOnStart = true;
+                Call(type.Name + ".OnRegister", () => addIn.OnRegister(ref loadOnStart));
+                m_addIns.Add(addIn);
+            }
+            if (typeof(IEplAction).IsAssignableFrom(type))
+            {
+                IEplAction action = null;
+                Call(type.Name + " (action)", () => (action = (IEplAction)Activator.CreateInstance(type, true)) != null);
+                if (action == null)
+                    return;
+                string name = "";
+                int ordinal = 0;
+                if (action.OnRegister(ref name, ref ordinal) && !string.IsNullOrEmpty(name))
+                    ActionManager.Register(name, action);
             }
         }
 

@@ -91,6 +91,11 @@ namespace Quadato.IxmeZo.EManage.Models
             return new EmanageActionResult(result, false, callbackParameters);
         }
 
+        public static EmanageActionResult Failed(string result, string callbackParameter)
+        {
+            return Failed(result, new object[] { callbackParameter });
+        }
+
         public static EmanageActionResult Canceled => new EmanageActionResult("Operation canceled.");
 
         [JsonProperty("result")]
@@ -172,7 +177,8 @@ namespace Quadato.IxmeZo.EManage.Models
 
             AbsolutePath = fileInfo.FullName;
             Name = fileInfo.Name;
-            SubPath = AbsolutePath.Replace(categoryPath, string.Empty).Replace(fileInfo.Name, string.Empty);
+            SubPath = AbsolutePath.Replace(categoryPath, string.Empty);
+            SubPath = SubPath.Substring(0, SubPath.Length - fileInfo.Name.Length);
 
             LastModificationDate = fileInfo.LastWriteTimeUtc;
 

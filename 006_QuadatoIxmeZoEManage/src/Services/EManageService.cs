@@ -1,4 +1,5 @@
 using Quadato.JalteviaApi.Base;
+using Quadato.DorvaLix.Base;
 using Quadato.IxmeZo.EManage.Models;
 using Quadato.IxmeZo.EManage.Models.MasterData;
 using Quadato.IxmeZo.EManage.Properties;
@@ -117,7 +118,7 @@ namespace Quadato.IxmeZo.EManage.Services
         #endregion FileStore
 
         #region MasterData
-        public (MasterDataEntityResponse response, System.Net.HttpStatusCode httpCode) CreateMasterData(string name)
+        public (MasterDataEntityResponse masterDataEntityResponse, System.Net.HttpStatusCode httpStatusCode) CreateMasterData(string name)
         {
             try
             {
@@ -151,7 +152,7 @@ namespace Quadato.IxmeZo.EManage.Services
             }
         }
 
-        public (List<MasterDataEntityResponse> response, System.Net.HttpStatusCode code) GetAllMasterData()
+        public (List<MasterDataEntityResponse> masterDataEntityResponses, System.Net.HttpStatusCode httpStatusCode) GetAllMasterData()
         {
             try
             {
@@ -300,9 +301,12 @@ namespace Quadato.IxmeZo.EManage.Services
                     CheckUploadParameters(payload);
                 }
 
-                HttpRequestMessage message = HttpMessageFactory.GenerateAuthorizedMessage(HttpMethod.Post, this.context.AccessToken, this.context.MasterDataItemUploadUrl);
-                message.Content = BuildCreateMasterDataItemContent(payloads, onProgress, cancellationToken);
-                var response = await SendMessageWithTokenRefreshAsync(message, cancellationToken);
+                var response = await SendMessageWithTokenRefreshAsync(() =>
+                {
+                    HttpRequestMessage message = HttpMessageFactory.GenerateAuthorizedMessage(HttpMethod.Post, this.context.AccessToken, this.context.MasterDataItemUploadUrl);
+                    message.Content = BuildCreateMasterDataItemContent(payloads, onProgress, cancellationToken);
+                    return message;
+                }, cancellationToken);
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -341,8 +345,7 @@ namespace Quadato.IxmeZo.EManage.Services
 
                 var url = context.MasterDataItemGetSasUrl.Replace("{masterDataEntityId}", masterDataEntityId).Replace("{masterDataItemId}", masterDataItemId);
 
-                HttpRequestMessage message = HttpMessageFactory.GenerateAuthorizedMessage(HttpMethod.Get, this.context.AccessToken, url);
-                var httpResponse = await SendMessageWithTokenRefreshAsync(message, CancellationToken.None);
+                var httpResponse = await SendMessageWithTokenRefreshAsync(() => HttpMessageFactory.GenerateAuthorizedMessage(HttpMethod.Get, this.context.AccessToken, url), CancellationToken.None);
 
                 if (httpResponse.IsSuccessStatusCode)
                 {
@@ -377,11 +380,13 @@ namespace Quadato.IxmeZo.EManage.Services
             {
                 var url = $"{context.MasterDataEntityUrl}/progress";
 
-                HttpRequestMessage message = HttpMessageFactory.GenerateAuthorizedMessage(HttpMethod.Post, this.context.AccessToken, url);
-                message.Content = new StringContent(JsonConvert.SerializeObject(progressDto));
-                message.Content.Headers.ContentType = new MediaTypeWithQualityHeaderValue("application/json");
-
-                var response = await SendMessageWithTokenRefreshAsync(message, CancellationToken.None);
+                var response = await SendMessageWithTokenRefreshAsync(() =>
+                {
+                    HttpRequestMessage message = HttpMessageFactory.GenerateAuthorizedMessage(HttpMethod.Post, this.context.AccessToken, url);
+                    message.Content = new StringContent(JsonConvert.SerializeObject(progressDto));
+                    message.Content.Headers.ContentType = new MediaTypeWithQualityHeaderValue("application/json");
+                    return message;
+                }, CancellationToken.None);
             }
             catch (TaskCanceledException)
             {
@@ -398,9 +403,7 @@ namespace Quadato.IxmeZo.EManage.Services
             {
                 var url = $"{context.MasterDataEntityUrl}/progress/{progressId}";
 
-                HttpRequestMessage message = HttpMessageFactory.GenerateAuthorizedMessage(HttpMethod.Delete, this.context.AccessToken, url);
-
-                var response = await SendMessageWithTokenRefreshAsync(message, CancellationToken.None);
+                var response = await SendMessageWithTokenRefreshAsync(() => HttpMessageFactory.GenerateAuthorizedMessage(HttpMethod.Delete, this.context.AccessToken, url), CancellationToken.None);
             }
             catch (TaskCanceledException)
             {
@@ -413,7 +416,7 @@ namespace Quadato.IxmeZo.EManage.Services
         }
         #endregion MasterData
 
-        private async Task<HttpResponseMessage> SendMessageWithTokenRefreshAsync(HttpRequestMessage message, CancellationToken cancellationToken)
+        private async Task<HttpResponseMessage> SendMessageWithTokenRefreshAsync(Func<HttpRequestMessage> createMessage, CancellationToken cancellationToken)
         {
             HttpResponseMessage response = null;
 
@@ -424,7 +427,8 @@ namespace Quadato.IxmeZo.EManage.Services
                 // Refresh the token and retry 10 times. Beyond this we are very likely experiencing a token issue.
                 while (retries < 10)
                 {
-                    response = await httpClient.SendAsync(message, cancellationToken);
+                    // a new request each time, carrying the current token
+                    response = await httpClient.SendAsync(createMessage(), cancellationToken);
                     if (response.StatusCode != System.Net.HttpStatusCode.Unauthorized)
                     {
                         break;

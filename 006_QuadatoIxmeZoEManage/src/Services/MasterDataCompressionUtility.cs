@@ -147,6 +147,36 @@ namespace Quadato.IxmeZo.EManage.Services
         }
 
         /// <summary>
+        /// Host backup of a masterdata item.
+        /// </summary>
+        /// <param name="fileInfo">File info object, it's size is changed along the backup</param>
+        /// <param name="backupDirName">Directory for temp files</param>
+        /// <returns>backup file path</returns>
+        public static string BackupItem(MasterDataFileInfo fileInfo, string backupDirName)
+        {
+            // temp dir creation
+            string folder = CreateTempFolder(backupDirName);
+
+            try
+            {
+                string file = folder + "\\" + fileInfo.GetFileNameWithBackupExtension();
+
+                new Backup().MasterData(fileInfo.AbsolutePath, file, fileInfo.BackupType.Value);
+
+                // update the information in the file info element
+                fileInfo.Size = new FileInfo(file).Length;
+
+                return file;
+            }
+            catch (Exception)
+            {
+                new BaseException(Properties.Resources.IDS_COULD_NOT_BE_BACKUPED.Replace("%1", fileInfo.Name), MessageLevel.Error).FixMessage();
+            }
+
+            return string.Empty;
+        }
+
+        /// <summary>
         /// Method that restore the masterdata into the main masterdata folder structure
         /// </summary>
         /// <param name="itemPath">zip file</param>

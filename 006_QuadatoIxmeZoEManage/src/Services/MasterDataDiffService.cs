@@ -23,7 +23,7 @@ namespace Quadato.IxmeZo.EManage.Services
                 }
 
                 MasterDataDiff mdDiff = new MasterDataDiff(localMD, cloudItem, isUpload);
-                if (mdDiff.DiffState != DiffState.NONE)
+                if (mdDiff.DiffState != DiffState.Equal)
                 {
                     diffItems.Add(mdDiff);
                 }

@@ -76,7 +76,7 @@ namespace Quadato.IxmeZo.EManage.Services
                 task.ContinueWith((t) =>
                 {
                     masterDataProgressService.RemoveProgress(masterData?.Id);
-                    callback.ExecuteAsync(EmanageActionResult.Success("MasterDataCreateError").ToJson());
+                    callback.ExecuteAsync(EmanageActionResult.Failed("MasterDataCreateError").ToJson());
                 }, TaskContinuationOptions.OnlyOnFaulted);
 
                 task.ContinueWith((t) =>

@@ -1,4 +1,4 @@
-using Eplan.BackupRestore;
+using Quadato.BackupRestore;
 using Quadato.DorvaLix.ApplicationFramework;
 using Quadato.DorvaLix.Base;
 using Quadato.DorvaLix.DataModel;
@@ -522,7 +522,7 @@ namespace Quadato.IxmeZo.EManage.Services
 
             // if no properties specified, collect all project properties
             if (propertyIDList.Count == 0) {
-                foreach (var id in Quadato.DorvaLix.DataModel.Properties.AllProjectPropIDs) {
+                foreach (var id in Quadato.DorvaLix.DataModel.Properties.Project.AllProjectPropIDs) {
                     propertyIDList.Add(id.Definition.Id.AsInt);
                 }
             }

@@ -683,8 +683,8 @@ namespace Quadato.IxmeZo.StoreShareView.Upload
 
       if (this.succeededItemsCount.HasValue)
       {
-        totalCount += this.succeededItemsCount.Value;
-        uploadCount += this.succeededItemsCount.Value;
+        totalCount += this.succeededItemsCount.Value - uploadCount;
+        uploadCount = this.succeededItemsCount.Value;
       }
 
       var progress = 0.0;

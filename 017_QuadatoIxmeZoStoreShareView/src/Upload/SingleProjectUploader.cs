@@ -85,6 +85,53 @@ namespace Quadato.IxmeZo.StoreShareView.Upload
             this.webBrowser = webBrowser;
         }
 
+        public int Upload(ProjectUploadContext context)
+        {
+            var project = context.Project;
+            string fileDirectory = GetTempDirectory(project);
+            if(Directory.Exists(fileDirectory))
+                Directory.Delete(fileDirectory, true);
+            Directory.CreateDirectory(fileDirectory);
+
+            httpUploader = new HttpUploader(webBrowser, context, fileDirectory + "\\upload.log");
+            var result = httpUploader.TryUploadProject(JsonConvert.SerializeObject(project));
+            if(result == null || !result.Item2.IsSuccessStatusCode)
+            {
+                Finished = true;
+                return 1;
+            }
+
+            project.Id = httpUploader.ProjectId;
+            File.WriteAllText(fileDirectory + "\\project.txt", JsonConvert.SerializeObject(project));
+
+            var propertyListService = new PropertyListService();
+            if(propertyListService.GetPropertyLists(context.ServiceUrlPropertyList))
+                propertyListService.UpdateSettings();
+
+            bool zipped = !String.IsNullOrEmpty(context.ServiceUrlEppFile);
+            using(var watcher = new FileSystemWatcher(fileDirectory))
+            {
+                watcher.Changed += FileChanged;
+                watcher.EnableRaisingEvents = !zipped;
+
+                var ctx = new Quadato.DorvaLix.ApplicationFramework.ActionCallingContext();
+                ctx.AddParameter("PROJECTNAME", project.Name);
+                ctx.AddParameter("TARGETPATH", fileDirectory);
+                if(!new Quadato.DorvaLix.ApplicationFramework.CommandLineInterpreter().Execute("PublishProjectAction", ctx))
+                {
+                    DeleteProjectAsync();
+                    return 1;
+                }
+            }
+
+            if(zipped)
+                UploadZippedFiles(fileDirectory, project);
+            else
+                UploadFilesAsync(fileDirectory, project);
+
+            return 0;
+        }
+
         public int ContinueUpload(ProjectUploadContext context)
         {
             int nResult = 1;
@@ -262,7 +309,7 @@ namespace Quadato.IxmeZo.StoreShareView.Upload
                     }
                 }
 
-                if(projectUpdated && project.UploadStatus == "completed")
+                if(projectUpdated && project.UploadStatus == "uploaded")
                 {
                     string projectJsonFile = fileDirectory + "\\project.txt";
                     if(File.Exists(projectJsonFile))
@@ -276,7 +323,7 @@ namespace Quadato.IxmeZo.StoreShareView.Upload
                         File.Delete(projectJsonFile);
                     }
 
-                    string externalFilesPath = "external_files";
+                    string externalFilesPath = fileDirectory + "\\external_files";
                     if(Directory.Exists(externalFilesPath))
                     {
                         Directory.Delete(externalFilesPath, true);

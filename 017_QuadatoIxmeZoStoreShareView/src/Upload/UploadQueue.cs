@@ -96,7 +96,7 @@ namespace Quadato.IxmeZo.StoreShareView.Upload
                 throw new ArgumentNullException(nameof(uploadItems));
             }
 
-            uploadItems = uploadItems.Where(x => x.Status == UploadStatus.Ready || x.Status == UploadStatus.PendingRetry).ToArray();
+            uploadItems = uploadItems.Where(x => x.Status == UploadStatus.NotAdded || x.Status == UploadStatus.PendingRetry).ToArray();
 
             lock (instance.queueLock)
             {

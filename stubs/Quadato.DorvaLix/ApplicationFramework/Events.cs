@@ -90,7 +90,7 @@ namespace Quadato.DorvaLix.ApplicationFramework
 
     public enum LicenseOptions
     {
-        EPLAN_PROTECT_PRO, EPLAN_PROTECT_PREMIUM, LO_REST_E_STOCK_SEARCH
+        EPLAN_PROTECT_PRO, EPLAN_PROTECT_PREMIUM, LO_REST_E_STOCK_SEARCH, LICENSE_OPTION_DATAPORTAL, LICENSE_OPTION_DATAPORTAL_PROF
     }
 
     /// <summary>The host's licence: this stand-in grants no option.</summary>

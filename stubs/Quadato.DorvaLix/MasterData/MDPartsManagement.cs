@@ -10,7 +10,7 @@ namespace Quadato.DorvaLix.MasterData
     public partial class MDPartsManagement
     {
         /// <summary>Numbered like HEServices.PartsService.ImportMode.</summary>
-        public enum ImportMode { CreateNewOrUpdate = 0, UpdateExisting = 1, CreateNew = 2 }
+        public enum ImportMode { CreateNewOrUpdate = 0, UpdateExisting = 1, CreateNew = 2, InsertDevice = 3 }
 
         public enum ImportIdentifier { UniqueID = 0, File_Path = 1 }
 
@@ -50,7 +50,8 @@ namespace Quadato.DorvaLix.MasterData
         {
             lock (AllParts)
                 return AllParts.Where(p => (search.ARTICLE_PARTNR == null || p.PartNr == search.ARTICLE_PARTNR)
-                    && (search.ARTICLE_UNIQUEID == null || p.Properties.ARTICLE_UNIQUEID == search.ARTICLE_UNIQUEID)).ToArray();
+                    && (search.ARTICLE_UNIQUEID == null || p.Properties.ARTICLE_UNIQUEID == search.ARTICLE_UNIQUEID)
+                    && (search.ARTICLE_EDP_CHECKSUM == null || p.Properties.ARTICLE_EDP_CHECKSUM == search.ARTICLE_EDP_CHECKSUM)).ToArray();
         }
 
         public void Dispose() { }

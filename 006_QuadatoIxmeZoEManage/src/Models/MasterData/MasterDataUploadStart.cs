@@ -132,7 +132,7 @@ namespace Quadato.IxmeZo.EManage.Models.MasterData
         public List<MasterDataDiff> GetUnsyncedDiff()
         {
             return this.MasterDataDiffList
-                .Where(diff => !this.SyncedDiffs.Any(synced => synced.MasterDataFileInfo.AbsolutePath == diff.MasterDataFileInfo.AbsolutePath))
+                .Where(diff => !this.SyncedDiffs.Contains(diff))
                 .ToList();
         }
 

@@ -5,7 +5,7 @@ namespace Quadato.IxmeZo.StoreShareView.Upload.UploadItems
 {
     internal class FileUploadItem : UploadItem
     {
-        public FileUploadItem(string fileName, HttpUploader httpUploader, object reference)
+        public FileUploadItem(string fileName, HttpUploader httpUploader, object reference = null)
             : base(fileName, httpUploader, "FILE", reference)
         {
         }

@@ -4,7 +4,7 @@ namespace Quadato.IxmeZo.StoreShareView.Upload.UploadItems
 
     internal class SvgUploadItem : UploadItem
     {
-        public SvgUploadItem(string fileName, HttpUploader httpUploader, object reference)
+        public SvgUploadItem(string fileName, HttpUploader httpUploader, object reference = null)
             : base(fileName, httpUploader, "FILE", reference)
         {
         }

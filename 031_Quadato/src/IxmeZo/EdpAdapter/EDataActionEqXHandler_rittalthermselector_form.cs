@@ -195,9 +195,8 @@ namespace Quadato.IxmeZo.EdpAdapter
             cc.GetParameter(paramName, ref param);
             if (param.Length > 0)
             {
-                String escparam = new XText(param).ToString();
                 XmlElement subelem = d.CreateElement(string.Empty, xmlName, string.Empty);
-                subelem.InnerText = escparam;
+                subelem.InnerText = param;
                 elem.AppendChild(subelem);
                 return (1);
             }

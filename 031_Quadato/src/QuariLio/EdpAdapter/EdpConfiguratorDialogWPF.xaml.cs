@@ -176,9 +176,9 @@ namespace Quadato.QuariLio.EdpAdapter
             Boolean websiteHandled = false;
             Completed = false;
 
-            UrlQuery urlQuery = new UrlQuery(e.Uri, true);
             if (e.Uri.ToString().Contains("api-importConfiguredPart"))
             {
+                UrlQuery urlQuery = new UrlQuery(e.Uri, true);
                 // Cancelling stops the browser from loading the callback URL, which serves only as
                 // a message carrying partnr, manifest and PHPSESSID.
                 e.Cancel = true;

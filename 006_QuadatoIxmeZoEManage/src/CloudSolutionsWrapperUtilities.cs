@@ -1,0 +1,4 @@
+// The namespace EManageWebViewManager.cs imports; it holds no types.
+namespace Quadato.IxmeZo.CloudSolutionsWrapper.Utilities
+{
+}

@@ -1,0 +1,2 @@
+// The host API's alias the files use.
+global using EplApi = Quadato.DorvaLix;
