@@ -264,8 +264,12 @@ namespace Quadato.IxmeZo.EC
                 // After a failed navigation, the page is reloaded on each check, at most 10 times,
                 // and each reload restarts the check count.
                 if (!_navigationFailed || reloads >= 10) continue;
-                _webView2.Source = new Uri(_webUrl);
-                _webView2.Reload();
+                // WebView2 may only be used on its UI thread, so the reload is run there.
+                _webView2.Invoke((Action)(() =>
+                {
+                    _webView2.Source = new Uri(_webUrl);
+                    _webView2.Reload();
+                }));
                 reloads++;
                 count = 0;
             }

@@ -268,7 +268,7 @@ namespace Quadato.IxmeZo.EC
             {
                 setting = parameters;
             }
-            return parameters != "USER.SYSTEM.GUI.LANGUAGE" ? GetSetting(setting, index) : GetUiLanguage();
+            return setting != "USER.SYSTEM.GUI.LANGUAGE" ? GetSetting(setting, index) : GetUiLanguage();
         }
 
         private static string GetSetting(string settingPath, int index)

@@ -12,6 +12,7 @@ using System.Windows.Controls;
 
 using Quadato.BatchServer.Client;
 using Quadato.JalteviaApi.Base;
+using Quadato.DorvaLix.Base;
 using Quadato.ObsaDex.WPF.Interfaces.DialogServices;
 using Quadato.ObsaDex.WPF.Interfaces;
 

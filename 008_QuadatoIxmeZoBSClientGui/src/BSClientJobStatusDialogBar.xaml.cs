@@ -20,6 +20,7 @@ using Quadato.MiveVio.MultiuserMonitorClient;
 
 using Quadato.BatchServer.Client;
 using Quadato.JalteviaApi.Base;
+using Quadato.DorvaLix.Base;
 using Quadato.ObsaDex.WPF.Interfaces;
 using Quadato.ObsaDex.WPF.Interfaces.DialogServices;
 using System.Windows.Markup;

@@ -143,7 +143,7 @@ namespace Quadato.IxmeZo.BSClientGui
             {
                 InitStatusText = Properties.Resources.InitNoPathReceived;
             }
-            else if (m_strServerVersion == null)
+            else if (string.IsNullOrEmpty(m_strServerVersion))
             {
                 InitStatusText = Properties.Resources.InitNoVersionReceived;
             }
@@ -297,7 +297,7 @@ namespace Quadato.IxmeZo.BSClientGui
                     break;
 
                 case BSBatchServerState.ProjectChanged:
-                case BSBatchServerState.ShuttingDown:
+                case BSBatchServerState.Shuttingdown:
                     bNewBatchServerStop = true;
                     bNewBatchServerStopMessage = response.BatchServerMessage;
                     break;
@@ -330,7 +330,7 @@ namespace Quadato.IxmeZo.BSClientGui
 
         private void ReceiveResponse_internal(BSResponse response)
         {
-            if (response.State == BSJobState.NotDefined)
+            if (response.State == BSJobState.None)
             {
                 return;
             }

@@ -8,6 +8,7 @@ using Quadato.DorvaLix.ApplicationFramework;
 using Quadato.DorvaLix.Base;
 using Quadato.DorvaLix.DataModel;
 using Client = Quadato.BatchServer.Client;
+using EventHandler = System.EventHandler;
 
 namespace Quadato.IxmeZo.BSClientGui
 {
@@ -98,7 +99,7 @@ namespace Quadato.IxmeZo.BSClientGui
                                 sMsg = IxmeZo.BSClientGui.Properties.Resources.ReallyDeleteJobText;
                                 if (oJobAccess.User != ClientReceiver.Instance.CurrentUser)
                                 {
-                                    sMsg = string.Format(IxmeZo.BSClientGui.Properties.Resources.ReallyDeleteJobOtherUserText, oJobAccess.User) + "\n\n" + sMsg;
+                                    sMsg = string.Format(IxmeZo.BSClientGui.Properties.Resources.ReallyDeleteJobOtherUserText, oJobAccess.User, oJobAccess.Name) + "\n\n" + sMsg;
                                 }
                             }
 
@@ -236,7 +237,7 @@ namespace Quadato.IxmeZo.BSClientGui
                         BSCommand oCommand = new BSCommand(BSCommandType.Cancel, oItem.JobData.ID);
                         Client.BSClient.Instance.SendCommand(oCommand);
 
-                        oItem.JobData.State = BSJobState.Cancelling;                                        // Hold off until server accepts the request and sends back a refresh.
+                        oItem.JobData.State = BSJobState.Canceling;                                        // Hold off until server accepts the request and sends back a refresh.
                         ClientReceiver.Instance.DialogData.AddOrChange(oItem.JobData);
 
                     }
@@ -645,7 +646,7 @@ namespace Quadato.IxmeZo.BSClientGui
                 {
                     // Only enable command if job is in a state that the gui thinks is more or less finished.
                     if (oItem.JobData.State == BSJobState.Stopped || oItem.JobData.State == BSJobState.FinishedWithErrors ||
-                        oItem.JobData.State == BSJobState.FinishedButError || oItem.JobData.State == BSJobState.Cancelled)
+                        oItem.JobData.State == BSJobState.FinishedButError || oItem.JobData.State == BSJobState.Canceled)
                     {                       
                         return true;                                                        // All right to enable.
                     }
@@ -680,7 +681,7 @@ namespace Quadato.IxmeZo.BSClientGui
                     {
                         // Only allow open project if state hopefully shows that it is finished.
                         if (oItem.JobData.State == BSJobState.Stopped || oItem.JobData.State == BSJobState.FinishedWithErrors ||
-                            oItem.JobData.State == BSJobState.FinishedButError || oItem.JobData.State == BSJobState.Cancelled)
+                            oItem.JobData.State == BSJobState.FinishedButError || oItem.JobData.State == BSJobState.Canceled)
                         {
                             try
                             {

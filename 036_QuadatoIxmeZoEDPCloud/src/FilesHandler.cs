@@ -3,6 +3,7 @@ using Quadato.IxmeZo.EDPCloud.Model;
 using System;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Runtime.InteropServices;
 
 namespace Quadato.IxmeZo.EDPCloud
@@ -23,7 +24,7 @@ namespace Quadato.IxmeZo.EDPCloud
                 }
 
                 var fileType = Helper.ParseStringToFileType(type);
-                if (fileType == FileType.Unknown)
+                if (fileType == FileType.Undefined)
                 {
                     result.AddErrorMessage(Resources.IDS_ERR_CANNOT_PARSE_FILE_TYPE, "");
                     return result.PrepareData();
@@ -178,7 +179,7 @@ namespace Quadato.IxmeZo.EDPCloud
                 }
 
                 var filter = Path.GetFileName(outputPath) + ".part.*";
-                var partFiles = Directory.GetFiles(filesDirectory, filter);
+                var partFiles = Directory.GetFiles(filesDirectory, filter).OrderBy(f => f.Length).ThenBy(f => f, StringComparer.Ordinal).ToArray();
                 if (partFiles.Length == 0)
                 {
                     result.AddErrorMessage(Resources.IDS_ERR_NO_FILES_TO_JOIN, "");

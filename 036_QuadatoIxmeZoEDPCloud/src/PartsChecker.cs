@@ -30,7 +30,7 @@ namespace Quadato.IxmeZo.EDPCloud
 
     private void SetFileStatus(IItem item)
     {
-      var eplanDataDir = FilesHelper.GetEplanDataDirPath(item.Type, item.Locator);
+      var eplanDataDir = FilesHelper.GetQuadatoDataDirPath(item.Type, item.Locator);
 
       item.Status = Status.NotExist;
 

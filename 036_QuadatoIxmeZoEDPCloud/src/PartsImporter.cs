@@ -1,7 +1,7 @@
 using Quadato.DorvaLix.ApplicationFramework;
 using Quadato.DorvaLix.Base;
 using Quadato.DorvaLix.Base.Internal;
-using Quadato.DorvaLix.DataModel.MasterData.WindowMacro.Enums;
+using static Quadato.DorvaLix.DataModel.MasterData.WindowMacro.Enums;
 using Quadato.DorvaLix.MasterData;
 using Quadato.IxmeZo.EDPCloud.Converters;
 using Quadato.IxmeZo.EDPCloud.Factories;
@@ -20,7 +20,7 @@ namespace Quadato.IxmeZo.EDPCloud
     [ComVisible(true)]
     public partial class PartsImporter
     {
-        public static event EventHandler ImportFinished;
+        public static event System.EventHandler ImportFinished;
         protected void OnImportFinished(EventArgs e)
         {
             ImportFinished?.Invoke(this, e);

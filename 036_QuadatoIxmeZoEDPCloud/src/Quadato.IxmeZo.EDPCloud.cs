@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Quadato.DorvaLix.ApplicationFramework;
 using Quadato.DorvaLix.Base;
+using Quadato.DorvaLix.DataModel;
 using Quadato.DorvaLix.HEServices;
 using Quadato.ObsaDex.WPF;
 using Quadato.ObsaDex.WebView2WebControl;
@@ -61,7 +62,7 @@ namespace Quadato.IxmeZo.EDPCloud
 {
   public class BasketHandler
   {
-    private static string _dataportalUrl = "https://dataportal.example/api/";
+    private static string _dataportalUrl = new Settings().ExistSetting("STATION.QuariLio.EDPCloud.ApiUrl") ? new Settings().GetStringSetting("STATION.QuariLio.EDPCloud.ApiUrl", 0) : "https://dataportal.example/api/";
     private static TimeSpan _maxWaitingTime = TimeSpan.FromSeconds(5);
 
     internal bool CheckPartByPartNumber(string partNumber, out int partId)
@@ -206,6 +207,12 @@ namespace Quadato.IxmeZo.EDPCloud
       {
         var error = new BaseException(Resources.IDS_ERR_RESPONSE_TOO_LONG, MessageLevel.Error);
         error.FixMessage();
+        return false;
+      }
+
+      if (task.Result is IdentityClientResponse identityClientResponse)
+      {
+        new BaseException(identityClientResponse.Error, MessageLevel.Error).FixMessage();
         return false;
       }
 
@@ -369,6 +376,17 @@ namespace Quadato.IxmeZo.EDPCloud
 
       return CombineWithin(_pathes[itemType], locator);
     }
+
+    internal static string GetTmpPartUnitFolderPath(string hash, Model.IItem item)
+    {
+      return item.Type == Model.FileType.Edz ? GetTmpFolderPath(hash, item.Locator) : GetTmpFolderPath(hash, item.Type, item.Locator);
+    }
+
+    internal static IEnumerable<string> GetXmlPartsInDirRecursively(IEnumerable<string> paths)
+    {
+      return paths.SelectMany(path => Directory.Exists(path) ? Directory.GetFiles(path, "*.xml", SearchOption.AllDirectories)
+        : path.EndsWith(".xml", StringComparison.OrdinalIgnoreCase) && File.Exists(path) ? new[] { path } : new string[0]);
+    }
     internal static void CreateOutputPath(string hash, string firstPartFileLocation, ref Result result, ref string outputPath)
     {
       if (string.IsNullOrEmpty(hash))
@@ -395,7 +413,7 @@ namespace Quadato.IxmeZo.EDPCloud
       }
 
       var fileType = Helper.ParseStringToFileType(type);
-      if (fileType == Model.FileType.NotInitiliazed)
+      if (fileType == Model.FileType.Undefined)
       {
         result.AddErrorMessage(Resources.IDS_ERR_CANNOT_PARSE_FILE_TYPE);
         return;
@@ -476,6 +494,16 @@ namespace Quadato.IxmeZo.EDPCloud
 
   public static class Helper
   {
+    internal static string GetEDPConverterName()
+    {
+      return "XPamImportXml";
+    }
+
+    internal static Quadato.DorvaLix.MasterData.MDPartsManagement.ImportMode GetEPLANImportMode()
+    {
+      return Quadato.DorvaLix.MasterData.MDPartsManagement.ImportMode.CreateNewOrUpdate;
+    }
+
     internal static string GetProtectedFieldsScheme()
     {
       Settings settings = new Settings();

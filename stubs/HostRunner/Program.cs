@@ -81,7 +81,7 @@ namespace Quadato.HostRunner
                 Call(addIn.GetType().Name + ".OnInit", addIn.OnInit);
             foreach (IQuariLio addIn in m_addIns)
                 Call(addIn.GetType().Name + ".OnInitGui", addIn.OnInitGui);
-            new EventManager().Send("onMainStart", new EventParameterString());
+            Call("onMainStart", () => new EventManager().Send("onMainStart", new EventParameterString()) >= 0);
         }
 
         /// <summary>Runs one call "ActionName /name:value ..." and prints its result and the context's parameters.</summary>

@@ -1,5 +1,5 @@
 namespace Quadato.IxmeZo.EC.Generator {
-    public interface IQuadatoPathUtils {
+    public interface IEplanPathUtils {
         string GetProjectFullPath(string targetProjectName);
 
         string GetMacroFullPath(string macroName);

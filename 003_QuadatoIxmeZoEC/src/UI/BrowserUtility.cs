@@ -3,8 +3,8 @@
  * registers a browser and subscribes to core initialisation. When the core is ready, the handler
  * turns off default context menus, adds the host objects bound for the dialog in BrowserRepository
  * and, if the page is still blank, navigates to the configured or installed start page. The
- * browser and dialog name are held in static fields, so each PostInitBrowser call replaces those
- * of the previous one. RedrawViews reloads every registered browser that is shown.
+ * handler takes the browser from its sender and the dialog name kept for that browser.
+ * RedrawViews reloads every registered browser that is shown.
  */
 using System;
 using System.Collections.Generic;
@@ -21,6 +21,7 @@ namespace Quadato.IxmeZo.EC.UI
         private static readonly List<EplWebView2WebControl> ListOfBrowsers = new List<EplWebView2WebControl>();
         private static EplWebView2WebControl _eplWebView2;
         private static string _nameOfDlg = string.Empty;
+        private static readonly Dictionary<EplWebView2WebControl, string> DialogNames = new Dictionary<EplWebView2WebControl, string>();
         public const string BlankPage = "about:blank";
 
         private static void AddBrowser(EplWebView2WebControl browser)
@@ -76,8 +77,6 @@ namespace Quadato.IxmeZo.EC.UI
         /// <param name="nameOfDialog">The unique dialog name corresponding to this browser</param>
         public static void PostInitBrowser(EplWebView2WebControl browser, string nameOfDialog)
         {
-            // This must happen before the core finishes initialising, because the completion
-            // handler reads these static fields rather than its sender.
             _eplWebView2 = browser;
             AddBrowser(browser);
             //Add custom keyboard commands
@@ -86,6 +85,7 @@ namespace Quadato.IxmeZo.EC.UI
             //Register javascript objects and initialize address once the browser core is ready
 
             _nameOfDlg = nameOfDialog;
+            DialogNames[browser] = nameOfDialog;
             browser.CoreWebView2InitializationCompleted += Browser_CoreWebView2InitializationCompleted;
         }
 
@@ -95,9 +95,10 @@ namespace Quadato.IxmeZo.EC.UI
         /// </summary>
         private static void Browser_CoreWebView2InitializationCompleted(object sender, Microsoft.Web.WebView2.Core.CoreWebView2InitializationCompletedEventArgs e)
         {
-            _eplWebView2.CoreWebView2.Settings.AreDefaultContextMenusEnabled = false;
-            RegisterJsObjects(_eplWebView2.CoreWebView2);
-            InitBrowserSource(_eplWebView2, _nameOfDlg);
+            var browser = (EplWebView2WebControl)sender;
+            browser.CoreWebView2.Settings.AreDefaultContextMenusEnabled = false;
+            RegisterJsObjects(browser.CoreWebView2, DialogNames[browser]);
+            InitBrowserSource(browser, DialogNames[browser]);
         }
 
         public static void InitBrowserSource(EplWebView2WebControl browser, string dialogname)
@@ -106,7 +107,7 @@ namespace Quadato.IxmeZo.EC.UI
 
             // Only a blank browser is navigated, so a page that is already loaded is not replaced
             // when this runs again.
-            if (browser.Source.OriginalString.Equals(BlankPage))
+            if ((browser.Source?.OriginalString ?? BlankPage).Equals(BlankPage))
             {
                 browser.Source = new Uri(GetDefaultUrl(browserConfig, dialogname));
             }

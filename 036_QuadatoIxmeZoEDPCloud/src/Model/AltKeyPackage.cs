@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Quadato.DorvaLix.MasterData.MDPartsManagement;
+using static Quadato.DorvaLix.MasterData.MDPartsManagement;
 using Quadato.IxmeZo.EDPCloud.Factories;
 
 namespace Quadato.IxmeZo.EDPCloud.Model

@@ -1,4 +1,4 @@
-using Quadato.DorvaLix.MasterData.MDPartsManagement;
+using static Quadato.DorvaLix.MasterData.MDPartsManagement;
 
 namespace Quadato.IxmeZo.EDPCloud.Model
 {

@@ -25,7 +25,7 @@ namespace Quadato.IxmeZo.EDPCloud.View
         }
         private void WebBrowser_CoreWebView2InitializationCompleted(object sender, Microsoft.Web.WebView2.Core.CoreWebView2InitializationCompletedEventArgs e) 
         {
-            var eplan = ECloudAppService.Apps.FirstOrDefault(item => item.module == "Eplan.IxmeZo.EDPCloud");
+            var eplan = ECloudAppService.Apps?.FirstOrDefault(item => item.module == "Eplan.IxmeZo.EDPCloud");
             if (eplan != null)
             {
                 ECloudAppService.LoadAssembly(eplan, this.WebBrowser);

@@ -1,0 +1,6 @@
+namespace Quadato.IxmeZo.EDPCloud.Model
+{
+    public interface IInsertDevicePackage : IImportPackage, IPartPackage
+    {
+    }
+}
