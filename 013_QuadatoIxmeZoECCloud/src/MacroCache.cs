@@ -34,7 +34,7 @@ namespace Quadato.IxmeZo.ECCloud
 
         public static string GetMacroCacheDirectory()
         {
-            return Path.GetTempPath() + "\\Cogineer\\Macros\\";
+            return Path.Combine(Path.GetTempPath(), "Cogineer", "Macros") + Path.DirectorySeparatorChar;
         }
 
         public static string GetHashedMacroName(string macro, string checksum)

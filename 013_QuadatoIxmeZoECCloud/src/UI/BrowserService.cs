@@ -3,6 +3,7 @@
  * into the named configuration for the designer, the configurator, or both when the type is All.
  * The browser utility reads a configuration when a browser's core finishes initializing.
  */
+using Quadato.EC.Contracts.UI;
 using Quadato.IxmeZo.EC;
 using Quadato.ObsaDex.WebView2WebControl;
 using Microsoft.Web.WebView2.Wpf;

@@ -2,7 +2,8 @@
  * Connects embedded browsers to their dialog configuration. After creation a browser is tracked
  * and given the keyboard handler. Once its core is ready it receives the configured host objects
  * and navigates to the configured URL or to a local index page. The browser most recently passed
- * in and its dialog name are kept in static fields, which the initialization handler reads.
+ * in and its dialog name are kept in static fields; the initialization handler serves its sender
+ * under the dialog name kept for that browser.
  * Removing a tracked browser disposes it; drag and drop only sets cursor effects.
  */
 using Quadato.IxmeZo.EC;
@@ -25,6 +26,7 @@ namespace Quadato.IxmeZo.ECCloud.UI
         private static readonly List<EplWebView2WebControl> ListOfBrowsers = new List<EplWebView2WebControl>();
         private static EplWebView2WebControl _eplWebView2 = null;
         private static string _nameOfDlg = string.Empty;
+        private static readonly Dictionary<EplWebView2WebControl, string> DialogNames = new Dictionary<EplWebView2WebControl, string>();
 
         private static void AddBrowser(EplWebView2WebControl browser)
         {
@@ -55,6 +57,7 @@ namespace Quadato.IxmeZo.ECCloud.UI
         {
             _eplWebView2 = browser;
             _nameOfDlg = nameOfDialog;
+            DialogNames[browser] = nameOfDialog;
 
             AddBrowser(browser);
 
@@ -67,11 +70,12 @@ namespace Quadato.IxmeZo.ECCloud.UI
         }
         private static void Browser_CoreWebView2InitializationCompleted(object sender, CoreWebView2InitializationCompletedEventArgs e)
         {
-            JavaScriptObjectRepository();
+            var browser = (EplWebView2WebControl)sender;
+            JavaScriptObjectRepository(browser, DialogNames[browser]);
         }
 
 
-        private static void JavaScriptObjectRepository()
+        private static void JavaScriptObjectRepository(EplWebView2WebControl _eplWebView2, string _nameOfDlg)
         {
             BrowserConfiguration _currentConfiguration = BrowserRepository.GetBrowserConfiguration(_nameOfDlg);
 
@@ -82,15 +86,16 @@ namespace Quadato.IxmeZo.ECCloud.UI
             }
 
             // An empty configured URL falls back to index.html in a subfolder named after the
-            // dialog, under the cloud add-on UI folder. If that file is missing, no navigation
-            // happens.
+            // dialog, under the cloud add-on UI folder. If that folder or file is missing, no
+            // navigation happens.
             if (!string.IsNullOrEmpty(_currentConfiguration.Url))
             {
                 _eplWebView2.Source = new Uri(_currentConfiguration.Url);
             }
             else
             {
-                var htmlFile = Path.Combine(Utility.GetAddonUiPath(Utility.AddonType.Cloud), _nameOfDlg, "index.html");
+                var addonUiPath = Utility.GetAddonUiPath(Utility.AddonType.CogineerCloud);
+                var htmlFile = string.IsNullOrEmpty(addonUiPath) ? null : Path.Combine(addonUiPath, _nameOfDlg, "index.html");
                 if (File.Exists(htmlFile))
                 {
                     _eplWebView2.Source = new Uri($"file://{htmlFile}");
