@@ -106,9 +106,9 @@ namespace Quadato.QuariLio.EData
          m_lURLs.Add(new URL() {Name = Properties.Resources.EplanMasterdata, Host = url, Port = 0, Connection = null, User = user, Password = password});
 
 
-          if (setting.ExistSetting("USER.Eplan@IxmeZo@EC.URL.CloudConfiguratorUI"))
+          if (setting.ExistSetting("USER.Quadato@IxmeZo@EC.URL.CloudConfiguratorUI"))
           {
-              url = setting.GetStringSetting("USER.Eplan@IxmeZo@EC.URL.CloudConfiguratorUI", 0);
+              url = setting.GetStringSetting("USER.Quadato@IxmeZo@EC.URL.CloudConfiguratorUI", 0);
               user = string.Empty;
               password = string.Empty;
               m_lURLs.Add(new URL() { Name = Properties.Resources.Cogineer, Host = url, Port = port, Connection = null, User = user, Password = password });
