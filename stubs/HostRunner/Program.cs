@@ -156,9 +156,8 @@ namespace Quadato.HostRunner
             var calls = new List<string>();
             for (; i < args.Length; i++)
             {
-                string arg = args[i].Contains(" ") ? "\"" + args[i] + "\"" : args[i];
-                if (!args[i].StartsWith("/") || calls.Count == 0) calls.Add(arg);
-                else calls[calls.Count - 1] += " " + arg;
+                if (!args[i].StartsWith("/") || calls.Count == 0) calls.Add(args[i]);   // a call, maybe with its own switches
+                else calls[calls.Count - 1] += " " + (args[i].Contains(" ") ? "\"" + args[i] + "\"" : args[i]);
             }
             foreach (string call in calls)
                 runner.Run(call);
