@@ -9,8 +9,6 @@ using ProjectIds = Quadato.DorvaLix.DataModel.Properties.Project;
 
 namespace Quadato.DorvaLix.DataModel
 {
-    public enum ProjectType { Schematic = 1 }
-
     public partial class Project
     {
         private static int s_lastDatabaseIdentifier;
@@ -21,7 +19,7 @@ namespace Quadato.DorvaLix.DataModel
         public string ImageDirectory { get { return Path.Combine(ProjectDirectoryPath, "Images"); } }
         public string DocumentDirectory { get { return Path.Combine(ProjectDirectoryPath, "Documents"); } }
         public bool IsReadOnly { get { return new FileInfo(ProjectLinkFilePath).IsReadOnly; } }
-        public ProjectType TypeOfProject { get { return ProjectType.Schematic; } }
+        public ProjectType TypeOfProject { get; set; } = ProjectType.Schematic;
 
         /// <summary>A number the host gives each project it opens.</summary>
         public uint DatabaseIdentifier
