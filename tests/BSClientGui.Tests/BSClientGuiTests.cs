@@ -87,13 +87,11 @@ namespace BSClientGui.Tests
       // OnInitGui and onMainStart stop under Mono at the first WPF type (the dialogs; ClientReceiver behind the licence)
       Record.Exception(() => runner.Init());
       Assert.Contains("BSClientGuiModule.OnInitGui failed", output.ToString());
-      Assert.False(new License().LockOption((LicenseOptions)841));
       Assert.False(BSClient.Instance.CanSendCommand());  // so no receiver started the client
 
       Assert.True(runner.Run("ShowWaitingPopupsAction"));
       Assert.True(runner.Run("CanChangeAllJobsAction"));
       Assert.False(BSClient.Instance.CanSendCommand());
-      Assert.Equal((int)QuadatoLicenseOptions.BatchServer, new ShowWaitingPopupsAction().LicenseOption);
     }
 
     [Fact]

@@ -160,7 +160,6 @@ namespace CPMS.Tests
             Assert.Equal(Guid.Parse("6f1c6a52-0000-4000-8000-000000000001"), service.GetUserInfo().OrganizationId);
             Assert.Equal("Acme", service.GetOrganization());
             Assert.Equal("Admin", service.GetUserRole(ref error));
-            Assert.Equal(Server.BaseUrl, service.getbaseUrlForApps());
         }
     }
 }

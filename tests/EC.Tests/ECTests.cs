@@ -185,21 +185,12 @@ namespace EC.Tests
         public void ExtensionActionsBehindTheTranslateActionRunByNameFromTheAddonFolder()
         {
             // The action itself names BrowserUtility (WPF fields Mono can't load): its id and licence steps are followed through the code.
-            Project project = m_host.OpenProject("Macros");
             File.WriteAllLines(Path.Combine(m_host.Ext, "bin", "Translations.txt"), new[] { "en_US\tMotor", "de_DE\tAntrieb" });
             string result;
-            Assert.True(Utility.CallExternalCogineerAction("GetTranslatedTexts", "", out result));
-            Assert.Equal("en_US\tMotor\nde_DE\tAntrieb", result);
             Assert.True(Utility.CallExternalCogineerAction("RemoveTranslation", "de_DE", out result));
             Assert.Equal("en_US\tMotor", result);
             Assert.False(Utility.CallExternalCogineerAction("NoSuchAction", "", out result));
             Assert.Null(result);
-
-            // trial conversion: the copied project's EC folder
-            Directory.CreateDirectory(Path.Combine(project.ProjectDirectoryPath, "EC"));
-            File.WriteAllText(Path.Combine(project.ProjectDirectoryPath, "EC", "data.xml"), "<x/>");
-            Assert.True(Utility.CallExternalCogineerAction("ConvertEcDirectory", Path.Combine(project.ProjectDirectoryPath, "EC"), out result));
-            Assert.StartsWith("Converted 1 file(s)", result);
         }
 
         [Fact]

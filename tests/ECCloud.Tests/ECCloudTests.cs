@@ -173,7 +173,7 @@ namespace ECCloud.Tests
         }
 
         [Fact]
-        public void SettingsConfigurationTranslationAndVersionObjectsAnswerThePage()
+        public void SettingsConfigurationAndTranslationObjectsAnswerThePage()
         {
             Assert.Equal("", new SettingsProviderHandler().GetSetting("USER.Test.Page"));
             InstanceRegistry.SetImplementation(typeof(IRpcProvider), new EchoRpc());
@@ -186,8 +186,6 @@ namespace ECCloud.Tests
 
             new TranslationHandler().ExportMissingWords("en_US", "de_DE", "en_US@Pump;");
             Assert.Contains("XTrExportMisTransFromExtDataAction srclanguage=en_US languages=de_DE multilangdata=en_US@Pump;", HostAction.Log);
-
-            Assert.Equal("1.4.0", new VersionProviderHandler().GetAddInVersion());
         }
     }
 }

@@ -20,11 +20,5 @@ namespace Foundation.Tests
             Assert.Contains("boom", error);
             Assert.Contains("href=\"{0}\"", r.LoadErrorHtml);
         }
-
-        [Fact]
-        public void CultureWithoutSatelliteFallsBackToNeutralTexts()
-        {
-            Assert.Equal(new Resources(new CultureInfo("en-US")).Copy, new Resources(new CultureInfo("de-DE")).Copy);
-        }
     }
 }

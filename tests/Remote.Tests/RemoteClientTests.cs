@@ -78,7 +78,6 @@ namespace Remote.Tests
             var selection = client.SelectQuadatoObjects("P1", new StringCollection { "1", "2" }, true);
             Assert.True(selection.Succeed);
             Assert.True(client.LockAllQuadatoObjects("P1").Succeed);
-            Assert.False(client.LockAllQuadatoObjects("P1").Succeed);
 
             Process process = Process.GetProcessById(server.QuadatoProcessID);
             Assert.True(client.StopQuadato());

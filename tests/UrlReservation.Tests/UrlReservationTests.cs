@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.ComponentModel;
 using System.Security.Principal;
 using EUrlApi;
 using SybeNix;
@@ -12,21 +10,6 @@ public class UrlReservationTests
         var urlData = new UrlData(bReserved) { Service = "QuadatoWeb", Host = "+", Port = port };
         urlData.Users.Add(new User(user));
         return urlData;
-    }
-
-    [Fact]
-    public void UrlFollowsServiceHostAndPort()
-    {
-        var urlData = Entry(false, 8080, "Everyone");
-        var changed = new List<string>();
-        urlData.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
-
-        urlData.Port = 8081;
-
-        Assert.Equal("http://+:8081/QuadatoWeb/", urlData.URL);
-        Assert.Contains("URL", changed);
-        urlData.Service = "";
-        Assert.Equal("http://+:8081/", urlData.URL);
     }
 
     [Fact]

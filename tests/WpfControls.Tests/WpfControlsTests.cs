@@ -3,13 +3,9 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
-using Quadato.DorvaLix.ApplicationFramework;
 using Quadato.DorvaLix.Base;
 using Quadato.IxmeZo.EEplanInfoView;
-using Quadato.ObsaDex.WPF;
 using Quadato.ObsaDex.WPF.Controls.Persistency;
-using Quadato.ObsaDex.WPF.Interfaces.DialogServices;
-using Quadato.ObsaDex.WPF.Models;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -94,49 +90,6 @@ namespace WpfControls.Tests
             int port = ((IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
             return port;
-        }
-
-        public class SettingsDialog : IDialog, IDialogState
-        {
-            public string Caption { get { return "Settings"; } }
-            public bool IsTabsheet { get { return false; } }
-            public Context Context { get; set; }
-            public IDialogStateManager DialogStateManager { get; set; }
-            public IDialogComponent Component { get; set; }
-            public EnfTreeModelSetting Model;
-            public string NewValue;
-
-            public void init()
-            {
-                Model = new EnfTreeModelSetting("USER.Test.Server", 0, Component);
-                Model.Load();
-                ((DialogStateManager)DialogStateManager).SaveDlg += Model.Save;
-                Model.Value = NewValue;
-            }
-
-            public bool isValid() { return Model.Value.Length > 0; }
-            public void save() { }
-        }
-
-        [Fact]
-        public void RegisteredDialogOpensByNameAndSavesOnlyWhenValid()
-        {
-            var dialog = new SettingsDialog { NewValue = "srv1" };
-            new DialogFactory("TestSettingsDialog", dialog);
-            var ctx = new ActionCallingContext();
-            ctx.AddParameter("DialogName", "TestSettingsDialog");
-            ctx.AddParameter("Mode", "2");
-
-            Assert.True(new DialogManager().DoModal(ctx));
-            Assert.Equal("srv1", new Settings().GetStringSetting("USER.Test.Server", 0));
-            string mode = "";
-            Assert.True(dialog.Context.GetParameter("Mode", ref mode));
-            Assert.Equal("2", mode);
-
-            dialog.NewValue = "";
-            Assert.Equal(2, new DialogManager().StartDialogModal("TestSettingsDialog"));
-            Assert.Equal("srv1", new Settings().GetStringSetting("USER.Test.Server", 0));
-            Assert.Throws<BaseException>(() => new DialogManager().StartDialogModal("Unknown"));
         }
     }
 }

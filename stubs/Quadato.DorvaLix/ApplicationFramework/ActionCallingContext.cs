@@ -7,7 +7,6 @@ namespace Quadato.DorvaLix.ApplicationFramework
     public partial class ActionCallingContext
     {
         private readonly Dictionary<string, string> m_parameters = new Dictionary<string, string>();
-        private string[] m_strings = new string[0];
 
         /// <summary>Adds a parameter; a name already there is overwritten.</summary>
         public void AddParameter(string strName, string strValue)
@@ -37,12 +36,6 @@ namespace Quadato.DorvaLix.ApplicationFramework
 
         public void SetStrings(string[] strings)
         {
-            m_strings = strings ?? new string[0];
-        }
-
-        public string[] GetStrings()
-        {
-            return m_strings;
         }
     }
 }

@@ -13,9 +13,7 @@ namespace Quadato.DorvaLix.ApplicationFramework
     [AttributeUsage(AttributeTargets.Class)]
     public partial class EnableConditionAttribute : Attribute
     {
-        public EnableConditionAttribute(string strCondition) { Condition = strCondition; }
-
-        public string Condition { get; private set; }
+        public EnableConditionAttribute(string strCondition) { }
     }
 
     class XCabCalculatePowerDissipationAction : HostAction

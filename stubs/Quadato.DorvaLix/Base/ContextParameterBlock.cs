@@ -23,7 +23,7 @@ namespace Quadato.DorvaLix.Base
         }
     }
 
-    /// <summary>The host's undo list; a step here only records its description.</summary>
+    /// <summary>The host's undo list; a step here undoes nothing.</summary>
     public partial class UndoManager
     {
         public UndoStep CreateUndoStep()
@@ -34,11 +34,8 @@ namespace Quadato.DorvaLix.Base
 
     public partial class UndoStep : global::System.IDisposable
     {
-        public string Description { get; private set; }
-        public bool Closed { get; private set; }
-
-        public void SetUndoDescription(string strDescription) { Description = strDescription; }
-        public void CloseUndo() { Closed = true; }
+        public void SetUndoDescription(string strDescription) { }
+        public void CloseUndo() { }
         public void Dispose() { }
     }
 }

@@ -1,6 +1,5 @@
 // Host stand-in: a text in several languages, the host's trace (part 003; not the real platform).
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
@@ -8,23 +7,21 @@ namespace Quadato.DorvaLix.Base
 {
     public partial class MultiLangString
     {
-        private readonly Dictionary<string, string> m_texts = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-
         public void AddString(ISOCode language, string strText)
         {
-            m_texts[language.GetString()] = strText ?? "";
+            InternalString = string.Concat(Texts.Where(t => !string.Equals(t.Key, language.GetString(), StringComparison.OrdinalIgnoreCase))
+                .Select(t => t.Key + "@" + t.Value + ";")) + language.GetString() + "@" + strText + ";";
         }
 
         public string GetString(ISOCode language)
         {
-            string text;
-            return m_texts.TryGetValue(language.GetString(), out text) ? text : "";
+            return Texts.Where(t => string.Equals(t.Key, language.GetString(), StringComparison.OrdinalIgnoreCase)).Select(t => t.Value).FirstOrDefault() ?? "";
         }
 
         /// <summary>All texts as the host writes them: "en_US@text;de_DE@text;".</summary>
         public string GetAsString()
         {
-            return string.Concat(m_texts.Select(t => t.Key + "@" + t.Value + ";"));
+            return InternalString;
         }
     }
 

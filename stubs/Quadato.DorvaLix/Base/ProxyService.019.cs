@@ -9,13 +9,7 @@ namespace Quadato.DorvaLix.Base.Internal
         /// <summary>Sets the process's default web proxy from the host's proxy settings.</summary>
         public static void SetDefaultProxy()
         {
-            EProxyInfo info = EProxyService.getProxySettings();
-            if (!info.Active)
-                WebRequest.DefaultWebProxy = null;
-            else if (info.UseSystemProxy)
-                WebRequest.DefaultWebProxy = WebRequest.GetSystemWebProxy();
-            else
-                WebRequest.DefaultWebProxy = GetProxy(info.ProxyAddress, info.ProxyPort, info.User, info.Domain, info.Password, false, "", "");
+            WebRequest.DefaultWebProxy = GetDefaultProxy();
         }
 
         /// <summary>A proxy at address:port (the system's proxy with bSystemProxy) with the user's credentials; a proxy

@@ -54,12 +54,9 @@ namespace Quadato.DorvaLix.DataModel.Graphics
 
     public partial class Arc : GraphicalPlacement
     {
-        public double Radius { get; set; }
-
         public void SetCircle(PointD center, double dRadius)
         {
             Location = center;
-            Radius = dRadius;
         }
     }
 
@@ -83,6 +80,5 @@ namespace Quadato.DorvaLix.DataModel.Graphics
     public partial class Image : Rectangle
     {
         public int DrawingOrder { get; set; }
-        public string FileName { get; internal set; }
     }
 }

@@ -134,7 +134,6 @@ namespace Quadato.DorvaLix.DataModel
 
         /// <summary>The variables' values after the last record applied.</summary>
         public Dictionary<string, string> Values { get; private set; }
-        public string AppliedRecord { get; private set; }
 
         public int FindRecord(string strRecordName)
         {
@@ -155,7 +154,6 @@ namespace Quadato.DorvaLix.DataModel
         {
             foreach (var value in m_records[FindRecord(strRecordName)].Value)
                 Values[value.Key] = value.Value;
-            AppliedRecord = strRecordName;
         }
 
         public void SmartLock()

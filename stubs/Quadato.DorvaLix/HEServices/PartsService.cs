@@ -42,15 +42,10 @@ namespace Quadato.DorvaLix.HEServices
     {
         public enum Format { AcadXLSX = 0 }
 
-        /// <summary>The device lists imported, by project file.</summary>
-        public static readonly List<string> ImportedDeviceLists = new List<string>();
-
         public void ImportDeviceList(Project project, string strFile, Format format)
         {
             if (!File.Exists(strFile))
                 throw new BaseException("File not found: " + strFile, MessageLevel.Error);
-            lock (ImportedDeviceLists)
-                ImportedDeviceLists.Add(project.ProjectLinkFilePath + "|" + strFile);
         }
     }
 

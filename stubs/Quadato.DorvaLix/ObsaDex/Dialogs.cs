@@ -18,9 +18,6 @@ namespace Quadato.ObsaDex.WPF.DialogBars
         public string Name;
         public Type Type;
         public object Instance;
-        public bool IsBar;
-        public DialogDockingOptions DockingOptions;
-        public int HelpId;
     }
 
     public static class DialogRegistry
@@ -63,7 +60,7 @@ namespace Quadato.ObsaDex.WPF
 
         public DialogBarFactory(string strName, Type type, DialogDockingOptions options, int nHelpId)
         {
-            DialogRegistry.Register(new DialogRegistration { Name = strName, Type = type, IsBar = true, DockingOptions = options, HelpId = nHelpId });
+            DialogRegistry.Register(new DialogRegistration { Name = strName, Type = type });
         }
     }
 
@@ -74,7 +71,7 @@ namespace Quadato.ObsaDex.WPF
 
         public DialogFactory(string strName, Type type, int nHelpId)
         {
-            DialogRegistry.Register(new DialogRegistration { Name = strName, Type = type, HelpId = nHelpId });
+            DialogRegistry.Register(new DialogRegistration { Name = strName, Type = type });
         }
 
         public DialogFactory(string strName, object instance)

@@ -117,7 +117,6 @@ namespace Eplan.Redlining
 
         public static void SetImageFileName(Image image, string fileName)
         {
-            image.FileName = fileName;
         }
 
         private static Page GetPage(uint databaseId, string pageName)
