@@ -24,9 +24,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using LocalHttpServer;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SharpCompress.Archives.SevenZip;
@@ -42,33 +42,19 @@ namespace CPMSServer
         [JsonIgnore] public readonly List<string> Entities = new List<string>();
     }
 
-    public class PartsServer : IDisposable
+    public class PartsServer : LocalServer
     {
-        private readonly HttpListener m_listener = new HttpListener();
         private readonly string m_folder;
         private readonly string m_token;
         private readonly string m_blobToken = "sig=" + Guid.NewGuid().ToString("N");
         private readonly Dictionary<string, CollectionData> m_collections = new Dictionary<string, CollectionData>();
         private readonly Dictionary<string, MemoryStream> m_blobs = new Dictionary<string, MemoryStream>();
 
-        public PartsServer(string folder, string token, int port = 0)
+        public PartsServer(string folder, string token, int port = 0) : base(port)
         {
             m_folder = folder;
             m_token = token;
-            if (port == 0)
-            {
-                var tcp = new TcpListener(IPAddress.Loopback, 0);
-                tcp.Start();
-                port = ((IPEndPoint)tcp.LocalEndpoint).Port;
-                tcp.Stop();
-            }
-            BaseUrl = "http://127.0.0.1:" + port + "/";
-            m_listener.Prefixes.Add(BaseUrl);
-            m_listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
         }
-
-        public string BaseUrl { get; private set; }
 
         public CollectionData[] Collections { get { lock (m_collections) return m_collections.Values.ToArray(); } }
 
@@ -83,15 +69,9 @@ namespace CPMSServer
             }
         }
 
-        private void Serve()
+        protected override void Serve(HttpListenerContext context)
         {
-            while (m_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = m_listener.GetContext(); }
-                catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(_ => Answer(context));
-            }
+            ThreadPool.QueueUserWorkItem(_ => Answer(context));
         }
 
         private void Answer(HttpListenerContext context)
@@ -206,11 +186,6 @@ namespace CPMSServer
                 collection.LastModifiedDate = DateTime.UtcNow;
             }
             return new { ErrorMessage = "", createdParts = parts.Length, createdElements = files.Length };
-        }
-
-        public void Dispose()
-        {
-            m_listener.Close();
         }
     }
 }

@@ -11,15 +11,15 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using LocalHttpServer;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace CloudPortalServer
 {
-    public class PortalServer : IDisposable
+    public class PortalServer : LocalServer
     {
         public class App
         {
@@ -27,7 +27,6 @@ namespace CloudPortalServer
             public int minBuildNr, instCount;
         }
 
-        private readonly HttpListener _listener = new HttpListener();
         private int _nextItemId = 1;
 
         /// <summary>Part number → part id.</summary>
@@ -35,23 +34,11 @@ namespace CloudPortalServer
         public List<App> Apps { get; } = new List<App>();
         /// <summary>Bearer token → basket items (item id, part id).</summary>
         public Dictionary<string, List<KeyValuePair<string, string>>> Baskets { get; } = new Dictionary<string, List<KeyValuePair<string, string>>>();
-        public string BaseUrl { get; }
         public string ApiUrl => BaseUrl + "api/";
         public string AppsUrl => BaseUrl + "apps";
 
-        public PortalServer(int port = 0)
+        public PortalServer(int port = 0) : base(port)
         {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            BaseUrl = $"http://127.0.0.1:{port}/";
-            _listener.Prefixes.Add(BaseUrl);
-            _listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
         }
 
         public static void Main(string[] args)
@@ -64,31 +51,19 @@ namespace CloudPortalServer
             Thread.Sleep(Timeout.Infinite);
         }
 
-        private void Serve()
+        protected override void Serve(HttpListenerContext context)
         {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                int status;
-                string answer;
-                lock (Parts)
-                    (status, answer) = Answer(context.Request, body);
-                byte[] bytes = Encoding.UTF8.GetBytes(answer ?? string.Empty);
-                context.Response.StatusCode = status;
-                context.Response.ContentType = "application/vnd.api+json";
-                if (answer != null)
-                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
+            string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+            int status;
+            string answer;
+            lock (Parts)
+                (status, answer) = Answer(context.Request, body);
+            byte[] bytes = Encoding.UTF8.GetBytes(answer ?? string.Empty);
+            context.Response.StatusCode = status;
+            context.Response.ContentType = "application/vnd.api+json";
+            if (answer != null)
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
         }
 
         private static (int, string) Error(int status, string title)
@@ -151,11 +126,6 @@ namespace CloudPortalServer
                 default:
                     return Error(405, "Method not allowed");
             }
-        }
-
-        public void Dispose()
-        {
-            _listener.Close();
         }
     }
 }

@@ -19,16 +19,15 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Web;
+using LocalHttpServer;
 
 namespace DataPortalServer
 {
-    public class PortalServer : IDisposable
+    public class PortalServer : LocalServer
     {
-        private readonly HttpListener m_listener = new HttpListener();
         private readonly string m_folder;
         private readonly Dictionary<string, string> m_users = new Dictionary<string, string>();
         private readonly Dictionary<string, bool> m_sessions = new Dictionary<string, bool>();
@@ -37,27 +36,14 @@ namespace DataPortalServer
         /// <summary>The actions received, in order ("action type").</summary>
         public readonly List<string> Requests = new List<string>();
 
-        public PortalServer(string folder, int port = 0)
+        public PortalServer(string folder, int port = 0) : base(port)
         {
             m_folder = folder;
             string users = Path.Combine(folder, "users.txt");
             if (File.Exists(users))
                 foreach (string[] pair in File.ReadAllLines(users).Select(l => l.Split('\t')).Where(p => p.Length == 2))
                     m_users[pair[0]] = pair[1];
-            if (port == 0)
-            {
-                var tcp = new TcpListener(IPAddress.Loopback, 0);
-                tcp.Start();
-                port = ((IPEndPoint)tcp.LocalEndpoint).Port;
-                tcp.Stop();
-            }
-            BaseUrl = "http://127.0.0.1:" + port + "/";
-            m_listener.Prefixes.Add(BaseUrl);
-            m_listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
         }
-
-        public string BaseUrl { get; private set; }
 
         /// <summary>The bodies uploaded in a session.</summary>
         public List<string> Uploads(string session)
@@ -66,16 +52,10 @@ namespace DataPortalServer
                 return m_uploads.TryGetValue(session, out List<string> uploads) ? uploads.ToList() : new List<string>();
         }
 
-        private void Serve()
+        protected override void Serve(HttpListenerContext ctx)
         {
-            while (m_listener.IsListening)
-            {
-                HttpListenerContext ctx;
-                try { ctx = m_listener.GetContext(); }
-                catch (Exception) { return; }
-                try { Answer(ctx); }
-                catch (Exception e) { Write(ctx.Response, 500, e.Message); }
-            }
+            try { Answer(ctx); }
+            catch (Exception e) { Write(ctx.Response, 500, e.Message); }
         }
 
         private void Answer(HttpListenerContext ctx)
@@ -198,11 +178,6 @@ namespace DataPortalServer
             response.ContentLength64 = data.Length;
             response.OutputStream.Write(data, 0, data.Length);
             response.OutputStream.Close();
-        }
-
-        public void Dispose()
-        {
-            m_listener.Close();
         }
 
         public static void Main(string[] args)

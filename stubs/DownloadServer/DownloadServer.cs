@@ -9,66 +9,36 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
+using LocalHttpServer;
 
 namespace DownloadServer
 {
-    public class PackageServer : IDisposable
+    public class PackageServer : LocalServer
     {
-        private readonly HttpListener m_listener = new HttpListener();
         private readonly string m_sFolder;
 
-        public PackageServer(string sFolder, int iPort = 0)
+        public PackageServer(string sFolder, int iPort = 0) : base(iPort)
         {
             m_sFolder = sFolder;
-            if (iPort == 0)
-            {
-                TcpListener tcp = new TcpListener(IPAddress.Loopback, 0);
-                tcp.Start();
-                iPort = ((IPEndPoint)tcp.LocalEndpoint).Port;
-                tcp.Stop();
-            }
-            Url = string.Format("http://127.0.0.1:{0}/", iPort);
-            m_listener.Prefixes.Add(Url);
-            m_listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
         }
 
-        public string Url { get; private set; }
+        public string Url => BaseUrl;
 
-        private void Serve()
+        protected override void Serve(HttpListenerContext context)
         {
-            while (m_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = m_listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                string sName = Uri.UnescapeDataString(context.Request.Url.AbsolutePath.TrimStart('/'));
-                string sFile = Path.Combine(m_sFolder, sName);
-                byte[] baBody = null;
-                if (sName.EndsWith("packages.txt"))
-                    baBody = Encoding.UTF8.GetBytes(string.Join("\n", Directory.GetFiles(m_sFolder, "*.xml").Select(s => Uri.EscapeDataString(Path.GetFileName(s)))));
-                else if (sName.Length > 0 && File.Exists(sFile))
-                    baBody = File.ReadAllBytes(sFile);
-                context.Response.StatusCode = baBody == null ? 404 : 200;
-                context.Response.ContentLength64 = baBody == null ? 0 : baBody.Length;
-                if (baBody != null && context.Request.HttpMethod != "HEAD")
-                    context.Response.OutputStream.Write(baBody, 0, baBody.Length);
-                context.Response.Close();
-            }
-        }
-
-        public void Dispose()
-        {
-            m_listener.Close();
+            string sName = Uri.UnescapeDataString(context.Request.Url.AbsolutePath.TrimStart('/'));
+            string sFile = Path.Combine(m_sFolder, sName);
+            byte[] baBody = null;
+            if (sName.EndsWith("packages.txt"))
+                baBody = Encoding.UTF8.GetBytes(string.Join("\n", Directory.GetFiles(m_sFolder, "*.xml").Select(s => Uri.EscapeDataString(Path.GetFileName(s)))));
+            else if (sName.Length > 0 && File.Exists(sFile))
+                baBody = File.ReadAllBytes(sFile);
+            context.Response.StatusCode = baBody == null ? 404 : 200;
+            context.Response.ContentLength64 = baBody == null ? 0 : baBody.Length;
+            if (baBody != null && context.Request.HttpMethod != "HEAD")
+                context.Response.OutputStream.Write(baBody, 0, baBody.Length);
+            context.Response.Close();
         }
 
         static void Main(string[] args)

@@ -17,14 +17,14 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using LocalHttpServer;
 using Newtonsoft.Json;
 
 namespace EManageServer
 {
-    public class ManagementServer : IDisposable
+    public class ManagementServer : LocalServer
     {
         public class Entity { public string id; public string name; }
 
@@ -35,9 +35,7 @@ namespace EManageServer
             [JsonIgnore] public byte[] Data;
         }
 
-        private readonly HttpListener m_listener = new HttpListener();
-
-        public string Url { get; private set; }
+        public string Url => BaseUrl;
         public string Token { get; set; } = "token";
         public Dictionary<string, byte[]> ProjectFiles { get; } = new Dictionary<string, byte[]>();
         public List<Entity> Entities { get; } = new List<Entity>();
@@ -46,27 +44,9 @@ namespace EManageServer
         /// <summary>"METHOD path?query" of each request, in order.</summary>
         public List<string> Requests { get; } = new List<string>();
 
-        public ManagementServer()
+        protected override void Serve(HttpListenerContext context)
         {
-            var tcp = new TcpListener(IPAddress.Loopback, 0);
-            tcp.Start();
-            int port = ((IPEndPoint)tcp.LocalEndpoint).Port;
-            tcp.Stop();
-            Url = "http://127.0.0.1:" + port + "/";
-            m_listener.Prefixes.Add(Url);
-            m_listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
-        }
-
-        private void Serve()
-        {
-            while (m_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = m_listener.GetContext(); }
-                catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(_ => Answer(context));
-            }
+            ThreadPool.QueueUserWorkItem(_ => Answer(context));
         }
 
         private void Answer(HttpListenerContext context)
@@ -183,11 +163,6 @@ namespace EManageServer
             var content = new StreamContent(request.InputStream);
             content.Headers.TryAddWithoutValidation("Content-Type", request.ContentType);
             return content.ReadAsMultipartAsync().Result.Contents.ToList();
-        }
-
-        public void Dispose()
-        {
-            m_listener.Close();
         }
     }
 }

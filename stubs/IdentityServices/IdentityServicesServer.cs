@@ -2,19 +2,18 @@
 // service (check_availability, /api/{version}/ServiceEndPoints), the management service (user information
 // and organization of a user it holds) and the identity service's token endpoint (refresh token grant for
 // a user it holds). It answers from the users added to Users.
+using LocalHttpServer;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 
 namespace IdentityServices
 {
-    public class IdentityServicesServer : IDisposable
+    public class IdentityServicesServer : LocalServer
     {
         public class User
         {
@@ -26,46 +25,20 @@ namespace IdentityServices
             public string RefreshToken { get; set; }
         }
 
-        private readonly HttpListener _listener = new HttpListener();
-
         public List<User> Users { get; } = new List<User>();
         public string ApiVersion { get; set; } = "v1";
-        public string BaseUrl { get; }
         public string ConfigurationServiceUrl => BaseUrl + "configuration/";
         public string ManagementServiceUrl => BaseUrl + "management/";
         public string IdentityServiceUrl => BaseUrl + "identity/";
 
-        public IdentityServicesServer()
+        protected override void Serve(HttpListenerContext context)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            BaseUrl = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-            probe.Stop();
-            _listener.Prefixes.Add(BaseUrl);
-            _listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
-        }
-
-        private void Serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                var (status, body) = Answer(context.Request);
-                byte[] bytes = Encoding.UTF8.GetBytes(body);
-                context.Response.StatusCode = status;
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
+            var (status, body) = Answer(context.Request);
+            byte[] bytes = Encoding.UTF8.GetBytes(body);
+            context.Response.StatusCode = status;
+            context.Response.ContentType = "application/json";
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
         }
 
         private (int, string) Answer(HttpListenerRequest request)
@@ -107,11 +80,6 @@ namespace IdentityServices
                 }
             }
             return (bearer || parts[0] != "management" ? 404 : 401, "{}");
-        }
-
-        public void Dispose()
-        {
-            _listener.Close();
         }
     }
 }

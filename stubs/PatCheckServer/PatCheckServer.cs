@@ -5,43 +5,28 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Threading;
+using LocalHttpServer;
 
 namespace Quadato.PatCheckServer
 {
-    public class Server : IDisposable
+    public class Server : LocalServer
     {
-        private readonly HttpListener m_listener = new HttpListener();
         private readonly string[] m_tokens;
 
-        public Server(int port, params string[] tokens)
+        public Server(int port, params string[] tokens) : base(port)
         {
             m_tokens = tokens;
-            Url = "http://127.0.0.1:" + port + "/api/checkPAT";
-            m_listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            m_listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
         }
 
-        public string Url { get; private set; }
+        public string Url => BaseUrl + "api/checkPAT";
 
-        private void Serve()
+        protected override void Serve(HttpListenerContext context)
         {
-            while (m_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = m_listener.GetContext(); }
-                catch (Exception) { return; }
-                string authorization = context.Request.Headers["Authorization"] ?? "";
-                bool known = context.Request.HttpMethod == "GET" && context.Request.Url.AbsolutePath == "/api/checkPAT"
-                    && m_tokens.Any(t => authorization == "Bearer " + t);
-                context.Response.StatusCode = known ? 200 : context.Request.Url.AbsolutePath == "/api/checkPAT" ? 401 : 404;
-                context.Response.Close();
-            }
-        }
-
-        public void Dispose()
-        {
-            m_listener.Close();
+            string authorization = context.Request.Headers["Authorization"] ?? "";
+            bool known = context.Request.HttpMethod == "GET" && context.Request.Url.AbsolutePath == "/api/checkPAT"
+                && m_tokens.Any(t => authorization == "Bearer " + t);
+            context.Response.StatusCode = known ? 200 : context.Request.Url.AbsolutePath == "/api/checkPAT" ? 401 : 404;
+            context.Response.Close();
         }
 
         public static void Main(string[] args)
