@@ -104,6 +104,28 @@ namespace Quadato.ObsaDex.WebView2WebControl
             m_listOnAddressChanged.Add(oOnAddressChanged);
         }
 
+        /// <summary>
+        /// Fires when the address (Source) changes: sets the apps caption and runs the registered actions.
+        /// </summary>
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            if (e.Property != SourceProperty)
+                return;
+
+            string oldValue = (e.OldValue as Uri)?.ToString();
+            string newValue = (e.NewValue as Uri)?.ToString();
+            if (null != oldValue && oldValue != newValue)
+            {
+                SetAppsCaption(newValue);
+            }
+
+            foreach (var oOnAddressChangedAction in m_listOnAddressChanged)
+            {
+                oOnAddressChangedAction.Invoke(oldValue, ref newValue);
+            }
+        }
+
         #endregion
         #endregion
 
