@@ -1,7 +1,7 @@
 /*
  * Stand-in for the Windows directory object picker (a COM dialog wrapped by a third-party library
  * that is not served here), with the members 024 SybeNix's AddServiceWindow calls. There is no
- * directory here to pick from: ShowDialog picks nothing and leaves SelectedObjects empty.
+ * directory here to pick from: ShowDialog picks the account that runs the program.
  */
 using System;
 using System.Collections.Generic;
@@ -64,12 +64,12 @@ namespace SybeNix
         }
 
         /// <summary>
-        /// False: nothing was picked.
+        /// Picks the account that runs the program: its name and UPN user@domain (the window shows DOMAIN\user).
         /// </summary>
         public bool ShowDialog()
         {
-            SelectedObjects = new DirectoryObject[0];
-            return false;
+            SelectedObjects = new[] { new DirectoryObject { Name = Environment.UserName, Upn = Environment.UserName + "@" + Environment.UserDomainName } };
+            return true;
         }
     }
 

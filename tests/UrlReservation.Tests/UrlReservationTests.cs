@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Linq;
 using System.Security.Principal;
 using EUrlApi;
 using SybeNix;
@@ -34,18 +37,33 @@ public class UrlReservationTests
         Assert.True(data.allValid());
     }
 
-    // The reservation store and account lookup are Windows calls; here they fail, so the
-    // EUrlException tells which reservation and user Save went to write or delete.
+    // The reservation store and account look-up are the stand-in stubs/HttpApiNative, on the files
+    // named by URLACL_FILE and LSA_ACCOUNTS_FILE; a URL the store lacks can't be deleted.
     [Fact]
-    public void SaveWritesAnAddedReservationWithItsUsers()
+    public void SaveWritesAddedChangedAndRemovedReservations()
     {
-        var data = new UrlDataCollection { Entry(true, 80, "Everyone") };
-        data.Add(Entry(false, 8080, "Everyone"));
+        string store = Path.GetTempFileName(), accounts = Path.GetTempFileName();
+        File.WriteAllText(store, "http://+:80/QuadatoWeb/\tD:(A;;GX;;;S-1-1-0)\nhttp://+:81/Other/\tD:(A;;GX;;;S-1-5-21-1-2-3-1001)\n");
+        File.WriteAllText(accounts, "HOST\\anna\tS-1-5-21-1-2-3-1001\nHOST\\ben\tS-1-5-21-1-2-3-1002\n");
+        Environment.SetEnvironmentVariable("URLACL_FILE", store);
+        Environment.SetEnvironmentVariable("LSA_ACCOUNTS_FILE", accounts);
+        Func<UrlDataCollection> load = () => { var loaded = new UrlDataCollection(); loaded.Load(); return loaded; };
+        Func<UrlDataCollection, string[]> show = data => data.Select(urlData => urlData.URL + " " + string.Join(" ", urlData.Users.Select(user => user.Name))).ToArray();
 
-        var exc = Assert.Throws<EUrlException>(() => data.Save());
+        var data = load();
+        Assert.Equal(new[] { "http://+:80/QuadatoWeb/ Everyone", "http://+:81/Other/ S-1-5-21-1-2-3-1001" }, show(data));
+        data.RemoveAt(0);
+        data[0].Port = 82;
+        var added = Entry(false, 8080, "host\\anna");
+        added.Users.Add(new User("HOST\\ben"));
+        data.Add(added);
+        data.Save();
 
-        Assert.Equal("http://+:8080/QuadatoWeb/", exc.Url);
-        Assert.Equal("Everyone", exc.User);
+        Assert.Equal(new[] { "http://+:82/Other/ S-1-5-21-1-2-3-1001", "http://+:8080/QuadatoWeb/ S-1-5-21-1-2-3-1001 S-1-5-21-1-2-3-1002" }, show(load()));
+        var exc = Assert.Throws<EUrlException>(() => new UrlDataCollection { Entry(false, 8080, "HOST\\ben") }.Save());
+        Assert.Equal(("http://+:8080/QuadatoWeb/", ""), (exc.Url, exc.User));
+        exc = Assert.Throws<EUrlException>(() => new UrlDataCollection { Entry(false, 9090, "HOST\\carl") }.Save());
+        Assert.Equal(("http://+:9090/QuadatoWeb/", "HOST\\carl"), (exc.Url, exc.User));
     }
 
     [Fact]
