@@ -1,6 +1,6 @@
 /*
  * Stand-in for the parts data portal, which cannot be reached here: answers "/portal.php" over HTTP on 127.0.0.1,
- * switching on the parameter "action" (query or form):
+ * switching on the parameter "action" (query, urlencoded or multipart form):
  *   getversion          -> a new session, cookie PHPSESSID; body: the portal's version document
  *   user-clientlogin    -> cookie result=true when user/password match a user it holds (users.txt: user TAB password),
  *                          else result=false; the session is then logged in or not
@@ -9,8 +9,8 @@
  *   item-get            -> for a logged-in session: type=manifest: "<folder>/manifests/<locator>", other types:
  *                          "<folder>/items/<locator>"; else an <indoc><message type="error"> document
  *   basket-deleteAll    -> empties the session's basket
- *   part-setlocalparts, part-setdifferences, rittalthermselector-put -> holds the uploaded body for the session (Uploads);
- *                          part-listlocalparts lists them
+ *   part-setlocalparts, part-setdifferences, rittalthermselector-put -> holds the uploaded body (of a multipart upload:
+ *                          its file, one char a byte) for the session (Uploads); part-listlocalparts lists them
  * Run: mono DataPortalServer.exe <folder> [port]; the base URL setting is then http://127.0.0.1:<port>/
  */
 using System;
@@ -20,6 +20,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Web;
 using LocalHttpServer;
@@ -60,14 +61,31 @@ namespace DataPortalServer
 
         private void Answer(HttpListenerContext ctx)
         {
-            string body;
-            using (var reader = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
-                body = reader.ReadToEnd();
+            byte[] data;
+            using (var memory = new MemoryStream())
+            {
+                ctx.Request.InputStream.CopyTo(memory);
+                data = memory.ToArray();
+            }
+            string body = Encoding.UTF8.GetString(data), contentType = ctx.Request.ContentType ?? "";
             // as PHP's request variables: a form field wins over the query's, the last of repeated names wins
             var query = new Dictionary<string, string>();
             var sources = new List<NameValueCollection> { HttpUtility.ParseQueryString(ctx.Request.Url.Query) };
-            if ((ctx.Request.ContentType ?? "").StartsWith("application/x-www-form-urlencoded"))
+            if (contentType.StartsWith("application/x-www-form-urlencoded"))
                 sources.Add(HttpUtility.ParseQueryString(body));
+            if (contentType.StartsWith("multipart/form-data"))
+            {
+                // fields as form variables; the body held for an upload is then the file's (Latin-1: one char a byte)
+                var form = new NameValueCollection();
+                string boundary = "--" + contentType.Substring(contentType.IndexOf("boundary=") + 9);
+                foreach (string part in Encoding.GetEncoding("iso-8859-1").GetString(data).Split(new[] { boundary }, StringSplitOptions.None))
+                {
+                    Match field = Regex.Match(part, "^\r?\nContent-Disposition: form-data; name=\"([^\"]*)\"(; filename=)?.*?\r?\n\r?\n(.*?)\r?\n\\z", RegexOptions.Singleline);
+                    if (field.Groups[2].Success) body = field.Groups[3].Value;
+                    else if (field.Success) form.Add(field.Groups[1].Value, field.Groups[3].Value);
+                }
+                sources.Add(form);
+            }
             foreach (NameValueCollection source in sources)
                 foreach (string key in source.AllKeys.Where(k => k != null))
                     query[key] = source.GetValues(key).Last();

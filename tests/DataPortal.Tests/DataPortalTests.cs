@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -76,6 +77,14 @@ namespace DataPortal.Tests
             Run("StartEDataPartSelection /Modus:Selection");
         }
 
+        /// <summary>The local parts database holds P1 with that unique id.</summary>
+        public void LocalPart(string uniqueId)
+        {
+            string file = Path.Combine(Root, "local.part.xml");
+            File.WriteAllText(file, "<partsmanagement><part P_ARTICLE_PARTNR=\"P1\" P_ARTICLE_UNIQUEID=\"" + uniqueId + "\"/></partsmanagement>");
+            new MDPartsManagement().ImportParts(file, "", MDPartsManagement.ImportMode.CreateNewOrUpdate, false, MDPartsManagement.ImportIdentifier.UniqueID, "");
+        }
+
         public void Dispose()
         {
             Runner.Exit();
@@ -136,6 +145,48 @@ namespace DataPortal.Tests
             Assert.True(File.Exists(partXml), partXml);
             var search = new MDPartsDatabaseItemPropertyList { ARTICLE_PARTNR = "P1" };
             Assert.Equal("U1", new MDPartsManagement().OpenDatabase().GetParts(search).Single().Properties.ARTICLE_UNIQUEID);
+        }
+
+        [Fact]
+        public void UploadFileActionStoresTheFileOnThePortal()
+        {
+            f.Login("secret");
+            string json = Path.Combine(f.Root, "parts.json");
+            File.WriteAllText(json, "[{\"partnr\":\"P1\"}]");
+
+            Assert.Contains("EDataUploadFileAction -> True", f.Run("EDataUploadFileAction /FILEPATH:" + json));
+
+            Assert.Equal("[{\"partnr\":\"P1\"}]", f.Server.Uploads(PortalLogin.getSessionId()).Last());
+        }
+
+        [Fact]
+        public void LocalPartCheckUploadsTheChecksumListAndStoresTheDataVersion()
+        {
+            string call = "EDataActionEqXHandler_api-startlocalpartcheck /Link:" + f.Server.BaseUrl + "portal.php?action=api-startlocalpartcheck&ldv=";
+            f.LocalPart("U1");
+            f.Login("wrong");
+            f.Run(call + "41");
+            Assert.Empty(f.Server.Uploads(PortalLogin.getSessionId()));     // refused: the session is not logged in
+
+            f.Login("secret");
+            f.Run(call + "42");
+
+            string zip = Path.Combine(f.Root, "ldv.zip"), folder = Path.Combine(f.Root, "ldv");
+            File.WriteAllBytes(zip, Encoding.GetEncoding("iso-8859-1").GetBytes(f.Server.Uploads(PortalLogin.getSessionId()).Last()));
+            ZipFile.ExtractToDirectory(zip, folder);
+            Assert.Contains("P_ARTICLE_PARTNR=\"P1\"", File.ReadAllText(Path.Combine(folder, "parts.xml")));
+            Assert.Equal("42", new Settings().GetStringSetting("USER.QuariLio.EData.EdpDataVersion", 0));
+        }
+
+        [Fact]
+        public void ShowDiffsHandsTheComparisonToThePageScript()
+        {
+            f.Login("secret");
+            f.LocalPart("U0");
+
+            f.Run("EDataActionEqXHandler_api-showdiffs /Link:" + f.Server.BaseUrl + "portal.php?action=api-showdiffs&manifest=m1&partnr=P1&p8partnr=P1&PHPSESSID=" + PortalLogin.getSessionId());
+
+            Assert.Equal("EDPWebViewBarCallJSAction JSCODE=showPartComparsion(JSON.stringify({\"P_ARTICLE_UNIQUEID\":[\"U0\",\"U1\"]}), 'P1');", HostAction.Log.Last());
         }
 
         [Fact]

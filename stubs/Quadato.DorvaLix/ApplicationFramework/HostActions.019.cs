@@ -4,9 +4,16 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Runtime.Serialization.Json;
+using System.Security.Cryptography;
+using System.Text;
+using System.Xml;
+using System.Xml.Linq;
 using Quadato.DorvaLix.Base;
 using Quadato.DorvaLix.DataModel;
+using Quadato.DorvaLix.MasterData;
 
 namespace Quadato.DorvaLix.ApplicationFramework
 {
@@ -75,7 +82,8 @@ namespace Quadato.DorvaLix.ApplicationFramework
 
     class XEsSettingsMasterDlgAction : HostAction { }
 
-    /// <summary>The local data-portal data version (setting USER.QuariLio.EData.EdpDataVersion): action=GetEdpDataVersion / SetEdpDataVersion.</summary>
+    /// <summary>The local data-portal data version (setting USER.QuariLio.EData.EdpDataVersion): action=GetEdpDataVersion / SetEdpDataVersion;
+    /// action=CreateChecksumList writes the zip "filename" holding parts.xml: each part of the parts database with an MD5 of its properties.</summary>
     class EDPUtilityAction : HostAction
     {
         private const string SETTING = "USER.QuariLio.EData.EdpDataVersion";
@@ -84,6 +92,15 @@ namespace Quadato.DorvaLix.ApplicationFramework
         {
             switch (Get(ctx, "action"))
             {
+                case "CreateChecksumList":
+                    var list = new XElement("parts", new MDPartsDatabase().Parts.Select(p => new XElement("part", new XAttribute("P_ARTICLE_PARTNR", p.PartNr),
+                        new XAttribute("checksum", string.Concat(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(p.PartNr + "\t" + p.Properties.ARTICLE_UNIQUEID)).Select(b => b.ToString("x2")))))));
+                    string staging = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+                    Directory.CreateDirectory(staging);
+                    list.Save(Path.Combine(staging, "parts.xml"));
+                    ZipFile.CreateFromDirectory(staging, Get(ctx, "filename"));
+                    Directory.Delete(staging, true);
+                    return true;
                 case "GetEdpDataVersion":
                     ctx.AddParameter("EdpDataVersion", new Settings().GetStringSetting(SETTING, 0));
                     ctx.AddParameter("readonly", "0");
@@ -94,6 +111,30 @@ namespace Quadato.DorvaLix.ApplicationFramework
                 default:
                     return false;
             }
+        }
+    }
+
+    /// <summary>Compares the part of the part XML "EDPFileIn" with the part of that number in the parts database: writes each differing
+    /// attribute as JSON {"P_ARTICLE_X":[local value, file's value]} to "EDPFileOut" (a part not in the database: every attribute).</summary>
+    class XPamCompareLocalWithEDPDataAction : HostAction
+    {
+        protected override bool Run(ActionCallingContext ctx)
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml(File.ReadAllText(Get(ctx, "EDPFileIn")));
+            var edp = (XmlElement)doc.SelectSingleNode("//partsmanagement/part");
+            MDPart part = new MDPartsDatabase().GetPart(edp.GetAttribute("P_ARTICLE_PARTNR"));
+            var diffs = new Dictionary<string, string[]>();
+            foreach (XmlAttribute attribute in edp.Attributes)
+            {
+                string local = part == null ? null : attribute.Name == "P_ARTICLE_PARTNR" ? part.PartNr
+                    : typeof(MDPartsDatabaseItemPropertyList).GetProperty(attribute.Name.Substring(2))?.GetValue(part.Properties) as string;
+                if (local != attribute.Value)
+                    diffs[attribute.Name] = new[] { local, attribute.Value };
+            }
+            using (FileStream output = File.Create(Get(ctx, "EDPFileOut")))
+                new DataContractJsonSerializer(diffs.GetType(), new DataContractJsonSerializerSettings { UseSimpleDictionaryFormat = true }).WriteObject(output, diffs);
+            return true;
         }
     }
 

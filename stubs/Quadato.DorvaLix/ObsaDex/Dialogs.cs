@@ -190,12 +190,13 @@ namespace Quadato.ObsaDex.WPF
             return StartDialogModal(strName, new Context());
         }
 
-        /// <summary>Opens the dialog named by the parameter "DialogName", handing it the other parameters and taking back its own.</summary>
+        /// <summary>Opens the dialog named by the parameter "DialogName", handing it the other parameters and the caller's block and taking back its own.</summary>
         public bool DoModal(ActionCallingContext ctx)
         {
             string strName = "";
             ctx.GetParameter("DialogName", ref strName);
             var context = new Context();
+            context.SetContextParameter(ctx.GetContextParameter());
             foreach (string name in ctx.GetParameters())
             {
                 string value = "";
