@@ -24,7 +24,7 @@ namespace Quadato.IxmeZo.EC
                 httpWebRequest.Timeout = 10 * 1000; //Timeout after 10 seconds
                 httpWebRequest.Headers[HttpRequestHeader.Authorization] = "Bearer " + pat;
             
-                var response = GetWebResponse(httpWebRequest) as HttpWebResponse;
+                using var response = GetWebResponse(httpWebRequest) as HttpWebResponse;
                 if (response == null)
                 {
                     return false;

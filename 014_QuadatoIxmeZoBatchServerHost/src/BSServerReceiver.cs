@@ -90,6 +90,12 @@ namespace Quadato.IxmeZo.BatchServerHost
                 m_bShutdown = true;
         }
 
+        public void ServerStarted()
+        {
+            lock (m_Sync)
+                m_bShutdown = false;
+        }
+
         public void ReceiveJobFileServerPath(string strJobFileServerPath)
         {
             JobFileServerPath = strJobFileServerPath;

@@ -57,6 +57,7 @@ namespace Quadato.IxmeZo.BatchServerHost
 
                         if (m_ServiceInstance != null)
                         {
+                            BSServerReceiver.getInstance().ServerStarted();
                             IServerReceiver receiver = BSServerReceiver.getInstance();
                             if (receiver != null)
                             {

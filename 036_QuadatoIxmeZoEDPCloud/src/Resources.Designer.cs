@@ -303,7 +303,7 @@ namespace Quadato.IxmeZo.EDPCloud {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to the cloud portal name.
+        ///   Looks up a localized string similar to Error from the cloud portal: {0}.
         /// </summary>
         internal static string IDS_ERR_FROM_DATA_PORTAL {
             get {

@@ -176,6 +176,7 @@ namespace EC.Tests
                 new Settings().SetStringSetting("USER.Eplan@IxmeZo@EC.PATCheckURL", server.Url, 0);
                 Assert.True(PatCheck.CheckPat("token-1"));
                 Assert.False(PatCheck.CheckPat("wrong"));
+                Assert.True(PatCheck.CheckPat("token-1") && PatCheck.CheckPat("token-1"));   // each answer is closed
                 new Settings().SetStringSetting("USER.Eplan@IxmeZo@EC.PATCheckURL", server.Url.Replace("checkPAT", "other"), 0);
                 Assert.False(PatCheck.CheckPat("token-1"));
             }

@@ -30,7 +30,7 @@ namespace Host.Tests
         }
 
         [Fact]
-        public void RunnerStartsServerThatAnswersAJobAndStops()
+        public void RunnerStartsServerThatAnswersAJobAndStopsAndARestartTakesJobsAfterAShutdown()
         {
             var output = new StringWriter();
             var runner = new Runner(output);
@@ -67,10 +67,19 @@ namespace Host.Tests
             Assert.Equal(BSJobState.Failed, last.State);
             Assert.Contains("NoSuchAction", last.ResponseMessage);
 
+            service.ServerShutdown();
+            Assert.Equal(BSServerState.Ready, service.GetStatus());
             Assert.True(runner.Run("HostEplanBatchServerAction /command:stop"));
             Assert.True(dispatcher.Stops.TryTake(out _, 20000));
             Assert.Equal(EplApplication.QuietModes.None, new EplApplication().QuietMode);
             Assert.False(runner.Run("HostEplanBatchServerAction"));        // no command: nothing to do
+            Assert.True(runner.Run("HostEplanBatchServerAction /command:start /port:" + port));
+            service = factory.CreateChannel();
+            Assert.True(service.Connect());
+            service.SendJob(job.Job);
+            Assert.True(dispatcher.Responses.TryTake(out first, 20000));
+            Assert.True(dispatcher.Responses.TryTake(out last, 20000));
+            Assert.Equal(BSJobState.Processed, last.State);
             Assert.Contains("HostEplanBatchServerAction -> True", output.ToString());
             factory.Abort();
             runner.Exit();
