@@ -1,7 +1,7 @@
 // Stand-in for the host program (not the real platform): it loads the add-in assemblies named on its command line,
 // calls each IQuariLio's OnRegister/OnInit/OnInitGui, registers each IEplAction under the name its OnRegister gives,
 // runs the action calls that follow ("ActionName /name:value ..."), or reads them one per line from standard input,
-// prints each call's return value and the context's parameters, then calls OnExit.
+// prints each call's return value, the context's parameters and the strings the action handed back, then calls OnExit.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -84,7 +84,7 @@ namespace Quadato.HostRunner
             Call("onMainStart", () => new EventManager().Send("onMainStart", new EventParameterString()) >= 0);
         }
 
-        /// <summary>Runs one call "ActionName /name:value ..." and prints its result and the context's parameters.</summary>
+        /// <summary>Runs one call "ActionName /name:value ..." and prints its result, the context's parameters and strings.</summary>
         public bool Run(string commandLine)
         {
             var ctx = new ActionCallingContext();
@@ -107,6 +107,8 @@ namespace Quadato.HostRunner
                 ctx.GetParameter(parameter, ref value);
                 m_out.WriteLine("  " + parameter + " = " + value);
             }
+            foreach (string text in ctx.GetStrings())
+                m_out.WriteLine("  string: " + text);
             return result;
         }
 

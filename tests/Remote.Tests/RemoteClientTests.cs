@@ -12,13 +12,14 @@ using Xunit;
 
 namespace Remote.Tests
 {
-    /// <summary>An add-in action the runner loads from this assembly: adds /a and /b into "sum".</summary>
+    /// <summary>An add-in action the runner loads from this assembly: adds /A and /b into "sum" (038 sends the context's names
+    /// lower-cased; the action asks for "A").</summary>
     public class SumAction : IEplAction
     {
         public bool Execute(ActionCallingContext ctx)
         {
             string a = "", b = "";
-            if (!ctx.GetParameter("a", ref a) || !ctx.GetParameter("b", ref b))
+            if (!ctx.GetParameter("A", ref a) || !ctx.GetParameter("b", ref b))
                 return false;
             ctx.AddParameter("sum", (int.Parse(a) + int.Parse(b)).ToString());
             return true;

@@ -14,6 +14,7 @@ using Quadato.IdentityClient;
 using Quadato.IdentityClient.Common;
 using Quadato.ObsaDex.WebControl;
 using Quadato.ObsaDex.WebView2WebControl.Helper;
+using Quadato.QuariLio.EData;
 using Xunit;
 using Cookie = System.Net.Cookie;
 using WV2ActionExecutor = Quadato.ObsaDex.WebView2WebControl.HostObjects.ActionExecutor;
@@ -35,6 +36,16 @@ namespace WebControls.Tests
         }
         public bool OnRegister(ref string Name, ref int Ordinal) { Name = "WebPlacePart"; return true; }
         public void GetActionProperties(ref ActionProperties actionProperties) { }
+    }
+
+    /// <summary>The browser's side of a login: keeps the credentials it is given.</summary>
+    class AuthAnswer : IAuthCallback
+    {
+        public string Answer;
+        public bool IsDisposed { get; private set; }
+        public void Continue(string username, string password) { Answer = username + " " + password; }
+        public void Cancel() { }
+        public void Dispose() { IsDisposed = true; }
     }
 
     public class WebControlsTests
@@ -100,6 +111,20 @@ namespace WebControls.Tests
             EplWebControlInitializer.Shutdown();
             Assert.False(Cef.IsInitialized);
             Assert.Equal(new[] { "other" }, (await cookies.VisitAllCookiesAsync()).Select(c => c.Name));
+        }
+
+        [Fact]
+        public void ProxyLoginAnswersWithTheProxySetInTheDataPortalsDialog()
+        {
+            var settings = new Settings();
+            settings.SetStringSetting(SettingsPaths.SETTING_PROXYOPTION, "1", 0);     // 019's dialog: "Use proxy"
+            settings.SetStringSetting(SettingsPaths.SETTING_PROXYDOMAIN, "corp", 0);
+            settings.SetStringSetting(SettingsPaths.SETTING_PROXYUSER, "anna", 0);
+            SettingsPaths.ProxyPassword = "s3cret";
+            var answer = new AuthAnswer();
+
+            Assert.True(new WebControlRequestHandler().GetAuthCredentials(null, null, "http://example.org/", true, "proxy", 3128, "", "basic", answer));
+            Assert.Equal("corp\\anna s3cret", answer.Answer);
         }
 
         [Fact]

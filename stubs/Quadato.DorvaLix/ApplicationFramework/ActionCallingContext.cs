@@ -1,4 +1,6 @@
-// Host stand-in: the string parameters handed to an action (not the real platform).
+// Host stand-in: the string parameters handed to an action (names in any case, as on the host's command line) and the
+// strings an action hands back (not the real platform).
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -6,7 +8,8 @@ namespace Quadato.DorvaLix.ApplicationFramework
 {
     public partial class ActionCallingContext
     {
-        private readonly Dictionary<string, string> m_parameters = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> m_parameters = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private string[] m_strings = new string[0];
 
         /// <summary>Adds a parameter; a name already there is overwritten.</summary>
         public void AddParameter(string strName, string strValue)
@@ -36,6 +39,13 @@ namespace Quadato.DorvaLix.ApplicationFramework
 
         public void SetStrings(string[] strings)
         {
+            m_strings = strings;
+        }
+
+        /// <summary>The strings the action handed back with <see cref="SetStrings"/>.</summary>
+        public string[] GetStrings()
+        {
+            return m_strings;
         }
     }
 }

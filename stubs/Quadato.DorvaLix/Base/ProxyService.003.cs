@@ -5,7 +5,7 @@ namespace Quadato.DorvaLix.Base.Internal
 {
     public partial class ProxyService
     {
-        /// <summary>The proxy of the host's proxy settings (USER.Base.Proxy.*, see EProxyService); null: none.</summary>
+        /// <summary>The proxy of the host's proxy settings (see EProxyService); null: none.</summary>
         public static IWebProxy GetDefaultProxy()
         {
             EProxyInfo info = EProxyService.getProxySettings();

@@ -1,5 +1,5 @@
 // Host stand-in: the host's web proxy service (not the real platform). The default proxy comes from the host's
-// proxy settings (USER.Base.Proxy.*, see EProxyService); proxy scripts are not evaluated here.
+// proxy settings (see EProxyService); proxy scripts are not evaluated here.
 using System.Net;
 
 namespace Quadato.DorvaLix.Base.Internal

@@ -5,6 +5,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace Quadato.DorvaLix.Base
 {
@@ -101,7 +103,7 @@ namespace Quadato.DorvaLix.Base
         }
     }
 
-    /// <summary>The host's proxy settings (USER.Base.Proxy.*).</summary>
+    /// <summary>The host's proxy settings.</summary>
     public partial class EProxyInfo
     {
         public bool Active;
@@ -116,20 +118,25 @@ namespace Quadato.DorvaLix.Base
 
     public partial class EProxyService
     {
+        /// <summary>The proxy settings the data-portal add-in's proxy dialog writes (USER.QuariLio.EData.PROXY.*): OPTION 0 no proxy,
+        /// 1 a proxy, 2 the system's proxy; OPTIONSCRIPT 1: by the script SCRIPTADDRESS; PASSWORD protected for the user
+        /// (UTF-16, its setting name as entropy, Base64).</summary>
         public static EProxyInfo getProxySettings()
         {
-            var node = new SettingNode("USER.Base.Proxy");
+            var node = new SettingNode("USER.QuariLio.EData.PROXY");
+            string option = node.GetStringSetting("OPTION", 0), password = node.GetStringSetting("PASSWORD", 0);
             int port;
             return new EProxyInfo
             {
-                Active = node.GetBoolSetting("Active", 0),
-                UseSystemProxy = node.GetBoolSetting("UseSystemProxy", 0),
-                ProxyAddress = node.GetStringSetting("Address", 0),
-                ProxyPort = int.TryParse(node.GetStringSetting("Port", 0), out port) ? port : 0,
-                ProxyScriptAddress = node.GetStringSetting("ScriptAddress", 0),
-                Domain = node.GetStringSetting("Domain", 0),
-                User = node.GetStringSetting("User", 0),
-                Password = node.GetStringSetting("Password", 0),
+                Active = option == "1" || option == "2",
+                UseSystemProxy = option == "2",
+                ProxyAddress = node.GetStringSetting("ADDRESS", 0),
+                ProxyPort = int.TryParse(node.GetStringSetting("PORT", 0), out port) ? port : 0,
+                ProxyScriptAddress = node.GetStringSetting("OPTIONSCRIPT", 0) == "1" ? node.GetStringSetting("SCRIPTADDRESS", 0) : "",
+                Domain = node.GetStringSetting("DOMAIN", 0),
+                User = node.GetStringSetting("USER", 0),
+                Password = password.Length == 0 ? "" : Encoding.Unicode.GetString(ProtectedData.Unprotect(Convert.FromBase64String(password),
+                    Encoding.Unicode.GetBytes("USER.QuariLio.EData.PROXY.PASSWORD"), DataProtectionScope.CurrentUser)),
             };
         }
     }
