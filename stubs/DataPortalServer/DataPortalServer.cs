@@ -75,7 +75,8 @@ namespace DataPortalServer
                 sources.Add(HttpUtility.ParseQueryString(body));
             if (contentType.StartsWith("multipart/form-data"))
             {
-                // fields as form variables; the body held for an upload is then the file's (Latin-1: one char a byte)
+                // fields as form variables; the body held for an upload is then the file's (Latin-1: one char a byte).
+                // Read here, not by the framework's MIME reader: 019 ends its lines with Environment.NewLine, a bare LF under Mono.
                 var form = new NameValueCollection();
                 string boundary = "--" + contentType.Substring(contentType.IndexOf("boundary=") + 9);
                 foreach (string part in Encoding.GetEncoding("iso-8859-1").GetString(data).Split(new[] { boundary }, StringSplitOptions.None))

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -10,6 +11,8 @@ using LorroVo.Utils;
 using LorroVo.Utils.AsyncDownloader;
 using Quadato.DorvaLix.ApplicationFramework;
 using Quadato.DorvaLix.Base;
+using Quadato.DorvaLix.DataModel;
+using Quadato.DorvaLix.DataModel.Graphics;
 using Quadato.DorvaLix.MasterData;
 using Quadato.HostRunner;
 using Quadato.QuariLio.EData;
@@ -256,6 +259,44 @@ namespace DataPortal.Tests
             Assert.True(downloader.ReadyToImport);
             Assert.Equal("2/2", downloader.FilesLeft);
             Assert.Equal(f.Picture, File.ReadAllBytes(package.Items[1].DownloadedFilePath));
+        }
+
+        [Fact]
+        public void UpdatePartsPrintsThePartNumbersItImported()
+        {
+            File.Copy(Path.Combine(f.Root, "portal", "manifests", "m1"), Path.Combine(f.Root, "portal", "manifests", "localparts"), true);
+            string json = Path.Combine(f.Root, "local.json");
+            File.WriteAllText(json, "[{\"partnr\":\"P1\"}]");
+            // a runner process of its own: 019 keeps the portal session of this process's first login in static fields
+            var start = new ProcessStartInfo(typeof(Runner).Assembly.Location, string.Join(" ", typeof(EDataAddIn).Assembly.Location,
+                typeof(ActionProxy).Assembly.Location, "EDataLoginUserAction /Username:anna /Password:secret EDataUpdatePartsAction /FILEPATH:" + json))
+            { UseShellExecute = false, RedirectStandardOutput = true };
+            start.EnvironmentVariables["QUADATO_SETTINGS"] = Path.Combine(f.Root, "settings.txt");
+            using (Process runner = Process.Start(start))
+                Assert.Contains("EDataUpdatePartsAction -> True\n  FILEPATH = " + json + "\n  string: P1\n", runner.StandardOutput.ReadToEnd());
+        }
+
+        [Fact]
+        public void ImportDxfAddsItsPageToTheOpenProject()
+        {
+            string elk = Path.Combine(f.Root, "dxf.elk"), dxf = Path.Combine(f.Root, "plan.dxf");
+            File.WriteAllText(elk, "");
+            File.WriteAllText(dxf, "0\nSECTION\n2\nENTITIES\n0\nTEXT\n10\n20\n20\n40\n1\nX1\n0\nENDSEC\n0\nEOF\n");
+            Project project = new ProjectManager().OpenProject(elk);
+            try
+            {
+                new ActionProxy().importDXF(dxf);
+
+                Page page = project.Pages.Single();
+                Assert.Equal("/666", page.Name);
+                var text = (Text)page.AllPlacements.Single();
+                Assert.Equal("X1", text.Contents);
+                Assert.Equal(new PointD(110, 120), text.Location);   // scaled by 0.5, moved by 100
+            }
+            finally
+            {
+                project.Close();
+            }
         }
     }
 }

@@ -9,13 +9,13 @@ using System.Text;
 using CloudPortalServer;
 using IdentityServices;
 using LorroVo.Utils;
-using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Quadato.DorvaLix.Base;
 using Quadato.DorvaLix.MasterData;
 using Quadato.HostRunner;
 using Quadato.IdentityClient;
+using TestSupport;
 using Quadato.IxmeZo.ECloudSolutionsView;
 using Quadato.IxmeZo.EDPCloud;
 using Xunit;
@@ -33,16 +33,9 @@ namespace EDPCloud.Tests
 
         static EDPCloudTests()
         {
-            // settings, APPDATA, registry and the identity client's folder of the process (as in WebControls.Tests)
+            // settings, APPDATA, registry and the identity client's folder of the process
             Environment.SetEnvironmentVariable("QUADATO_SETTINGS", Path.Combine(Root, "settings.txt"));
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
-            Environment.SetEnvironmentVariable("MONO_PATH", Path.Combine(Root, "IdentityClient"));
-            using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\QUADATO\License\InstallInfo\Directories"))
-                key.SetValue("ProgramRoot", Root + Path.DirectorySeparatorChar);
-            Directory.CreateDirectory(Shared.IdentityClientProgramRoot);
-            foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory).Where(f => f.EndsWith(".dll") || f.EndsWith(".exe") || f.EndsWith(".config")))
-                File.Copy(file, Shared.IdentityClientProgramRoot + Path.GetFileName(file));
+            IdentityClientFolder.Prepare(Root);
 
             var settings = new Settings();
             settings.SetStringSetting("STATION.QuariLio.EDPCloud.ApiUrl", Portal.ApiUrl, 0);

@@ -1,11 +1,11 @@
 using IdentityServices;
-using Microsoft.Win32;
 using Newtonsoft.Json;
 using Quadato.IdentityClient;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using TestSupport;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -32,24 +32,8 @@ namespace Identity.Tests
             {
                 File.Delete(map);
             }
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(root, "registry"));
             Environment.SetEnvironmentVariable("EIC_SIGNIN_DATA", null);
-            // The helper program is started as <root>/IdentityClient\Quadato.IdentityClient.exe: Mono takes <root> as its
-            // folder, so it is told where its assemblies are.
-            Environment.SetEnvironmentVariable("MONO_PATH", Path.Combine(root, "IdentityClient"));
-            using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\QUADATO\License\InstallInfo\Directories"))
-            {
-                key.SetValue("ProgramRoot", root + Path.DirectorySeparatorChar);
-            }
-            Directory.CreateDirectory(Shared.IdentityClientProgramRoot);
-            foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
-            {
-                if (file.EndsWith(".dll") || file.EndsWith(".exe") || file.EndsWith(".config"))
-                {
-                    File.Copy(file, Shared.IdentityClientProgramRoot + Path.GetFileName(file));
-                }
-            }
+            IdentityClientFolder.Prepare(root);
 
             Server = new IdentityServicesServer();
             User = new IdentityServicesServer.User

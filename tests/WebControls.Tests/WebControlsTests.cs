@@ -5,12 +5,12 @@ using System.Linq;
 using System.Net;
 using CefSharp;
 using IdentityServices;
-using Microsoft.Win32;
 using Newtonsoft.Json;
 using Quadato.DorvaLix.ApplicationFramework;
 using Quadato.DorvaLix.Base;
 using Quadato.HostRunner;
 using Quadato.IdentityClient;
+using TestSupport;
 using Quadato.IdentityClient.Common;
 using Quadato.ObsaDex.WebControl;
 using Quadato.ObsaDex.WebView2WebControl.Helper;
@@ -56,14 +56,7 @@ namespace WebControls.Tests
         {
             // settings file, APPDATA and registry of the process; the identity client's folder (034 and the helper stand-in)
             Environment.SetEnvironmentVariable("QUADATO_SETTINGS", Path.Combine(Root, "settings.txt"));
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
-            Environment.SetEnvironmentVariable("MONO_PATH", Path.Combine(Root, "IdentityClient"));
-            using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\QUADATO\License\InstallInfo\Directories"))
-                key.SetValue("ProgramRoot", Root + Path.DirectorySeparatorChar);
-            Directory.CreateDirectory(Shared.IdentityClientProgramRoot);
-            foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory).Where(f => f.EndsWith(".dll") || f.EndsWith(".exe") || f.EndsWith(".config")))
-                File.Copy(file, Shared.IdentityClientProgramRoot + Path.GetFileName(file));
+            IdentityClientFolder.Prepare(Root);
         }
 
         [Fact]
