@@ -167,6 +167,7 @@ namespace Quadato.IxmeZo.EC
             {
                 _bCogineerInitialized = true;
                 ProjectChangeHandler = new ProjectChangeEventHandler();
+                AddOnLoadedEventHandler?.Dispose();
                 AddOnLoadedEventHandler = null;
                 return true;
             }
@@ -179,6 +180,7 @@ namespace Quadato.IxmeZo.EC
         {
             // Shutdown stops redraws on idle; the project watcher is not disposed here.
             ProjectChangeHandler?.Shutdown();
+            AddOnLoadedEventHandler?.Dispose();
             AddOnLoadedEventHandler = null;
             return true;
         }
