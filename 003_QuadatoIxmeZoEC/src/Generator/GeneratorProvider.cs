@@ -64,6 +64,10 @@ namespace Quadato.IxmeZo.EC.Generator
                     new BaseException(exc.Message, MessageLevel.Error).FixMessage();
                 }
             }
+            finally
+            {
+                ((IDisposable)pathUtils).Dispose();
+            }
             _nImportCounter--;
             return result;
         }
