@@ -27,6 +27,7 @@ namespace Quadato.IxmeZo.EC
         {
             // After this call, idle events no longer trigger checks or redraws.
             _bEnabled = false;
+            _eventHandlerIdle?.Dispose();
             _eventHandlerIdle = null;
         }
 
