@@ -27,7 +27,7 @@ namespace eDownloadManager
                     // ok we have alreday the product, so add only the version
                     m_Filter[strFilterProduct].Add(aryFilter[1]);
                 }
-                else
+                else if (!m_Filter.ContainsKey(strFilterProduct))
                 {
                     StringCollection strVersions = new StringCollection();
                     if (aryFilter.Length > 1)
