@@ -142,13 +142,24 @@ namespace eDownloadManager
         private void GetParentProcess()
         {
             string strQuery = string.Format("SELECT ParentProcessId FROM Win32_Process WHERE ProcessId = {0}", m_currentProcess.Id);
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", strQuery);
-            ManagementObjectCollection.ManagementObjectEnumerator enumerator = searcher.Get().GetEnumerator();
-            enumerator.MoveNext();
-            // Only the first row's ParentProcessId is read. WMI returns it as a boxed uint, so it
-            // must be unboxed to uint before the cast to int.
-            uint parentProcessId = (uint)enumerator.Current["ParentProcessId"];
-            m_parentProcess = Process.GetProcessById((int)parentProcessId);
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", strQuery))
+            using (ManagementObjectCollection results = searcher.Get())
+            using (ManagementObjectCollection.ManagementObjectEnumerator enumerator = results.GetEnumerator())
+            {
+                enumerator.MoveNext();
+                // Only the first row's ParentProcessId is read. WMI returns it as a boxed uint, so it
+                // must be unboxed to uint before the cast to int.
+                uint parentProcessId = (uint)enumerator.Current["ParentProcessId"];
+                try
+                {
+                    m_parentProcess = Process.GetProcessById((int)parentProcessId);
+                }
+                catch (ArgumentException)
+                {
+                    // The parent is no longer running.
+                    m_parentProcess = null;
+                }
+            }
         }
 
         private static List<Process> GetChildProcesses(uint parentProcessId)
@@ -157,18 +168,28 @@ namespace eDownloadManager
             List<Process> childs = new List<Process>();
 
             // Create query to find child processes
-            ManagementObjectSearcher mos = new ManagementObjectSearcher("SELECT * FROM Win32_Process WHERE ParentProcessId=" + parentProcessId.ToString());
-
+            using (ManagementObjectSearcher mos = new ManagementObjectSearcher("SELECT * FROM Win32_Process WHERE ParentProcessId=" + parentProcessId.ToString()))
             // Look for child processes in return collection
-            ManagementObjectCollection x = mos.Get();
-            if (x.Count > 0)
+            using (ManagementObjectCollection x = mos.Get())
             {
-                foreach (ManagementObject item in x)
+                if (x.Count > 0)
                 {
-                    uint childId = (uint)item["ProcessId"];
-                    // Each child id becomes a Process object; a child that exits between the query
-                    // and this call makes GetProcessById throw.
-                    childs.Add(Process.GetProcessById((int)childId));
+                    foreach (ManagementObject item in x)
+                    {
+                        using (item)
+                        {
+                            uint childId = (uint)item["ProcessId"];
+                            // Each child id becomes a Process object; a child that exits between the query
+                            // and this call is skipped.
+                            try
+                            {
+                                childs.Add(Process.GetProcessById((int)childId));
+                            }
+                            catch (ArgumentException)
+                            {
+                            }
+                        }
+                    }
                 }
             }
             return childs;
