@@ -676,7 +676,10 @@ namespace Quadato.Installer.Configurations
         public static Dictionary<string, string> sExternalDescriptions(string key)
         {
             var lDescriptionStruct = new Dictionary<string, string>();
-            m_ExternalDescriptions.TryGetValue(key, out lDescriptionStruct);
+            if (!m_ExternalDescriptions.TryGetValue(key, out lDescriptionStruct))
+            {
+                lDescriptionStruct = new Dictionary<string, string>();
+            }
             return lDescriptionStruct;
         }
 
