@@ -131,13 +131,15 @@ namespace eDownloadManager
         }
 
         /// <summary>
-        /// Clear raises only a Reset, without the Count or Item[] property notifications that the
-        /// other changes send.
+        /// Clear raises the Count and Item[] property notifications that the other changes send,
+        /// followed by a Reset.
         /// </summary>
         public override void Clear()
         {
             base.Clear();
 
+            OnPropertyChanged("Count");
+            OnPropertyChanged("Item[]");
             OnCollectionReset();
         }
 
