@@ -194,7 +194,7 @@ namespace Quadato.IxmeZo.EManage
 
         private static bool TryGetParametersValue(EmanageContext eManageContext, string param, out string value)
         {
-            if (eManageContext.Parameters.Count > 0)
+            if (eManageContext.Parameters != null && eManageContext.Parameters.Count > 0)
             {
                 return eManageContext.Parameters.TryGetValue(param, out value) && !string.IsNullOrEmpty(value);
             }
