@@ -21,6 +21,8 @@ namespace Quadato.IxmeZo.EManage
 
         private void WvBar_CoreWebView2InitializationCompleted(object sender, CoreWebView2InitializationCompletedEventArgs e)
         {
+            if (!e.IsSuccess || WebBrowser?.CoreWebView2 == null)
+                return;
             WebBrowser.CoreWebView2.AddHostObjectToScript("platformservice", new EManageJsConnector(WebBrowser));
         }
 
