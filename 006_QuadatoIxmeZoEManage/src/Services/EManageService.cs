@@ -43,6 +43,11 @@ namespace Quadato.IxmeZo.EManage.Services
                     client.ProgressChanged += progressCallback;
                 }
 
+                if (downloadStartCallback != null)
+                {
+                    client.DownloadStarted += downloadStartCallback;
+                }
+
                 await client.StartDownloadAsync(cancellationToken);
             }
         }
@@ -223,6 +228,7 @@ namespace Quadato.IxmeZo.EManage.Services
                 {
                     HttpRequestMessage message = HttpMessageFactory.GenerateAuthorizedMessage(HttpMethod.Delete, context.AccessToken, url);
                     var response = client.SendAsync(message).Result;
+                    response.EnsureSuccessStatusCode();
                 }
             }
             catch (TaskCanceledException)
@@ -280,6 +286,7 @@ namespace Quadato.IxmeZo.EManage.Services
                 {
                     HttpRequestMessage message = HttpMessageFactory.GenerateAuthorizedMessage(HttpMethod.Delete, context.AccessToken, url);
                     var response = client.SendAsync(message).Result;
+                    response.EnsureSuccessStatusCode();
                 }
             }
             catch (TaskCanceledException)
