@@ -22,7 +22,7 @@ namespace Quadato.IxmeZo.EManage.Services
             if (string.IsNullOrEmpty(fileName))
                 return null;
 
-            string fileExt = Path.GetExtension(fileName);
+            string fileExt = Path.GetExtension(fileName).ToLowerInvariant();
 
             switch (fileExt)
             {
@@ -197,11 +197,31 @@ namespace Quadato.IxmeZo.EManage.Services
                 else
                 {
                     string extractedFilePath = itemPath.Substring(0, itemPath.Length - 4);
+                    string previousFilePath = null;
                     if (File.Exists(extractedFilePath))
+                    {
+                        previousFilePath = Path.GetTempFileName();
+                        File.Copy(extractedFilePath, previousFilePath, true);
                         File.Delete(extractedFilePath);
+                    }
 
                     // restore the zipped file
-                    ZipFile.ExtractToDirectory(itemPath, Path.GetDirectoryName(itemPath));
+                    try
+                    {
+                        ZipFile.ExtractToDirectory(itemPath, Path.GetDirectoryName(itemPath));
+                    }
+                    catch (Exception)
+                    {
+                        if (previousFilePath != null)
+                        {
+                            File.Copy(previousFilePath, extractedFilePath, true);
+                            File.Delete(previousFilePath);
+                        }
+                        throw;
+                    }
+
+                    if (previousFilePath != null)
+                        File.Delete(previousFilePath);
 
                     if (File.Exists(extractedFilePath))
                     {
