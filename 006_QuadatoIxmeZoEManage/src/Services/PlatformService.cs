@@ -83,7 +83,10 @@ namespace Quadato.IxmeZo.EManage.Services
 
             actionCallingContext.AddParameter("RESTORE", backupPath);
             actionCallingContext.AddParameter("Open", "1");
-            commandLineInterpreter.Execute("RstRestoreDialogShow", actionCallingContext);
+            if (!commandLineInterpreter.Execute("RstRestoreDialogShow", actionCallingContext))
+            {
+                return false;
+            }
 
             // check for errors
             string szResult = "OK";
