@@ -408,7 +408,10 @@ namespace Quadato.IxmeZo.EManage.Services
         }
 
         public EmanageActionResult UploadFiles(Progress progress) {
-            TryGetValueList(context, param: "Files", out List<string> filenames);
+            if (!TryGetValueList(context, param: "Files", out List<string> filenames))
+            {
+                return EmanageActionResult.Failed("No files specified");
+            }
 
             return this.UploadFilesInternal(filenames);
         }
