@@ -38,7 +38,7 @@ namespace Quadato.IxmeZo.EManage.Utilities
 
             using (var response = await _httpClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, cancellationToken))
             {
-                _fileName = Path.GetFileName(response.Content.Headers.ContentDisposition.FileName.Trim('\"'));
+                _fileName = GetFileName(response);
                 TriggerDownloadStarted(_fileName);
                 await DownloadFileFromHttpResponseMessageAsync(response, cancellationToken);
             }
@@ -50,9 +50,21 @@ namespace Quadato.IxmeZo.EManage.Utilities
             var request = HttpMessageFactory.GenerateAuthorizedMessage(HttpMethod.Get, _accessToken, _downloadUrl);
 
             using var response = _httpClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, cancellationToken).Result;
-            _fileName = Path.GetFileName(response.Content.Headers.ContentDisposition.FileName.Trim('\"'));
+            _fileName = GetFileName(response);
             TriggerDownloadStarted(_fileName);
             DownloadFileFromHttpResponseMessage(response, cancellationToken);
+        }
+
+        private static string GetFileName(HttpResponseMessage response)
+        {
+            response.EnsureSuccessStatusCode();
+
+            var disposition = response.Content.Headers.ContentDisposition;
+            var name = disposition?.FileName ?? disposition?.FileNameStar;
+            if (string.IsNullOrWhiteSpace(name))
+                throw new HttpRequestException("The response does not specify a file name.");
+
+            return Path.GetFileName(name.Trim('\"'));
         }
 
         private async Task DownloadFileFromHttpResponseMessageAsync(HttpResponseMessage response, CancellationToken cancellationToken)
