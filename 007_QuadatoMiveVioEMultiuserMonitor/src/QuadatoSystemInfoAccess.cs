@@ -220,6 +220,8 @@ namespace Quadato.MiveVio.EMultiuserMonitor
             getInfoParameterValue(info, "Version", out m_strVersion);
             m_nInfoType = (InfoType)info.OperationType;
             string esPrjName, esPrjPath, esEditingArea;
+            m_WorkingProjectInfo = null;
+            m_openedProjects = null;
             if (getInfoParameterValue(info, "WProjectName", out esPrjName))
             {
                 getInfoParameterValue(info, "WProjectPath", out esPrjPath);
