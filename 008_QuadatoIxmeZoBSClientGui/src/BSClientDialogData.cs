@@ -358,6 +358,7 @@ namespace Quadato.IxmeZo.BSClientGui
         {
           _PercentVisible = value;
           OnPropertyChanged("PercentVisible");
+          OnPropertyChanged("PercentVisibility");
         }
       }
     }
