@@ -294,11 +294,14 @@ namespace Quadato.IxmeZo.BSClientGui
       if (string.IsNullOrWhiteSpace(serviceName)) return false;
 
       string escapedServiceName = serviceName.Replace("\\", "\\\\").Replace("'", "\\'");
-      System.Management.ManagementObjectSearcher serviceSearcher = new System.Management.ManagementObjectSearcher("SELECT * FROM Win32_Service WHERE Name='" + escapedServiceName + "'");
-      foreach (System.Management.ManagementObject service in serviceSearcher.Get())
+      using (System.Management.ManagementObjectSearcher serviceSearcher = new System.Management.ManagementObjectSearcher("SELECT * FROM Win32_Service WHERE Name='" + escapedServiceName + "'"))
+      using (System.Management.ManagementObjectCollection services = serviceSearcher.Get())
       {
-        if (service["StartMode"].ToString() != "Disabled")
-          return true;
+        foreach (System.Management.ManagementObject service in services)
+        {
+          if (service["StartMode"].ToString() != "Disabled")
+            return true;
+        }
       }
 
       return false;
