@@ -89,7 +89,7 @@ namespace Quadato.IxmeZo.BSClientGui
                             if ((nTrueOtherDeletes + nTrueRemoves) > 1)
                             {
                                 sMsg = IxmeZo.BSClientGui.Properties.Resources.ReallyDeleteJobsText;
-                                if (oJobAccess.User != ClientReceiver.Instance.CurrentUser)
+                                if (nTrueOtherDeletes > 0)
                                 {
                                     sMsg = IxmeZo.BSClientGui.Properties.Resources.ReallyDeleteJobsOtherUserText + "\n\n" + sMsg;
                                 }
@@ -701,9 +701,10 @@ namespace Quadato.IxmeZo.BSClientGui
                             {
                                 eExcep.FixMessage();
                             }
-                            catch (Exception)
+                            catch (Exception eEx)
                             {
-
+                                BaseException oExcep = new BaseException(eEx.Message, MessageLevel.Error);
+                                oExcep.FixMessage();
                             }
                         }
                     }
