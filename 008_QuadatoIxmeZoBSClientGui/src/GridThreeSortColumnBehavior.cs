@@ -45,12 +45,14 @@ namespace Quadato.IxmeZo.BSClientGui
             if ((bool)e.NewValue && !(bool)e.OldValue)
             {
                 dataGrid.Loaded += LoadedEvent;
+                dataGrid.Unloaded += UnloadedEvent;
                 AddRemoveClickEvent(true, target);
 
             }
             else if (!(bool)e.NewValue && (bool)e.OldValue)
             {
                 dataGrid.Loaded -= LoadedEvent;
+                dataGrid.Unloaded -= UnloadedEvent;
                 AddRemoveClickEvent(false, target);
             }
         }
@@ -62,6 +64,23 @@ namespace Quadato.IxmeZo.BSClientGui
                 return;
             if (GetGridThreeSortColOnClick(dg))
                 AddRemoveClickEvent(true, dg);
+        }
+
+        private static void UnloadedEvent(object sender, RoutedEventArgs e)
+        {
+            DataGrid dg = sender as DataGrid;
+            if (dg == null)
+                return;
+            for (int i = m_ColsCanSort.Count - 1; i >= 0; i--)
+            {
+                DataGridColumnHeader header = m_ColsCanSort[i];
+                if (FindGrid(header) == dg)
+                {
+                    if (header.Column != null)
+                        header.Column.CanUserSort = true;
+                    m_ColsCanSort.RemoveAt(i);
+                }
+            }
         }
 
 
@@ -93,6 +112,7 @@ namespace Quadato.IxmeZo.BSClientGui
             {
                 if (bAdd)
                 {
+                    btn.Click -= new RoutedEventHandler(OnClickColumn);
                     btn.Click += new RoutedEventHandler(OnClickColumn);     // Sort on column? IF the datagrid is locked can we still sort?
                 }
                 else
@@ -113,6 +133,7 @@ namespace Quadato.IxmeZo.BSClientGui
                     {
                         if (bAdd)
                         {
+                            btn.Click -= new RoutedEventHandler(OnClickColumn);
                             btn.Click += new RoutedEventHandler(OnClickColumn);     // Sort on column?
                         }
                         else
@@ -143,7 +164,7 @@ namespace Quadato.IxmeZo.BSClientGui
                         if (column.Column.SortDirection == System.ComponentModel.ListSortDirection.Descending)
                         {
                             column.Column.SortDirection = null;
-                            ICollectionView oView = CollectionViewSource.GetDefaultView(dg.ItemsSource);
+                            ICollectionView oView = dg.ItemsSource != null ? CollectionViewSource.GetDefaultView(dg.ItemsSource) : dg.Items;
                             oView.SortDescriptions.Clear();
                             oView.Refresh();
                             e.Handled = true;                                               // Finished processing.
@@ -160,6 +181,7 @@ namespace Quadato.IxmeZo.BSClientGui
                     if (m_ColsCanSort.Contains(column))
                     {
                         column.Column.CanUserSort = true;
+                        m_ColsCanSort.Remove(column);
                     }
                 }
             }
