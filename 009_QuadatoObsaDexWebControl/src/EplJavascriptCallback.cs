@@ -9,14 +9,14 @@ namespace Quadato.ObsaDex.WebControl
             m_originalCallback = callback;
         }
 
-        public System.Threading.Tasks.Task<EplJavascriptResponse> ExecuteAsync(params object[] parms)
+        public async System.Threading.Tasks.Task<EplJavascriptResponse> ExecuteAsync(params object[] parms)
         {
-            return System.Threading.Tasks.Task.FromResult(new EplJavascriptResponse(m_originalCallback.ExecuteAsync(parms).Result));
+            return new EplJavascriptResponse(await m_originalCallback.ExecuteAsync(parms).ConfigureAwait(false));
         }
 
-        public System.Threading.Tasks.Task<EplJavascriptResponse> ExecuteWithTimeoutAsync(System.TimeSpan? timeout, params object[] parms)
+        public async System.Threading.Tasks.Task<EplJavascriptResponse> ExecuteWithTimeoutAsync(System.TimeSpan? timeout, params object[] parms)
         {
-            return System.Threading.Tasks.Task.FromResult(new EplJavascriptResponse(m_originalCallback.ExecuteWithTimeoutAsync(timeout, parms).Result));
+            return new EplJavascriptResponse(await m_originalCallback.ExecuteWithTimeoutAsync(timeout, parms).ConfigureAwait(false));
         }
 
         public long Id => m_originalCallback.Id;
