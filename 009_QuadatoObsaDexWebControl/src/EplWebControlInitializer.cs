@@ -256,7 +256,7 @@ namespace Quadato.ObsaDex.WebControl
       }
     }
 
-    private static async Task<object> ShutdownInMainThreadSync(object obj)
+    private static object ShutdownInMainThreadSync(object obj)
     {
       if (_bShutdown == false)
       {
@@ -280,7 +280,7 @@ namespace Quadato.ObsaDex.WebControl
             {
             }
 
-            IEnumerable<Cookie> globalCookies = await CefSharp.Cef.GetGlobalCookieManager().VisitAllCookiesAsync();
+            IEnumerable<Cookie> globalCookies = CefSharp.Cef.GetGlobalCookieManager().VisitAllCookiesAsync().GetAwaiter().GetResult();
 
             foreach (Cookie cookie in globalCookies)
             {
@@ -292,7 +292,7 @@ namespace Quadato.ObsaDex.WebControl
 
             foreach (var cookie in lIdentityServerCookies)
             {
-              int result = await CefSharp.Cef.GetGlobalCookieManager().DeleteCookiesAsync(_identityServerUrl, cookie.Name);
+              int result = CefSharp.Cef.GetGlobalCookieManager().DeleteCookiesAsync(_identityServerUrl, cookie.Name).GetAwaiter().GetResult();
 
               bDeleteSuccess &= (result >= 0);
             }
@@ -468,7 +468,7 @@ namespace Quadato.ObsaDex.WebControl
 
       public object Intercept(Func<object[], object> method, object[] parameters, string methodName)
       {
-        bool bExtendLog = bool.TryParse(ExtentLogging, out bool res) && res;
+        bool bExtendLog = bool.TryParse(ExtentLogging, out bool res) && res && _edpLogPath != null;
 
         if (bExtendLog)
         {
