@@ -165,16 +165,22 @@ namespace Quadato.ObsaDex.WebControl
                     if (string.Equals(browser.MainFrame.Name, _openInDescendWindow, StringComparison.OrdinalIgnoreCase))
                     {
                         Assembly assembly = Assembly.GetExecutingAssembly();
-                        Uri iconUri = new Uri(string.Format("pack://application:,,,/{0};component/{1}", assembly, _resourcePath), UriKind.RelativeOrAbsolute);
+                        Uri iconUri = new Uri(string.Format("pack://application:,,,/{0};component/{1}", assembly.GetName().Name, _resourcePath), UriKind.RelativeOrAbsolute);
 
                         System.Windows.Forms.NotifyIcon nIcon = new System.Windows.Forms.NotifyIcon();
 
                         // If you do not specify the package as the authority of the pack URI, the pack URI is
                         // expected to conform to the following syntax: pack:///<container_file_path>/<content_file_path>
-                        Stream iconStream = System.Windows.Application.GetResourceStream(iconUri)?.Stream;
-                        nIcon.Icon = new System.Drawing.Icon(iconStream);
+                        using (Stream iconStream = System.Windows.Application.GetResourceStream(iconUri)?.Stream)
+                        {
+                            if (iconStream != null)
+                            {
+                                nIcon.Icon = new System.Drawing.Icon(iconStream);
 
-                        SendMessage(browser.GetHost().GetWindowHandle(), WM_SETICON, 0, nIcon.Icon.Handle);
+                                SendMessage(browser.GetHost().GetWindowHandle(), WM_SETICON, 0, nIcon.Icon.Handle);
+                            }
+                        }
+                        nIcon.Dispose();
                     }
 
                     var window = Window.GetWindow(webBrowser);
