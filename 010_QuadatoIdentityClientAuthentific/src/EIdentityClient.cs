@@ -81,7 +81,11 @@ namespace Quadato.IdentityClient.Authentification
                     }
                     if (null != _tokenManagment)
                     {
-                        response = _tokenManagment.ExitTokenManagement();
+                        IdentityClientResponse tokenResponse = _tokenManagment.ExitTokenManagement();
+                        if (null == _authentication || response.IsSuccess)
+                        {
+                            response = tokenResponse;
+                        }
                     }
                 }
                 catch (Exception e)
@@ -179,8 +183,9 @@ namespace Quadato.IdentityClient.Authentification
                         return _authentication.GetUserProfile();
                     }
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    return Task.FromResult(new IdentityClientResponse() { StatusCode = IdentityStatusCode.GetUserProfileError, Error = e.Message });
                 }
             }
             return Task.FromResult(new IdentityClientResponse() { StatusCode = IdentityStatusCode.GetUserProfileError });
