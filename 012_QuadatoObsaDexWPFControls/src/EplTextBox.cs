@@ -118,6 +118,11 @@ namespace Quadato.ObsaDex.WPF.Controls
 			SetValue(ModelProperty, model);
 			if (model != null)
 			{
+                if (m_IDialogState != null && m_IDialogState.IsAlive)
+                {
+                    UnloadedTextBox(this, null);
+                }
+                TextChanged -= new TextChangedEventHandler(SetDialogModified);
                 m_IDialogState = new WeakReference(model.GetUserControl() as IDialogState);
                 if(m_IDialogState.IsAlive)
                 {
@@ -504,7 +509,7 @@ namespace Quadato.ObsaDex.WPF.Controls
                     {
                         be.UpdateTarget();
                     }
-                    if (m_IDialogState.IsAlive)
+                    if (m_IDialogState.IsAlive && ((IDialogState)m_IDialogState.Target).DialogStateManager != null)
                     {
                         ((IDialogState)m_IDialogState.Target).DialogStateManager.setModified();
                     }
@@ -542,7 +547,7 @@ namespace Quadato.ObsaDex.WPF.Controls
                     {
                         be.UpdateTarget();
                     }
-                    if (m_IDialogState.IsAlive)
+                    if (m_IDialogState.IsAlive && ((IDialogState)m_IDialogState.Target).DialogStateManager != null)
                     {
                         ((IDialogState)m_IDialogState.Target).DialogStateManager.setModified();
                     }
@@ -579,7 +584,7 @@ namespace Quadato.ObsaDex.WPF.Controls
                     {
                         be.UpdateTarget();
                     }
-                    if (m_IDialogState.IsAlive)
+                    if (m_IDialogState.IsAlive && ((IDialogState)m_IDialogState.Target).DialogStateManager != null)
                     {
                         ((IDialogState)m_IDialogState.Target).DialogStateManager.setModified();
                     }
