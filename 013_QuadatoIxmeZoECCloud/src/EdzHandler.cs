@@ -38,6 +38,12 @@ namespace Quadato.IxmeZo.ECCloud
 
                 foreach (var entry in zipArchive.Entries)
                 {
+                    if (string.IsNullOrEmpty(entry.Name))
+                    {
+                        // folder entries carry no file name and hold nothing to extract
+                        continue;
+                    }
+
                     // Only the entry name is used, so folders inside the archive are flattened.
                     // When two entries share a name, the later one is skipped.
                     var targetPath = Path.Combine(macroCacheDirectory, entry.Name);
