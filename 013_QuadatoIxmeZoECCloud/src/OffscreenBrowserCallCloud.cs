@@ -3,11 +3,12 @@
  * progress and exposes the same script host objects as the interactive browsers, then runs the
  * shared setup. It prefixes messages with the cloud title and builds the browser's proxy
  * command-line switch from the application's proxy settings. Proxy credentials are supplied
- * whenever the browser raises a basic authentication request.
+ * when the browser raises a basic authentication request that comes from the configured proxy.
  */
 using Quadato.ECBridge;
 using Quadato.DorvaLix.Base;
 using Quadato.IxmeZo.EC;
+using Quadato.ObsaDex.WebView2WebControl;
 using Microsoft.Web.WebView2.Core;
 
 namespace Quadato.IxmeZo.ECCloud
@@ -75,7 +76,7 @@ namespace Quadato.IxmeZo.ECCloud
         private void BasicAuthenticationRequested(object sender, CoreWebView2BasicAuthenticationRequestedEventArgs e)
         {
             EProxyInfo proxyInfo = EProxyService.getProxySettings();
-            if (proxyInfo.Active)
+            if (proxyInfo.Active && EplWebView2WebControl.IsProxyChallenge(proxyInfo, e.Uri))
             {
                 var user = string.IsNullOrEmpty(proxyInfo.Domain) ? proxyInfo.User : $@"{proxyInfo.Domain}\{proxyInfo.User}";
                 e.Response.UserName = user;
