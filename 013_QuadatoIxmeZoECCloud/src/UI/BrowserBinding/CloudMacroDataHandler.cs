@@ -239,6 +239,11 @@ namespace Quadato.IxmeZo.ECCloud.UI.BrowserBinding
 
             try
             {
+                string cacheDir = Path.GetFullPath(MacroCache.GetMacroCacheDirectory()).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                if (!Path.GetFullPath(path).StartsWith(cacheDir, StringComparison.OrdinalIgnoreCase))
+                {
+                    return;
+                }
                 MacroCache.AssureCacheDirExists();
                 byte[] macroAsBinary = Convert.FromBase64String(macroAsBase64);
                 System.IO.File.WriteAllBytes(path, macroAsBinary);
@@ -257,7 +262,10 @@ namespace Quadato.IxmeZo.ECCloud.UI.BrowserBinding
                 MacroProjectName = projectname
             };
 
-            data.PlaceholderData = macroDataProvider.GetPlaceholderData(data.SelectedVariant);
+            EMainThreadDispatcher.GetMainThreadDispatcher().Invoke(() =>
+            {
+                data.PlaceholderData = macroDataProvider.GetPlaceholderData(data.SelectedVariant);
+            });
             string filePath = AddMacroPath(data.SelectedVariant.MacroReference.FileName);
             string checksum =
                 DispatchingHelper.MacroChecksumCalc.CalcMacroChecksum(data.SelectedVariant.MacroReference.FileName);
