@@ -97,7 +97,9 @@ namespace Quadato.IxmeZo.BatchServerHost
                             }
                         }
                         catch (Exception exp)
-                        { }
+                        {
+                            m_Servicehost.Abort();
+                        }
 
                         m_ServiceInstance = null;
                         m_Servicehost = null;
