@@ -97,8 +97,9 @@ namespace Quadato.IxmeZo.StoreShareView.Upload
                         nResult = projectUploader.Upload(context);
                     }
                 }
-                catch(Exception)
+                catch(Exception ex)
                 {
+                    Trace.TraceError("UploadProject failed: " + ex);
                 }
             }));
 
@@ -136,8 +137,9 @@ namespace Quadato.IxmeZo.StoreShareView.Upload
                         nResult = projectUploader.ContinueUpload(context);
                     }
                 }
-                catch(Exception)
+                catch(Exception ex)
                 {
+                    Trace.TraceError("ContinueUploadProject failed: " + ex);
                 }
             }));
 
@@ -161,8 +163,9 @@ namespace Quadato.IxmeZo.StoreShareView.Upload
                         }
                     }
                 }
-                catch(Exception)
+                catch(Exception ex)
                 {
+                    Trace.TraceError("CancelUploadProject failed: " + ex);
                 }
             }));
         }
