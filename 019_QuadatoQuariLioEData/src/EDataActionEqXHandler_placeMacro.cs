@@ -50,6 +50,8 @@ namespace Quadato.QuariLio.EData
                     EDataPortalProxy test = new EDataPortalProxy(Protocol.createLocatorLink(item_locator, "macro", phpsessid, partnr));
                     test.setPhpSessId(phpsessid);
                     string destination = System.IO.Path.GetTempFileName();
+                    try
+                    {
                     using (Progress progress = new Progress("SimpleProgress"))
                     {
                         progress.SetTitle(Properties.Resources.DownloadFiles);
@@ -91,6 +93,11 @@ namespace Quadato.QuariLio.EData
                             prepareAction.Execute(dummy);
 
                         }
+                    }
+                    }
+                    finally
+                    {
+                        File.Delete(destination);
                     }
                 }
             }
