@@ -63,7 +63,10 @@ namespace Quadato.QuariLio.EData
                 progress.EndPart();
 
                 if (progress.Canceled())
+                {
+                    DeleteDirectorySilent(temppathDir);
                     return false;
+                }
 
                 progress.BeginPart(20, QuariLio.EData.Properties.Resources.DownloadFiles);
 
@@ -128,6 +131,7 @@ namespace Quadato.QuariLio.EData
 
                 if (!new CommandLineInterpreter().Execute("XPamCompareLocalWithEDPDataAction", callingContext))
                 {
+                    DeleteDirectorySilent(temppathDir);
                     EMessageBox.ShowError(null, QuariLio.EData.Properties.Resources.PartCompareActionFailed, QuariLio.EData.Properties.Resources.ShowDifferences);
                     return false;
                 }
@@ -138,11 +142,13 @@ namespace Quadato.QuariLio.EData
 
                 if (progress.Canceled())
                 {
+                    DeleteDirectorySilent(temppathDir);
                     return false;
                 }
 
                 if (!File.Exists(xpamCompResultFileName))
                 {
+                    DeleteDirectorySilent(temppathDir);
                     EMessageBox.ShowError(null, QuariLio.EData.Properties.Resources.CannotFindFileWithResults, QuariLio.EData.Properties.Resources.ShowDifferences);
                     return false;
                 }
@@ -158,6 +164,7 @@ namespace Quadato.QuariLio.EData
 
                 if (!new CommandLineInterpreter().Execute("EDPWebViewBarCallJSAction", callingContext))
                 {
+                    DeleteDirectorySilent(temppathDir);
                     EMessageBox.ShowError(null, QuariLio.EData.Properties.Resources.CannotShowDifferences, QuariLio.EData.Properties.Resources.ShowDifferences);
                     return false;
                 }
