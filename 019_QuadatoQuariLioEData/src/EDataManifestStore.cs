@@ -202,7 +202,7 @@ namespace Quadato.QuariLio.EData
                 throw ex;
             }
 
-            if (!progress.Canceled())
+            if (progress == null || !progress.Canceled())
             {
                 // handle error strings returned from the portal
                 bool errorCheckOnly = true;
