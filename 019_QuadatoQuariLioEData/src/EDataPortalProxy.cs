@@ -324,6 +324,8 @@ namespace Quadato.QuariLio.EData
         {
           if (silent)
           {
+            if (progress != null)
+              progress.EndPart(true);
             throw;
           }
           else
