@@ -379,7 +379,8 @@ namespace Quadato.QuariLio.EData
           stream.Write(byte1, 0, byte1.Length);
           stream.Close();
         }
-        request.BeginGetResponse(new AsyncCallback(GetResponseCallback), request);
+        IAsyncResult responseResult = request.BeginGetResponse(new AsyncCallback(GetResponseCallback), request);
+        PortalLogin.RegisterTimeout(responseResult, request);
       }
       catch (WebException exc)
       {
@@ -728,15 +729,24 @@ namespace Quadato.QuariLio.EData
           stream.Write(bytesToSend, 0, bytesToSend.Length);
           stream.Close();
         }
-        request.BeginGetResponse(new AsyncCallback(ar =>
+        IAsyncResult responseResult = request.BeginGetResponse(new AsyncCallback(ar =>
         {
           GetResponseCallbackForSession(ar, continueCallback);
-        }), request);  
+        }), request);
+        PortalLogin.RegisterTimeout(responseResult, request);
       }
       catch (WebException exc)
       {
         PortalLogin.SendEndLoginEvent("", exc.Message);
       }
+    }
+
+    private static void RegisterTimeout(IAsyncResult asyncResult, HttpWebRequest request)
+    {
+      // abort pending async request after timeout -> EndGetResponse throws WebException
+      ThreadPool.RegisterWaitForSingleObject(asyncResult.AsyncWaitHandle,
+                                             (state, timedOut) => { if (timedOut) ((HttpWebRequest)state).Abort(); },
+                                             request, PortalLogin.Timeout, true);
     }
 
     private static void GetResponseCallbackForSession(IAsyncResult asynchronousResult, ContinueWithSessionID_Delegate continueCallback)
