@@ -46,10 +46,11 @@ namespace Quadato.QuariLio.EData
             mUri = uri;
             // SafeUnescaped leaves escaped delimiters such as %26 and %3D escaped, so the splits
             // below see only the real separators and Uri.UnescapeDataString decodes the values
-            // afterwards. With unescaping off, the raw text after the first '?' is used, or an
-            // empty string when there is none.
+            // afterwards. With unescaping off, the raw text after the first '?' and before any '#'
+            // is used, or an empty string when there is none.
+            string originalBeforeFragment = mUri.OriginalString.Split('#')[0];
             mSafeEscapedQuery = bUnescapeDataString ? mUri.GetComponents(UriComponents.Query, UriFormat.SafeUnescaped) :
-                                                     (mUri.OriginalString.IndexOf("?") >= 0) ? mUri.OriginalString.Substring(mUri.OriginalString.IndexOf("?") + 1) : String.Empty;
+                                                     (originalBeforeFragment.IndexOf("?") >= 0) ? originalBeforeFragment.Substring(originalBeforeFragment.IndexOf("?") + 1) : String.Empty;
 
             // An empty query still yields one empty pair, which stores the key "" with the value
             // "".
