@@ -113,6 +113,8 @@ namespace Quadato.QuariLio.EData
               password = string.Empty;
               m_lURLs.Add(new URL() { Name = Properties.Resources.Cogineer, Host = url, Port = port, Connection = null, User = user, Password = password });
           }
+          user = string.Empty;
+          password = string.Empty;
           url = setting.GetStringSetting("STATION.QuariLio.CloudSolutionsViewer.StartUrl", 0);
           m_lURLs.Add(new URL() { Name = Properties.Resources.EPulse, Host = url, Port = port, Connection = null, User = user, Password = password });
 
@@ -237,11 +239,13 @@ namespace Quadato.QuariLio.EData
                }
                catch(WebException ex) when (((HttpWebResponse) ex.Response).StatusCode == (HttpStatusCode) 308)
                {
+                   ex.Response.Close();
                    url.Connection = true;
                    url.Message = Properties.Resources.ConnectionSuccessful;
                }
                catch (Exception ex)
                {
+                  (ex as WebException)?.Response?.Close();
                   url.Connection = false;
                   url.Message    = ex.Message;
                }
