@@ -114,7 +114,14 @@ namespace Quadato.QuariLio.EData
                 }
 
                 asserter.Assert(found, "Correct part was not received.");
-                assignPartNumber(partNumber, receivedUniqueID, partType, ref oActionCallingContext);
+                try
+                {
+                    assignPartNumber(partNumber, receivedUniqueID, partType, ref oActionCallingContext);
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
 
                 return true;
             }
@@ -133,6 +140,7 @@ namespace Quadato.QuariLio.EData
             catch (Exception ex)
             {
                 Quadato.SOA.Utils.EMessageBox.ShowError(null, ex.Message, Properties.Resources.DataPortalError);
+                throw;
             }
         }
 
