@@ -655,12 +655,20 @@ namespace Quadato.BatchServer.Client
                 }
                 catch (MessageQueueException)
                 {
-                    // A current message no longer exists. Move to the next message with the peek cursor (see m_ResponseQueueCursor as parameter)
-                    m_ResponseQueueCursor.Close();
-                    m_ResponseQueueCursor = m_ResponseQueue.CreateCursor();
+                    try
+                    {
+                        // A current message no longer exists. Move to the next message with the peek cursor (see m_ResponseQueueCursor as parameter)
+                        m_ResponseQueueCursor.Close();
+                        m_ResponseQueueCursor = m_ResponseQueue.CreateCursor();
 
-                    // Peek asynchronously for the next message from the start (PeekAction.Current uses the m_ResponseQueueCursor)
-                    m_ResponseQueue.BeginPeek(this.m_QueueReceiveTimeOut, m_ResponseQueueCursor, PeekAction.Current, null, m_pProcessResponseCallBack);
+                        // Peek asynchronously for the next message from the start (PeekAction.Current uses the m_ResponseQueueCursor)
+                        m_ResponseQueue.BeginPeek(this.m_QueueReceiveTimeOut, m_ResponseQueueCursor, PeekAction.Current, null, m_pProcessResponseCallBack);
+                    }
+                    catch (Exception)
+                    {
+                        // Something went wrong. Try to reinit the system!
+                        reinit = true;
+                    }
                 }
                 catch (Exception) 
                 {
