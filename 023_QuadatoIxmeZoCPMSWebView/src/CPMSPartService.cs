@@ -33,6 +33,7 @@ namespace Quadato.IxmeZo.CPMSWebView
         public void SelectPart(string guid, string accessToken, string backendUrl, Context callingContext)
         {
             Progress? progress = null;
+            string tempFileWithPart = string.Empty;
             EplTrace eplTrace = new EplTrace();
             eplTrace.Trace(Assembly.GetExecutingAssembly(), "Started with Guid:'" + guid + "' BackendUrl:'" + backendUrl + "'");
 
@@ -49,7 +50,7 @@ namespace Quadato.IxmeZo.CPMSWebView
                 progress.ShowImmediately();
                 progress.SetTitle("Select Part");
                 progress.BeginPart(40, "Download");
-                string tempFileWithPart = GetPartFromCPMS(guid, accessToken, backendUrl);
+                tempFileWithPart = GetPartFromCPMS(guid, accessToken, backendUrl);
                 progress.EndPart();
                 progress.BeginPart(40, "Import");
                 if (tempFileWithPart != string.Empty)
@@ -59,8 +60,6 @@ namespace Quadato.IxmeZo.CPMSWebView
                     progress.BeginPart(20, "Select");
                     ExecuteSelect(callingContext, oProject, vals);
                     progress.EndPart();
-                    if (File.Exists(tempFileWithPart))
-                        File.Delete(tempFileWithPart);
                 }
             }
             catch (Exception ex)
@@ -70,6 +69,8 @@ namespace Quadato.IxmeZo.CPMSWebView
             finally
             {
                 progress?.Dispose();
+                if (File.Exists(tempFileWithPart))
+                    File.Delete(tempFileWithPart);
             }
         }
 
@@ -124,6 +125,7 @@ namespace Quadato.IxmeZo.CPMSWebView
 
         public void InsertPart(string guid, string accessToken, string backendUrl, bool insertToPage = true)
         {
+            string tempFileWithPart = string.Empty;
             try
             {
                 EplTrace eplTrace = new EplTrace();
@@ -137,19 +139,21 @@ namespace Quadato.IxmeZo.CPMSWebView
                     return;
                 }
 
-                string tempFileWithPart = GetPartFromCPMS(guid, accessToken, backendUrl);
+                tempFileWithPart = GetPartFromCPMS(guid, accessToken, backendUrl);
                 if (tempFileWithPart == string.Empty || !ImportPart(tempFileWithPart, oProject, out List<string> vals)) return;
                 if (insertToPage)
                 {
                     ExecuteInsert(vals, GetParameterForInsertion(), oProject);
                 }
-
-                if (File.Exists(tempFileWithPart))
-                    File.Delete(tempFileWithPart);
             }
             catch (Exception e)
             {
                 new BaseException("insertPart failed: '" + e.Message + "'", MessageLevel.Error).FixMessage();
+            }
+            finally
+            {
+                if (File.Exists(tempFileWithPart))
+                    File.Delete(tempFileWithPart);
             }
         }
 
@@ -165,6 +169,8 @@ namespace Quadato.IxmeZo.CPMSWebView
         {
             var ed_path = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(tmpFile));
             Directory.CreateDirectory(ed_path);
+            try
+            {
 
             ArchiverPack.unpackFiles7z(tmpFile, ed_path);
 
@@ -195,8 +201,12 @@ namespace Quadato.IxmeZo.CPMSWebView
                 values = new List<string>();
             }
 
-            //delete extracted files
-            Directory.Delete(ed_path, true);
+            }
+            finally
+            {
+                //delete extracted files
+                Directory.Delete(ed_path, true);
+            }
         }
 
         private static bool IsInsideFolder(string path, string folder)
@@ -285,6 +295,8 @@ namespace Quadato.IxmeZo.CPMSWebView
                                 records = nameAttr.Value;
                             result.Add(records);
                         }
+                        else
+                            result.Add(string.Empty);
                     }
                 }
             }
@@ -317,6 +329,7 @@ namespace Quadato.IxmeZo.CPMSWebView
             catch (Exception e)
             {
                 new BaseException("importData failed: '" + e.Message + "'", MessageLevel.Error).FixMessage();
+                return false;
             }
 
             return true;
