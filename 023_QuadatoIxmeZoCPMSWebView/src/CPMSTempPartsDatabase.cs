@@ -9,10 +9,12 @@ namespace Quadato.IxmeZo.CPMSWebView
     {
         readonly string databasePath;
         readonly string templateDatabasePath;
+        readonly string tempFilePath;
 
         public CPMSTempPartsDatabase()
         {
-            this.databasePath = Path.GetTempFileName().Replace(".tmp", ".mdb");
+            this.tempFilePath = Path.GetTempFileName();
+            this.databasePath = tempFilePath.Replace(".tmp", ".mdb");
             this.templateDatabasePath = Path.GetTempPath() + "VENDOR-CPMS-TEMPLATE.mdb";
         }
 
@@ -49,6 +51,10 @@ namespace Quadato.IxmeZo.CPMSWebView
             if (File.Exists(DatabasePath))
             {
                 File.Delete(DatabasePath);
+            }
+            if (File.Exists(tempFilePath))
+            {
+                File.Delete(tempFilePath);
             }
         }
     }
