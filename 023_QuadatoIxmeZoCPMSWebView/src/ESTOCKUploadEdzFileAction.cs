@@ -87,7 +87,7 @@ namespace Quadato.IxmeZo.CPMSWebView
                                 byte[] bufferArray = new byte[maxBufferLen];
                                 long lStep = 0L;
                                 progress.BeginPart(50.0, Quadato.IxmeZo.CPMSWebView.Properties.Resources.CPMSProgressUpload);
-                                long numSteps = lLen / maxBufferLen;
+                                long numSteps = (lLen + maxBufferLen - 1) / maxBufferLen;
                                 progress.SetNeededSteps((int)numSteps);
                                 while (!abort && lStep < lLen)
                                 {
@@ -95,7 +95,13 @@ namespace Quadato.IxmeZo.CPMSWebView
                                     progress.Step(1);
                                     int iLen = fs.Read(bufferArray, 0, (int)maxBufferLen);
                                     ByteArrayContent baContent = new ByteArrayContent(bufferArray, 0, iLen);
-                                    eStockService.AppendBlock(uri, ref progress, baContent, ref error);
+                                    string appendError = "";
+                                    eStockService.AppendBlock(uri, ref progress, baContent, ref appendError);
+                                    if (appendError.Length > 0)
+                                    {
+                                        error = appendError;
+                                        abort = true;
+                                    }
                                     lStep += maxBufferLen;
                                 }
                                 progress.EndPart();
