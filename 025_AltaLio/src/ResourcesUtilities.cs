@@ -6,7 +6,7 @@ namespace AltaLio
 {
     class ResourcesUtilities
     {
-        internal static string CurrentGuiLanguage { get { return _currentGuiLanguage; } }
+        internal static string CurrentGuiLanguage { get { if (string.IsNullOrEmpty(_currentGuiLanguage)) _currentGuiLanguage = GetGuiLanguage(); return _currentGuiLanguage; } }
 
         public static readonly VelmeRia.ResourceStrings Strings = new VelmeRia.ResourceStrings();
         private static string _currentGuiLanguage = string.Empty;
