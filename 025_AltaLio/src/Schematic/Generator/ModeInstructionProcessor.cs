@@ -35,7 +35,7 @@ namespace AltaLio.Schematic.Generator
             Mode mode = Mode.Insert;
 
             //for _modeInstruction=="[X/Y = x]"
-            var regexX = new Regex(@"\[X/Y *(= *(\d+))?.*\]", RegexOptions.IgnoreCase);
+            var regexX = new Regex(@"\[X/Y *(= *(\d+[.]?\d*))?.*\]", RegexOptions.IgnoreCase);
             //for _modeInstruction=="[X = x]"
             var regexShiftX = new Regex(@"\[(X) *(= *(-?\d+))?.*\]", RegexOptions.IgnoreCase);
             //for _modeInstruction=="[Y = x]"
@@ -145,7 +145,7 @@ namespace AltaLio.Schematic.Generator
         private bool IsFactorSet(GroupCollection parsedGroups, out double deltaTmp)
         {
             deltaTmp = 1.0;
-            bool result = (parsedGroups[2].Success && double.TryParse(parsedGroups[2].Value, out deltaTmp));
+            bool result = (parsedGroups[2].Success && double.TryParse(parsedGroups[2].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out deltaTmp));
             return result;
         }
 
