@@ -98,6 +98,9 @@ namespace AltaLio.Schematic.Generator
                     return distance;
 
                 // distance between counters = PageNameCounter
+                if (String.IsNullOrEmpty(sPrevPageCounter.PageNameCounter) ||
+                    String.IsNullOrEmpty(sCurrentPageCounter.PageNameCounter))
+                    return distance;
                 if (Char.IsDigit(sPrevPageCounter.PageNameCounter[sPrevPageCounter.PageNameCounter.Length - 1]))
                 {
                     distance = CalculateDistanceForDigitCounter(sPrevPageCounter.PageNameCounter,
@@ -150,6 +153,11 @@ namespace AltaLio.Schematic.Generator
                     return distance;
 
                 distance = currentVal - prevVal;
+                // upper case and lower case letters follow each other directly
+                if (Char.IsUpper(prevVal) && Char.IsLower(currentVal))
+                    distance -= ('a' - 'Z' - 1);
+                else if (Char.IsLower(prevVal) && Char.IsUpper(currentVal))
+                    distance += ('a' - 'Z' - 1);
             }
 
             return distance;
@@ -235,7 +243,7 @@ namespace AltaLio.Schematic.Generator
 
             // Set default value
             if (string.IsNullOrEmpty(sStartPageCounter))
-                resNameCounter.PageNameCounter = "1";
+                sStartPageCounter = "1";
 
             if (distance == 0)
             {
