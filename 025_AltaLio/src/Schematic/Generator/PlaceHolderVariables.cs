@@ -130,6 +130,7 @@ namespace AltaLio.Schematic.Generator
                 wasSet = true;
             }
             placeHolder.set_Value(Consts.EecRecordName, variableName, variableValue);
+            wasSet = true;
             return wasSet;
         }
 
