@@ -46,7 +46,7 @@ namespace AltaLio.Schematic.Generator
             else
             {
                 _sequenceStarted = true;
-                _prevLoc.X += location.X;
+                _prevLoc = location;
             }
 
             _prevSize = size;
