@@ -30,7 +30,9 @@ namespace Quadato.SOA.Utils
         {
             try
             {
-                string value = (string)StateNode.GetValue(key);
+                string value;
+                using (RegistryKey node = StateNode)
+                    value = (string)node.GetValue(key);
                 if (value != null)
                     return value;
                 else
@@ -46,7 +48,8 @@ namespace Quadato.SOA.Utils
         {
             try
             {
-                StateNode.SetValue(key, value);
+                using (RegistryKey node = StateNode)
+                    node.SetValue(key, value);
             }
             catch (Exception)
             {
@@ -74,6 +77,7 @@ namespace Quadato.SOA.Utils
                 RegistryKey key = settingsNode.OpenSubKey(keyname, true);
                 if (key == null)
                     key = settingsNode.CreateSubKey(keyname);
+                settingsNode.Close();
                 return key;
             }
         }
@@ -201,7 +205,9 @@ namespace Quadato.SOA.Utils
                 {
                     String keyName = c.Name + ":Text";
 
-                    object value = ControlStateNode.GetValue(keyName);
+                    object value;
+                    using (RegistryKey node = ControlStateNode)
+                        value = node.GetValue(keyName);
                     if (value != null)
                         c.Text = value.ToString();
                 }
@@ -220,7 +226,8 @@ namespace Quadato.SOA.Utils
                 foreach (Control c in mControls)
                 {
                     String keyName = c.Name + ":Text";
-                    ControlStateNode.SetValue(keyName ,c.Text);
+                    using (RegistryKey node = ControlStateNode)
+                        node.SetValue(keyName ,c.Text);
                 }
             }
             catch (Exception)
@@ -242,6 +249,7 @@ namespace Quadato.SOA.Utils
                 RegistryKey key = settingsNode.OpenSubKey(keyname, true);
                 if (key == null)
                     key = settingsNode.CreateSubKey(keyname);
+                settingsNode.Close();
                 return key;
             }
         }
@@ -389,7 +397,7 @@ namespace Quadato.SOA.Utils
             if (this.mTextWriter == null) return PIB_OK;
             if (debugLevel <= this.mDebugLevel)
             {
-                foreach (string s in continuationMsg.Split("\r\n".ToCharArray()))
+                foreach (string s in continuationMsg.Replace("\r\n", "\n").Split('\n'))
                     this.mTextWriter.WriteLine(": " + s);
                 this.mTextWriter.Flush();
             }
