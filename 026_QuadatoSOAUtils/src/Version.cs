@@ -152,13 +152,13 @@ namespace Quadato.SOA.Utils
 									foreach (XmlNode childNode in n1.ChildNodes)
 									{
 										if (childNode.Name == "info.major")
-											mMajor = childNode.FirstChild.Value;
+											mMajor = childNode.InnerText;
 										else if (childNode.Name == "info.minor")
-											mMinor = childNode.FirstChild.Value;
+											mMinor = childNode.InnerText;
 										else if (childNode.Name == "info.patchlevel")
-											mPatchlevel = childNode.FirstChild.Value;
+											mPatchlevel = childNode.InnerText;
 										else if (childNode.Name == "info.buildlevel")
-											mBuildlevel = childNode.FirstChild.Value;
+											mBuildlevel = childNode.InnerText;
 
 									}
 								}
