@@ -55,6 +55,7 @@ namespace LorroVo.Utils.AsyncDownloader
         private long _bytesRecieved = 0;
         private bool _verifyChecksum = false;
         private long _corruptedFilesSize = 0;
+        private Timer _connectionTimer = null;
 
         /// <summary>
         /// Download state data
@@ -82,7 +83,7 @@ namespace LorroVo.Utils.AsyncDownloader
             CancelCommand = new CancelCommand(this);
             StoreDownloadStateCommand = new StoreDownloadStateCommand(this);
             RestoreDownloadStateCommand = new RestoreDownloadStateCommand(this);
-            new Timer(CheckInternetConnection, null, 10000, 1000);
+            _connectionTimer = new Timer(CheckInternetConnection, null, 10000, 1000);
         }
 
         /// <summary>
@@ -240,6 +241,7 @@ namespace LorroVo.Utils.AsyncDownloader
                     }
                     if (!DownloadState.DownloadList.DownloadOptional && oPackageItem.Optional)
                     {
+                        DownloadedFiles++;
                         continue;
                     }
 
@@ -357,21 +359,27 @@ namespace LorroVo.Utils.AsyncDownloader
                     item => item.Locator != locator && !ProcessedPackageItems.Contains(item.Locator));
             foreach (PackageItem corruptedPackageItem in corruptedPackageItems)
             {
+                bool containedElsewhere = false;
                 foreach (DownloadPackage oDp in DownloadState.DownloadList.Where(
                     item => !ReferenceEquals(item, oDownloadPackage)))
                 {
                     if (!oDp.Package.Items.All(item => item.Locator != corruptedPackageItem.Locator))
                     {
-                        continue;
+                        containedElsewhere = true;
+                        break;
                     }
-
-                    ProcessedPackageItems.Add(corruptedPackageItem.Locator);
-
-                    FilesToDownloadSize -= Convert.ToInt32(corruptedPackageItem.Filesize);
-
-                    CorruptedFilesSize += Convert.ToInt32(corruptedPackageItem.Filesize);
-                    break;
                 }
+
+                if (containedElsewhere)
+                {
+                    continue;
+                }
+
+                ProcessedPackageItems.Add(corruptedPackageItem.Locator);
+
+                FilesToDownloadSize -= Convert.ToInt32(corruptedPackageItem.Filesize);
+
+                CorruptedFilesSize += Convert.ToInt32(corruptedPackageItem.Filesize);
             }
         }
 
@@ -442,6 +450,10 @@ namespace LorroVo.Utils.AsyncDownloader
                     WebClient.DownloadProgressChanged += ProgressChanged;
                     _sw.Reset();
                     _sw.Start();
+                    lock (Object)
+                    {
+                        _previouslyRecievedBytes = 0;
+                    }
 
                     CheckInternetConnection();
                     WebClient.DownloadFileAsync(new Uri(urlAddress), location);
