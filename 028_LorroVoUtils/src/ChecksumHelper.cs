@@ -37,7 +37,11 @@ namespace LorroVo.Utils
             {
                 using (FileStream fileStream = fileInfo.OpenRead())
                 {
-                    byte[] bytes = m_md5.ComputeHash(fileStream);
+                    byte[] bytes;
+                    lock (m_md5)
+                    {
+                        bytes = m_md5.ComputeHash(fileStream);
+                    }
                     fileStream.Close();
 
                     StringBuilder stringBuilder = new StringBuilder();
