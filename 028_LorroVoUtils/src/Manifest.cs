@@ -203,6 +203,12 @@ namespace LorroVo.Utils
                             if (package.ChildNodes.Count == 0 || package.ChildNodes[0].ChildNodes.Count == 0)
                             {
                                 Helper.FixMessage(string.Format(Resources.IDS_ERR_MANIFEST_PACKAGE_EMPTY, pkg.Key), MessageLevel.Error);
+                                if (prg != null)
+                                {
+                                    prg.EndPart();
+                                    if (prg.Canceled())
+                                        break;
+                                }
                                 continue;
                             }
 
