@@ -39,7 +39,11 @@ namespace Quadato.IdentityClient.Common
                 {
                     try
                     {
-                        AuthDataDpapi.TransmitAuthData(clientId, AuthDataDpapi.ProtectData(strJson));
+                        string strProtected = AuthDataDpapi.ProtectData(strJson);
+                        if (!string.IsNullOrWhiteSpace(strProtected))
+                        {
+                            AuthDataDpapi.TransmitAuthData(clientId, strProtected);
+                        }
                     }
                     catch (Exception) { }
                 }
@@ -117,6 +121,10 @@ namespace Quadato.IdentityClient.Common
                         if (!string.IsNullOrWhiteSpace(decStr))
                         {   // deserialize the authentication data from entropy
                             data = JsonConvert.DeserializeObject(decStr, typeof(AuthenticationData), new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }) as AuthenticationData;
+                        }
+                        else
+                        {
+                            data = new AuthenticationData { ClientId = clientId, StatusCode = IdentityStatusCode.IntegrityCheckFailed, Error = "Cached authentication data could not be decrypted." };
                         }
                     }
                 }
