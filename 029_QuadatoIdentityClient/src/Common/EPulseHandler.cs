@@ -164,12 +164,14 @@ namespace Quadato.IdentityClient.Common
         private static async Task<bool> ApiVersionIsSupported(string strVer, HttpClient client)
         {
             var path = $"/api/{strVer}/ServiceEndPoints";
-            var response = await client.GetAsync(path);
-            if (!response.IsSuccessStatusCode || response.StatusCode == System.Net.HttpStatusCode.BadRequest)
+            using (var response = await client.GetAsync(path))
             {
-                return false;
+                if (!response.IsSuccessStatusCode || response.StatusCode == System.Net.HttpStatusCode.BadRequest)
+                {
+                    return false;
+                }
+                return true;
             }
-            return true;
         }
 
         private static HttpClient InitializeHttpClient(AppConfiguration configuration)
@@ -185,12 +187,14 @@ namespace Quadato.IdentityClient.Common
         {
             try
             {
-                var response = await client.GetAsync("check_availability");
-                if (response.IsSuccessStatusCode)
+                using (var response = await client.GetAsync("check_availability"))
                 {
-                    return client;
+                    if (response.IsSuccessStatusCode)
+                    {
+                        return client;
+                    }
+                    throw new Exception($"The Configuration Service URL {client.BaseAddress} does not respond or is not alive");
                 }
-                throw new Exception($"The Configuration Service URL {client.BaseAddress} does not respond or is not alive");
             }
             catch (Exception ex)
             {
@@ -238,6 +242,10 @@ namespace Quadato.IdentityClient.Common
                 {
                     var pairEmsServiceNameAndUrl = await GetEpulseServiceUrl("QUADATO-Management-Service");
                     var serviceUrl = pairEmsServiceNameAndUrl.serviceUrl;
+                    if (string.IsNullOrWhiteSpace(serviceUrl))
+                    {
+                        strMessage = pairEmsServiceNameAndUrl.strErrorMessage;
+                    }
                     if (!string.IsNullOrWhiteSpace(serviceUrl))
                     {
                         var httpClient = EHttpClient.GetHttpClient(serviceUrl);
@@ -297,8 +305,9 @@ namespace Quadato.IdentityClient.Common
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                strMessage = ex.Message;
             }
 
             var bSuccess = !String.IsNullOrWhiteSpace(userInfo?.Email);
@@ -378,8 +387,9 @@ namespace Quadato.IdentityClient.Common
 
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                strMessage = ex.Message;
             }
 
             var bSuccess = !String.IsNullOrWhiteSpace(organization?.CompanyName);
@@ -404,7 +414,7 @@ namespace Quadato.IdentityClient.Common
 
             var (bError, strServiceUrl, strErrorMessage) = await GetEpulseServiceUrlFromConfigService(serviceName);
 
-            serviceUrl = strServiceUrl;
+            serviceUrl = bError ? string.Empty : strServiceUrl;
 
             Global.Logger?.InfoFormatExt("GetEpulseServiceUrl - via ConfigService - ServiceName={0}, ServiceUrl={1}, Error={2}", serviceName, serviceUrl, string.IsNullOrWhiteSpace(strErrorMessage)?"No":strErrorMessage);
 
