@@ -65,14 +65,17 @@ namespace Quadato.IdentityClient.Common
 
                                     if (serviceResult != null)
                                     {
-                                        strError = "Errors: ";
-
                                         foreach (var item in serviceResult.errors)
                                         {
                                             if (item != null)
                                             {
                                                 strError += " " + item.ToString();
                                             }
+                                        }
+
+                                        if (!string.IsNullOrWhiteSpace(strError))
+                                        {
+                                            strError = "Errors: " + strError;
                                         }
                                     }
                                 }
