@@ -95,7 +95,9 @@ namespace Quadato.IdentityClient
                             });
                         }
 
+                        ServiceProvider oldServiceProvider = _serviceProvider;
                         _serviceProvider = _serviceCollection.BuildServiceProvider();
+                        oldServiceProvider?.Dispose();
                         _httpClientFactory = _serviceProvider.GetService<IHttpClientFactory>();
                     }
 
