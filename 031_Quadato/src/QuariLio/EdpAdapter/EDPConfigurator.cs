@@ -356,11 +356,15 @@ namespace Quadato.QuariLio.EdpAdapter
                         // ABC123 / 2"; the position keeps two references with equal part numbers
                         // distinct.
                         string boxEntry = boxName + " / " + partRef.PartNr + " / " + articleAdress;
+                        if (articleLocations.Contains(boxEntry))
+                        {
+                            continue;
+                        }
                         ConfigurableDevice condev = new ConfigurableDevice(currentBox, partRef,
                                                                             configurator, custom1);
 
-                        // Hashtable.Add throws ArgumentException on a repeated key, so entry texts
-                        // must be unique across all selected boxes.
+                        // Hashtable.Add throws ArgumentException on a repeated key, so an entry text
+                        // already collected (the same device reached twice) is skipped above.
                         articleLocations.Add(boxEntry, condev);
 
                         // The first entry found is kept so that a single result can go straight to
@@ -377,7 +381,7 @@ namespace Quadato.QuariLio.EdpAdapter
 
                 // A box with its own configurator also gets an entry keyed by its plain device
                 // tag, with a null reference and without manufacturer or order number.
-                if ((configuratorName != null) && (configuratorName.Length > 0))
+                if ((configuratorName != null) && (configuratorName.Length > 0) && !articleLocations.Contains(boxName))
                 {
                     ConfigurableDevice condev = new ConfigurableDevice(currentBox, null,
                                    configuratorName, configuratorCustom1);
