@@ -56,7 +56,14 @@ namespace Quadato.MiveVio.ScriptSynchronizer
                       ServiceEndpoint serviceendpoint,
                       ClientRuntime clientruntime)
         {
-            clientruntime.CallbackDispatchRuntime.ChannelDispatcher.ErrorHandlers.Add(this);
+            try
+            {
+                clientruntime.CallbackDispatchRuntime.ChannelDispatcher.ErrorHandlers.Add(this);
+            }
+            catch (Exception)
+            {
+                // No callback channel dispatcher on this runtime (Mono): run without the error handler
+            }
         }
 
         void IEndpointBehavior.ApplyDispatchBehavior(
@@ -78,7 +85,7 @@ namespace Quadato.MiveVio.ScriptSynchronizer
 
         public void Connect(string strHost, string strPort)
         {
-            if (m_bConnected == true)
+            if (m_channelFactory != null)
                 Disconnect();
 
             string strEndPointAddress = "net.tcp://" + strHost + ":" + strPort + "/IScriptSynchronizer";
@@ -89,6 +96,7 @@ namespace Quadato.MiveVio.ScriptSynchronizer
             m_InstContext = new InstanceContext(this);
 
             m_channelFactory = new DuplexChannelFactory<IScriptSynchronizer>(m_InstContext, m_Binding, m_EndPoint);
+            m_channelFactory.Endpoint.Behaviors.Add(this);
 
             m_pServiceProxy = m_channelFactory.CreateChannel();
 
@@ -97,11 +105,12 @@ namespace Quadato.MiveVio.ScriptSynchronizer
 
         public void Disconnect()
         {
-            if ((m_pServiceProxy != null) && (m_bConnected))
+            if (m_channelFactory != null)
             {
                 try
                 {
-                    m_pServiceProxy.DisconnectClient();
+                    if ((m_pServiceProxy != null) && (m_bConnected))
+                        m_pServiceProxy.DisconnectClient();
                 }
                 catch (Exception)
                 {
@@ -113,6 +122,7 @@ namespace Quadato.MiveVio.ScriptSynchronizer
                 }
                 catch (Exception)
                 {
+                    m_channelFactory.Abort();
                 }
 
                 m_EndPoint = null;
