@@ -64,12 +64,13 @@ namespace Quadato.IxmeZo.EDPCloud
   {
     private static string _dataportalUrl = new Settings().ExistSetting("STATION.QuariLio.EDPCloud.ApiUrl") ? new Settings().GetStringSetting("STATION.QuariLio.EDPCloud.ApiUrl", 0) : "https://dataportal.example/api/";
     private static TimeSpan _maxWaitingTime = TimeSpan.FromSeconds(5);
+    private static readonly HttpClient _httpClient = new HttpClient();
 
     internal bool CheckPartByPartNumber(string partNumber, out int partId)
     {
       string responseContent;
       partId = 0;
-      var checkPartByPartNumberRequest = GetRequest(_dataportalUrl + "partscheck/" + partNumber);
+      var checkPartByPartNumberRequest = GetRequest(_dataportalUrl + "partscheck/" + Uri.EscapeDataString(partNumber));
       if (!HandleResponse(checkPartByPartNumberRequest, HttpStatusCode.OK, out responseContent))
       {
         return false;
@@ -154,7 +155,7 @@ namespace Quadato.IxmeZo.EDPCloud
 
       request.Headers.Add("Authorization", "Bearer " + identityClientResponse.AccessToken);
 
-      var clientEmptyBasket = new HttpClient();
+      var clientEmptyBasket = _httpClient;
       var responseEmptyBasket = await clientEmptyBasket.SendAsync(request).ConfigureAwait(false);
 
       return responseEmptyBasket;
@@ -162,7 +163,7 @@ namespace Quadato.IxmeZo.EDPCloud
 
     private async Task<object> GetRequest(string requestUrl)
     {
-      var client = new HttpClient();
+      var client = _httpClient;
       return await client.GetAsync(requestUrl).ConfigureAwait(false);
     }
 
@@ -192,7 +193,19 @@ namespace Quadato.IxmeZo.EDPCloud
 
     private void HandleInternalErrors(string response)
     {
-      var errors = JsonConvert.DeserializeObject<Model.EDPErrors>(response);
+      Model.EDPErrors errors;
+      try
+      {
+        errors = JsonConvert.DeserializeObject<Model.EDPErrors>(response);
+      }
+      catch (JsonException)
+      {
+        return;
+      }
+      if (errors?.Errors == null)
+      {
+        return;
+      }
       foreach (var error in errors.Errors)
       {
         var error_message = new BaseException(string.Format(Resources.IDS_ERR_FROM_DATA_PORTAL, error.Title), MessageLevel.Error);
@@ -216,13 +229,14 @@ namespace Quadato.IxmeZo.EDPCloud
         return false;
       }
 
-      dynamic result = task.Result;
-
-      responseContent = result.Content.ReadAsStringAsync().Result;
-      if (result.StatusCode != expectedStatusCode)
+      using (var result = (HttpResponseMessage)task.Result)
       {
-        HandleInternalErrors(responseContent);
-        return false;
+        responseContent = result.Content.ReadAsStringAsync().Result;
+        if (result.StatusCode != expectedStatusCode)
+        {
+          HandleInternalErrors(responseContent);
+          return false;
+        }
       }
 
       return true;
@@ -445,6 +459,7 @@ namespace Quadato.IxmeZo.EDPCloud
           {
             var edzPath = GetTmpFolderPath(partsToImport.Hash, item.Locator);
             edzToImport.Add(edzPath);
+            progress.EndPart();
           }
           else
           {
