@@ -93,7 +93,7 @@ namespace Quadato.IxmeZo.EDPCloud
         {
             DataContainer dataToSerialize = new DataContainer();
 
-            if (_itemDataResult != null && _itemDataResult.Any())
+            if (_errorMessages.Count == 0 && _itemDataResult != null && _itemDataResult.Any())
             {
                 dataToSerialize.SetItemResult(_itemDataResult);
 
