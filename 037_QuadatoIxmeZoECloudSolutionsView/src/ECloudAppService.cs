@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using Quadato.DorvaLix.Base;
 using Quadato.ObsaDex.WebView2WebControl;
@@ -61,10 +62,21 @@ namespace Quadato.IxmeZo.ECloudSolutionsView
 			Settings oSettings = new Settings();
 			string sServiceUrl = oSettings.GetStringSetting(m_sServiceUrl);
 			sServiceUrl = sServiceUrl + "/" + app;
-			var response = await m_oHttpClient.GetAsync(sServiceUrl);
-			if (response.IsSuccessStatusCode)
+			try
 			{
-				oAppInfo = JsonConvert.DeserializeObject<ECloudAppInfo>(await response.Content.ReadAsStringAsync());
+				var response = await m_oHttpClient.GetAsync(sServiceUrl);
+				if (response.IsSuccessStatusCode)
+				{
+					oAppInfo = JsonConvert.DeserializeObject<ECloudAppInfo>(await response.Content.ReadAsStringAsync());
+				}
+			}
+			catch (HttpRequestException e)
+			{
+				new BaseException(e.Message, MessageLevel.eFatalError).FixMessage();
+			}
+			catch (TaskCanceledException t)
+			{
+				new BaseException(t.Message, MessageLevel.eFatalError).FixMessage();
 			}
 			return oAppInfo;
 		}
@@ -141,7 +153,8 @@ namespace Quadato.IxmeZo.ECloudSolutionsView
 					{
 						string sCompareLocation = assembly.Location;
 						sCompareLocation = sCompareLocation.ToLower();
-						if (sCompareLocation.Contains(sModuleWithoutUext))
+						string sCompareName = Path.GetFileNameWithoutExtension(sCompareLocation);
+						if (sCompareName == sModuleWithoutUext || sCompareName == sModuleWithoutUext + "u")
 						{
 							AddTraceToEplanMessages(Assembly.GetExecutingAssembly().Location, new System.Diagnostics.StackFrame(1, true).GetFileLineNumber(), "Loading assembly path: " + sCompareLocation);
 							oAssembly = assembly;
@@ -266,7 +279,8 @@ namespace Quadato.IxmeZo.ECloudSolutionsView
 						continue;
 					}
 					string sCompareLocation = assembly.Location;
-					if (sCompareLocation.Contains(sModule))
+					string sCompareName = Path.GetFileNameWithoutExtension(sCompareLocation).ToLower();
+					if (sCompareName == sModule.ToLower() || sCompareName == sModule.ToLower() + "u")
 					{
 						AddTraceToEplanMessages(Assembly.GetExecutingAssembly().Location, new System.Diagnostics.StackFrame(1, true).GetFileLineNumber(), "Releasing assembly path: " + sCompareLocation);
 						oAssembly = assembly;
@@ -366,6 +380,7 @@ namespace Quadato.IxmeZo.ECloudSolutionsView
 				string sEplanSettingsPath = m_sSlotValues + "." + sSlotName + ".Id";
 				value.Id = oSettings.GetStringSetting(sEplanSettingsPath);
 				m_mapSlotData[sSlotName] = value;
+				bResult = true;
 			}
 			return bResult;
 		}
@@ -494,12 +509,13 @@ namespace Quadato.IxmeZo.ECloudSolutionsView
 			bool bResult = false;
 			try
 			{
-				var oHttpClient = new HttpClient();
-				oHttpClient.Timeout = new TimeSpan(hours: 0, minutes: 0, seconds: 15);
-				var task = await oHttpClient.GetAsync(sAddress, HttpCompletionOption.ResponseHeadersRead);
-				if (task.IsSuccessStatusCode)
+				using (var oCts = new CancellationTokenSource(new TimeSpan(hours: 0, minutes: 0, seconds: 15)))
+				using (var task = await m_oHttpClient.GetAsync(sAddress, HttpCompletionOption.ResponseHeadersRead, oCts.Token))
 				{
-					bResult = true;
+					if (task.IsSuccessStatusCode)
+					{
+						bResult = true;
+					}
 				}
 			}
 			catch (Exception) when (NotLogInternetConnectionError) { }
