@@ -105,8 +105,8 @@ namespace Quadato.IdentityClient
             // Records whether CEF was initialised, so the Exit handler deinitialises it only in
             // that case.
             bool bDeinitCef = false;
-            // Default response used if ReadCallingParameters throws before returning; on failure
-            // it is also what Exit receives.
+            // Holds the outcome of the last step, or a failure carrying the message of an
+            // exception thrown below; on failure it is what Exit receives.
             IdentityResponse readCallParamResponse = new IdentityResponse();
 
             try
@@ -138,7 +138,10 @@ namespace Quadato.IdentityClient
                     }
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                readCallParamResponse = new IdentityResponse { Message = ex.Message, StatusCode = IdentityStatusCode.ExitFaild };
+            }
 
             // Any failure before the command starts is reported through Exit with the last
             // response produced, then the app shuts down with exit code -1.
