@@ -352,7 +352,7 @@ namespace eDownloadManager
             else
             {
                 ProcessEx thePProcess = new ProcessEx();
-                if ( thePProcess.Parent.ProcessName.Equals("quadato", StringComparison.InvariantCultureIgnoreCase ))
+                if ( thePProcess.Parent != null && thePProcess.Parent.ProcessName.Equals("quadato", StringComparison.InvariantCultureIgnoreCase ))
                 {
                     m_quadatoDownloadList.ProductFilter = "quadato";
                 }

@@ -104,6 +104,14 @@ namespace Quadato.ObsaDex.WPF.Controls
             SetValue(ModelProperty, model);
             if (model != null)
             {
+                if (m_IDialogState != null && m_IDialogState.DialogStateManager != null)
+                {
+                    m_IDialogState.DialogStateManager.IsValidDlg -= new IsValidDlgEvent(IsValidDlg);
+                    m_IDialogState.DialogStateManager.ReloadDlg -= new ReloadDlgEvent(ReloadDlg);
+                    m_IDialogState.DialogStateManager.SaveDlg -= new SaveDlgEvent(SaveDlg);
+                }
+                Checked -= new RoutedEventHandler(SetDialogModified);
+                Unchecked -= new RoutedEventHandler(SetDialogModified);
                 m_IDialogState = model.GetUserControl() as IDialogState;
                 if(m_IDialogState != null)
                 {

@@ -84,7 +84,7 @@ namespace Quadato.ObsaDex.WPF.Controls
                 {
                     be.UpdateTarget();
                 }
-                if (m_IDialogState.IsAlive)
+                if (m_IDialogState.IsAlive && ((IDialogState)m_IDialogState.Target).DialogStateManager != null)
                 {
                     ((IDialogState)m_IDialogState.Target).DialogStateManager.setModified();
                 }

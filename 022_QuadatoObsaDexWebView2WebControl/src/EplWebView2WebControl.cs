@@ -159,13 +159,27 @@ namespace Quadato.ObsaDex.WebView2WebControl
 
             EProxyInfo oProxyInfo = EProxyService.getProxySettings();
 
-            if (bShowDialog == false && oProxyInfo.Active == true)
+            if (bShowDialog == false && oProxyInfo.Active == true && IsProxyChallenge(oProxyInfo, e.Uri))
             {
                 String domain_name = string.IsNullOrEmpty(oProxyInfo.Domain) ? oProxyInfo.User : oProxyInfo.Domain + "\\" + oProxyInfo.User;
 
                 e.Response.UserName = domain_name;
                 e.Response.Password = oProxyInfo.Password;
             }
+        }
+
+        // With an explicit proxy host the challenge must come from that host; for a PAC script or
+        // the system proxy the proxy host is not known here.
+        public static bool IsProxyChallenge(EProxyInfo proxyInfo, string uri)
+        {
+            if (!string.IsNullOrWhiteSpace(proxyInfo.ProxyScriptAddress) || string.IsNullOrWhiteSpace(proxyInfo.ProxyAddress))
+            {
+                return true;
+            }
+            var address = proxyInfo.ProxyAddress.Contains("://") ? proxyInfo.ProxyAddress : "http://" + proxyInfo.ProxyAddress;
+            return Uri.TryCreate(uri, UriKind.Absolute, out var target)
+                && Uri.TryCreate(address, UriKind.Absolute, out var proxy)
+                && string.Equals(target.Host, proxy.Host, StringComparison.OrdinalIgnoreCase);
         }
 
         private void CoreWebView2_DownloadStarting(object sender, CoreWebView2DownloadStartingEventArgs e)

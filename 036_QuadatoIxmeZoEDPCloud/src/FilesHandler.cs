@@ -279,6 +279,11 @@ namespace Quadato.IxmeZo.EDPCloud
                 {
                     foreach (ZipArchiveEntry entry in archive.Entries)
                     {
+                        if (string.IsNullOrEmpty(entry.Name))
+                        {
+                            // folder entries carry no file name and hold nothing to extract
+                            continue;
+                        }
                         outputPath =  zippedFilePath.Replace(Path.GetFileName(zippedFilePath), entry.FullName);
                         if (!IsInsideDirectory(extractDirectory, outputPath))
                         {

@@ -195,7 +195,7 @@ namespace Quadato.IxmeZo.EManage.Models
                 return false;
             }
 
-            var extension = Path.GetExtension(Name);
+            var extension = Path.GetExtension(Name).ToLowerInvariant();
             if (extension == ".eod" || extension == ".eox" || extension == ".lck" || extension == ".flk" || extension == ".fdb")
             {
                 return true;
