@@ -60,6 +60,19 @@ namespace CPMS.Tests
         }
 
         [Fact]
+        public void AnUnreadableDownloadLeavesNothingInTheTempFolder()
+        {
+            Project project = OpenProject("Unreadable");
+            File.WriteAllText(Path.Combine(Root, "parts", "g-bad.edz"), "no 7z archive");
+            string[] before = Directory.GetFileSystemEntries(Path.GetTempPath());
+            new CPMSPartService().InsertPart("g-bad", "page-token", Server.BaseUrl);
+
+            Assert.Empty(project.Articles);
+            // neither the download nor the folder it was to be unpacked into stays
+            Assert.DoesNotContain(Directory.GetFileSystemEntries(Path.GetTempPath()).Except(before), e => Guid.TryParse(Path.GetFileNameWithoutExtension(e), out _));
+        }
+
+        [Fact]
         public void SelectFillsTheCallingContextWithThePartsProperties()
         {
             Project project = OpenProject("Select");

@@ -216,6 +216,23 @@ namespace DataPortal.Tests
         }
 
         [Fact]
+        public void ItemDownloadWithoutAProgressBarStoresTheFile()
+        {
+            f.Login("secret");
+            var store = new EDataManifestStore(f.Server.BaseUrl + "portal.php", PortalLogin.getSessionId());
+            string target = Path.Combine(f.Root, "noprogress.part.xml");
+            store.getManifestItem(target, new PackageItem { Type = "partxml", Locator = "p1.part.xml" }, "P1", null, false, false);
+            Assert.Equal(f.PartXml, File.ReadAllBytes(target));
+        }
+
+        [Fact]
+        public void RawQueryEndsBeforeTheFragment()
+        {
+            var query = new UrlQuery(new Uri("http://host/portal.php?action=api-showdiffs&partnr=P1#top=1"), false);
+            Assert.Equal("P1", query.getValue("partnr"));
+        }
+
+        [Fact]
         public void MessageAndVersionDocumentsAreRead()
         {
             string file = Path.Combine(f.Root, "message.xml");

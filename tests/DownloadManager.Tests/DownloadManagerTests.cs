@@ -233,5 +233,29 @@ namespace DownloadManager.Tests
             Assert.Equal("de-DE", LanguageTables.sLanguageName(LanguageTables.sQuadatoLanguage("2055"), true));
             Assert.Equal("Projects", LanguageTables.sTranslate("1033", EnumNames.FileType.Projects));
         }
+
+        [Fact]
+        public void LanguageTables_ALanguageWithoutATableHasNoTranslation()
+        {
+            Assert.Null(LanguageTables.sTranslate("1099", EnumNames.FileType.Projects));
+        }
+
+        [Fact]
+        public void Filter_AProductListedAgainWithoutAVersionKeepsItsVersions()
+        {
+            Filter filter = new Filter(new StringCollection { "Foo;2.1", "Foo" });
+            Assert.Equal(new[] { "2.1" }, filter.Versions("FOO").Cast<string>());
+        }
+
+        [Fact]
+        public void SortedObservableCollection_ClearNotifiesTheCount()
+        {
+            var items = new SortedObservableCollection<int>();
+            items.Add(1);
+            var changed = new List<string>();
+            items.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+            items.Clear();
+            Assert.Contains("Count", changed);
+        }
     }
 }

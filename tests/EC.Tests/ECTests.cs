@@ -236,6 +236,16 @@ namespace EC.Tests
         }
 
         [Fact]
+        public void IdleWatcherShutdownReleasesItsIdleSubscription()
+        {
+            int before = new EventManager().Send("onIdle.Bool.App", new EventParameterString());
+            var watcher = new ProjectChangeEventHandler();
+            watcher.Shutdown();
+            watcher.Dispose();
+            Assert.Equal(before, new EventManager().Send("onIdle.Bool.App", new EventParameterString()));
+        }
+
+        [Fact]
         public void BrowserServiceBindsToBothDialogsAndSetsTheStartUrlOfTheGivenOne()
         {
             var service = new BrowserService();

@@ -127,6 +127,14 @@ namespace ECCloud.Tests
         }
 
         [Fact]
+        public void EdzArchiveWithAFolderEntryStillExtractsTheMacrosInIt()
+        {
+            string macro = Path.Combine(MacroCache.GetMacroCacheDirectory(), "edz-" + Guid.NewGuid() + ".ema");
+            new EdzHandler().GenerateFromEdzWithUseMacroCache(Edz("lib/", "", "lib/" + Path.GetFileName(macro), Macro, "ec-instructions.xml", "<EecRoot/>"));
+            Assert.Equal(Macro, File.ReadAllText(macro));
+        }
+
+        [Fact]
         public void ProjectProviderListsOpenProjectsAndZipsTheSelectedMacroProject()
         {
             Project project = m_host.OpenProject("Lib", "Macros/a.ema", Macro, "Macros/sub/b.ema", Macro + " ", "EC/data.xml", "<x/>");

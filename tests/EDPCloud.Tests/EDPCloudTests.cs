@@ -196,6 +196,15 @@ namespace EDPCloud.Tests
         }
 
         [Fact]
+        public void OpeningAnAppWhileTheServiceIsUnreachableGivesNoModule()
+        {
+            new Settings().SetStringSetting("STATION.QuariLio.CloudSolutionsViewer.ServiceUrl", "http://127.0.0.1:1/apps", 0);
+            var app = new AppService();
+            app.openApp("edp");
+            Assert.Null(app.module);
+        }
+
+        [Fact]
         public void SetCloudStageActionOnlyTellsItIsNoLongerSupported()
         {
             Assert.True(Start(typeof(ECloudAppService), new StringWriter()).Run("SetCloudStageAction"));

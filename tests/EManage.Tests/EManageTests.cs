@@ -217,6 +217,28 @@ namespace EManage.Tests
         }
 
         [Fact]
+        public void MasterDataFilesKeepTheirBackupTypeInAnyCaseAndACorruptArchiveLeavesTheLocalFile()
+        {
+            Assert.Equal(Quadato.DorvaLix.HEServices.Backup.MasterDataType.Staging, MasterDataCompressionUtility.GetFileBackupType("MOTOR.EMA", MasterDataPath.MD_MACROS));
+
+            string folder = Path.Combine(Root, "corrupt");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "notes.txt"), "local");
+            File.WriteAllText(Path.Combine(folder, "notes.txt.zip"), "not a zip");
+            MasterDataCompressionUtility.ExtractItem(Path.Combine(folder, "notes.txt.zip"), DateTime.Now);
+            Assert.Equal("local", File.ReadAllText(Path.Combine(folder, "notes.txt")));
+        }
+
+        [Fact]
+        public void DeletingMasterDataFailsWhenTheServerRefuses()
+        {
+            var context = Context();
+            context.AccessToken = "wrong";
+
+            Assert.ThrowsAny<Exception>(() => new EManageService(context).DeleteMasterData("id-1"));
+        }
+
+        [Fact]
         public async Task AnExpiredTokenIsRefreshedThroughThePageAndTheRequestSentAgain()
         {
             var callback = new PageCallback { Token = "fresh" };

@@ -129,6 +129,50 @@ namespace Generator.Tests
         }
 
         [Fact]
+        public void VectorModeTakesAFractionalFactor()
+        {
+            var manager = new InsertionModeManager();
+            var started = new List<string>();
+            manager.StartInsertionModeEvent += (s, e) => started.Add(e.InsertionMode + " " + e.DeltaX + " " + e.DeltaY);
+            new ModeInstructionProcessor("[X/Y=0.5]", manager).Process();
+            Assert.Equal(new[] { "Absolute 0.5 0.5" }, started);
+        }
+
+        [Fact]
+        public void SequencerPlacesTheNextMacroBelowTheFirst()
+        {
+            string insert = Insert(1, Path.Combine(m_dir, "M.ema"), "<PageName>1</PageName>", variables: "<Variable name='DT'>-K1</Variable>")
+                .Replace("<Variables>", "<SequencerData><Direction>Bottom</Direction><Offset>5</Offset></SequencerData><Variables>");
+            Info info = Generate("", insert + insert.Replace("row='1'", "row='2'"));
+
+            Assert.Empty(info.m_messages);
+            // the first at its own place (y 50..80 of the macro), the next its height and the offset below: 50 - 5 - 30
+            Assert.Equal(new[] { 60.0, 25.0 }, Assert.Single(m_project.Pages).AllPlacements.OfType<Text>().Select(t => t.Location.Y));
+        }
+
+        [Fact]
+        public void PlaceholderWithAStoredGeneratorRecordTakesTheNewValues()
+        {
+            File.WriteAllText(Path.Combine(m_dir, "R.ema"), "<Macro x='10' y='50' width='40' height='30'><Page PAGE_COUNTER='7'/>" +
+                "<PlaceHolder x='20' y='55' variables='DT' generator='1'><Record name='EEC' DT='-K0'/></PlaceHolder></Macro>");
+            Generate("", Insert(1, Path.Combine(m_dir, "R.ema"), "<PageName>1</PageName>", variables: "<Variable name='DT'>-K1</Variable>"));
+
+            Assert.Equal("-K1", Assert.Single(Assert.Single(m_project.Pages).AllPlacements.OfType<PlaceHolder>()).Values["DT"]);
+        }
+
+        [Fact]
+        public void PageMacroPagesWithoutCounterOrAcrossTheLetterCaseFollowOneAnother()
+        {
+            File.WriteAllText(Path.Combine(m_dir, "N.emp"), "<Macro><Page PAGE_COUNTER='1'/><Page/></Macro>");
+            File.WriteAllText(Path.Combine(m_dir, "L.emp"), "<Macro><Page PAGE_COUNTER='Z'/><Page PAGE_COUNTER='a'/></Macro>");
+            Info info = Generate("", Insert(1, Path.Combine(m_dir, "N.emp"), "<PageName>5</PageName>") +
+                Insert(2, Path.Combine(m_dir, "L.emp"), "<HigherLevelFunction>B2</HigherLevelFunction><PageName>A</PageName>"));
+
+            Assert.Empty(info.m_messages);
+            Assert.Equal(new[] { "/5", "/6", "=B2/A", "=B2/B" }, m_project.Pages.Select(p => p.Name));
+        }
+
+        [Fact]
         public void UnknownPageStructureStopsTheGeneration()
         {
             m_project.NamePrototype.Add(ProjectIds.PROJ_HIERARCHY_CODEDSEPARATORS);

@@ -113,6 +113,18 @@ namespace Identity.Tests
         }
 
         [Fact]
+        public void FailedResponseMessageKeepsBodyWithoutErrorsList()
+        {
+            foreach (string body in new[] { "{\"title\":\"One or more errors occurred.\"}", "{\"errors\":[]}" })
+            {
+                var response = new HttpResponseMessage(HttpStatusCode.BadRequest) { Content = new StringContent(body) };
+                Assert.EndsWith(body, Utility.CheckResponse(response).Result);
+            }
+            var listed = new HttpResponseMessage(HttpStatusCode.BadRequest) { Content = new StringContent("{\"errors\":[\"unknown version\"]}") };
+            Assert.EndsWith("Errors:  unknown version", Utility.CheckResponse(listed).Result);
+        }
+
+        [Fact]
         public void TokenManagementGivesTokensOfRegisteredIdsOnly()
         {
             var tokens = new TokenManagement();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Net.NetworkInformation;
 using System.ServiceModel;
 using System.Threading;
 using MultiuserMonitorServerHost;
@@ -150,6 +151,36 @@ public class MonitorTests
             Assert.True(late.Got.Has("Ann"));
             ps.disconnectClient();
             Assert.True(late.Got.Has("gone Ann"));
+        }
+        finally { host.Abort(); }
+    }
+
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+    class RefusingServer : IScriptSynchronizer
+    {
+        public bool ConnectClient() { return false; }
+        public void DisconnectClient() { }
+        public string SendToServer(string info) { return "0"; }
+        public bool Ping() { return true; }
+    }
+
+    static bool SocketOpenTo(int port)
+    {
+        return Array.Exists(IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections(), c => c.RemoteEndPoint.Port == port && c.State == TcpState.Established);
+    }
+
+    [Fact]
+    public void ScriptClientClosesTheChannelOfARefusedConnect()
+    {
+        var host = new ServiceHost(new RefusingServer());
+        try
+        {
+            host.AddServiceEndpoint(typeof(IScriptSynchronizer), new NetTcpBinding(), "net.tcp://127.0.0.1:8743/IScriptSynchronizer");
+            host.Open();
+            Client.Instance.Connect("127.0.0.1", "8743");
+            Assert.False(Client.Instance.IsConnected());
+            Client.Instance.Disconnect();
+            Assert.True(Until(() => !SocketOpenTo(8743)));
         }
         finally { host.Abort(); }
     }

@@ -48,6 +48,23 @@ namespace WebControls.Tests
         public void Dispose() { IsDisposed = true; }
     }
 
+    /// <summary>A page callback whose script fails.</summary>
+    class FailingCallback : IJavascriptCallback
+    {
+        public long Id => 1;
+        public bool CanExecute => true;
+        public System.Threading.Tasks.Task<JavascriptResponse> ExecuteAsync(params object[] parms) { return Fail(); }
+        public System.Threading.Tasks.Task<JavascriptResponse> ExecuteWithTimeoutAsync(TimeSpan? timeout, params object[] parms) { return Fail(); }
+        public void Dispose() { }
+
+        static System.Threading.Tasks.Task<JavascriptResponse> Fail()
+        {
+            var failed = new System.Threading.Tasks.TaskCompletionSource<JavascriptResponse>();
+            failed.SetException(new InvalidOperationException("page gone"));
+            return failed.Task;
+        }
+    }
+
     public class WebControlsTests
     {
         static readonly string Root = Path.Combine(Path.GetTempPath(), "webcontrols-tests-" + Guid.NewGuid().ToString("N"));
@@ -104,6 +121,16 @@ namespace WebControls.Tests
             EplWebControlInitializer.Shutdown();
             Assert.False(Cef.IsInitialized);
             Assert.Equal(new[] { "other" }, (await cookies.VisitAllCookiesAsync()).Select(c => c.Name));
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task FailingScriptCallbackGivesAFaultedTaskWithItsError()
+        {
+            Assert.True(WebControlScriptManager.TryGetCallbackFromObject(new FailingCallback(), out EplJavascriptCallback callback));
+            var call = callback.ExecuteAsync(1);
+            var timed = callback.ExecuteWithTimeoutAsync(TimeSpan.FromSeconds(1), 1);
+            Assert.Equal("page gone", (await Assert.ThrowsAsync<InvalidOperationException>(() => call)).Message);
+            await Assert.ThrowsAsync<InvalidOperationException>(() => timed);
         }
 
         [Fact]
