@@ -1,5 +1,5 @@
 // Host stand-in (not the real platform): multi-language settings and texts shown in the GUI language (part 036).
-// Languages are numbered as in MultiLangString.031.cs.
+// Languages are numbered as in MultiLangString.Languages.cs.
 using System;
 using System.Collections;
 using System.Linq;
