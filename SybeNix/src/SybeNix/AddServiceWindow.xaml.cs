@@ -157,9 +157,9 @@ namespace SybeNix
             var urlData = new UrlData(false);
             try
             {
-                // Only the message of the property validated last is seen here; other bad input
-                // still fails below and lands in the catch.
-                if (!string.IsNullOrEmpty(Error))
+                // Error holds only the property validated last, so all three are checked again here;
+                // the first one that fails leaves its message in Error.
+                if (!string.IsNullOrEmpty(GetErrorForProperty("Port")) || !string.IsNullOrEmpty(GetErrorForProperty("Host")) || !string.IsNullOrEmpty(GetErrorForProperty("Service")))
                 {
                     MessageBox.Show(Error, "Error", MessageBoxButton.OK, MessageBoxImage.Warning);
                     return;
