@@ -556,6 +556,7 @@ namespace Quadato.BatchServer.Client
                         {
                         }
                     }
+                    Array.Resize(ref commands, index);
                 }
             }
             if (commands == null)
@@ -591,6 +592,7 @@ namespace Quadato.BatchServer.Client
                         {
                         }
                     }
+                    Array.Resize(ref responses, index);
                 }
             }
             if (responses == null)

@@ -290,6 +290,7 @@ namespace Quadato.IxmeZo.EDPCloud
                             result.AddErrorMessage(Resources.IDS_ERR_INVALID_PACKAGE, "");
                             return;
                         }
+                        Directory.CreateDirectory(Path.GetDirectoryName(outputPath));
                         entry.ExtractToFile(outputPath, true);
                     }
                 }

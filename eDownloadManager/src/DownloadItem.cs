@@ -904,7 +904,7 @@ namespace eDownloadManager
                 sParam = string.Format("/I {0} MSIPATCHREMOVE={1} /qb", QuoteArgument(ProductCode), QuoteArgument(PatchCode));
 
             if(sParam.StartsWith("msiexec", StringComparison.InvariantCultureIgnoreCase))
-                sParam = sParam.Remove(0, 8);
+                sParam = sParam.Substring(sParam.IndexOf(' ') + 1);
 
             if (!sParam.Equals(string.Empty))
                 Process.Start("MsiExec.exe", sParam).WaitForExit();

@@ -105,6 +105,32 @@ namespace BatchServer.Tests
     }
 
     [Fact]
+    public void ListsTheQueuedResponsesAndCommandsWithoutEmptyEntries()
+    {
+      BatchDispatcher.Dispatcher dispatcher = new BatchDispatcher.Dispatcher("M", "bs3", Version(typeof(BSClient).Assembly.GetName().Version.Major), "2.9");
+      dispatcher.Start();
+      try
+      {
+        Assert.True(BSClient.Instance.Init("M", "bs3"));
+        BSJob job = new BSJob();
+        BSClient.Instance.SendJob(job);
+        BSResponse[] responses = null;
+        WaitFor(() => (responses = BSClient.Instance.GetAllResponses()).Any(r => r != null && r.ID == job.ID));
+        Assert.DoesNotContain(null, responses);
+
+        dispatcher.Stop();
+        BSClient.Instance.SendCommand(new BSDateTimeCommand(job.ID));
+        BSClient.Instance.SendCommand(new BSCommand(BSCommandType.Stop, job.ID));
+        Assert.Equal(BSCommandType.Stop, Assert.Single(BSClient.Instance.GetAllCommands()).CommandType);
+      }
+      finally
+      {
+        BSClient.Instance.Deinit();
+        dispatcher.Stop();
+      }
+    }
+
+    [Fact]
     public void InitRefusesAServerOfAnotherMajorVersionOrWithoutQueues()
     {
       BatchDispatcher.Dispatcher dispatcher = new BatchDispatcher.Dispatcher("M", "bs2", Version(99), "2.9");

@@ -203,6 +203,34 @@ namespace DownloadManager.Tests
         }
 
         [Fact]
+        public void DownloadItem_WithoutSizeAndPackageIsEmpty()
+        {
+            string sXml = "<Package><Info Name=\"ProductName\">pkgC</Info><Info Name=\"PackageName\">pkgC.msi</Info><Info Name=\"ProductVersion\">2.9.4.100</Info></Package>";
+            DownloadItem di = new DownloadItem(Path.Combine(m_sRoot, "pkgC.xml"), sXml, m_sRoot, new StringCollection(), DownloadItemActions.DOWNLOAD, En, Logging.Instance, null, string.Empty);
+
+            Assert.Equal(0, di.FileLength);
+        }
+
+        [Fact]
+        public void DownloadItem_ToDownloadShowsItsDownloadStatus()
+        {
+            string sXml = "<Package><Info Name=\"ProductName\">pkgC</Info><Info Name=\"PackageName\">pkgC.msi</Info><Info Name=\"ProductVersion\">2.9.4.100</Info><Info Name=\"FileSize\">10</Info></Package>";
+            DownloadItem di = new DownloadItem(Path.Combine(m_sRoot, "pkgC.xml"), sXml, m_sRoot, new StringCollection(), DownloadItemActions.DOWNLOAD, En, Logging.Instance, null, string.Empty);
+
+            Assert.Equal("Not downloaded", di.Status);
+        }
+
+        [Fact]
+        public void UninstallPatch_PassesTheUninstallStringWithoutTheInstallersName()
+        {
+            foreach (string sUninstall in new[] { "MsiExec.exe /I{0} MSIPATCHREMOVE={1} /qb", "msiexec /I{0} MSIPATCHREMOVE={1} /qb" })
+                new DownloadItem(En, Logging.Instance, new Version(2, 9, 4, 100), "Win32", CodeA, CodeB, "2.9.4.100", "Hotfix 1", string.Format(sUninstall, CodeA, CodeB)).UninstallPatch();
+
+            string sExpected = string.Format("/I{0} MSIPATCHREMOVE={1} /qb", CodeA, CodeB);
+            Assert.Equal(new[] { sExpected, sExpected }, File.ReadAllLines(m_sMsiLog));
+        }
+
+        [Fact]
         public void ProxyHelper_UsesTheDecryptedPassword()
         {
             IWebProxy proxyBefore = WebRequest.DefaultWebProxy;

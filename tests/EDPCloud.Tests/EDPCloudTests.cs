@@ -121,6 +121,23 @@ namespace EDPCloud.Tests
         }
 
         [Fact]
+        public void FilesHandlerUnzipsFolderEntriesAndFilesInSubfolders()
+        {
+            var zip = new MemoryStream();
+            using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+            {
+                archive.CreateEntry("docs/");
+                using (var writer = new StreamWriter(archive.CreateEntry("docs/a.txt").Open()))
+                    writer.Write("A");
+            }
+            new FilesHandler().SaveBase64HashBased(Hash, "tree.zip.part.1", "data:;base64," + Convert.ToBase64String(zip.ToArray()));
+
+            string extracted = (string)JObject.Parse(new FilesHandler().JoinAndUnzipFilesHashBased(Hash, "tree.zip"))["data"];
+            Assert.Equal(Path.Combine(Path.GetTempPath(), "EDPADL", Hash, "docs", "a.txt"), extracted);
+            Assert.Equal("A", File.ReadAllText(extracted));
+        }
+
+        [Fact]
         public void ManifestParserMarksItemsEqualNotEqualAndMissingAndRefusesAReadOnlyDatabase()
         {
             string xml = Path.Combine(Root, "import.xml");
