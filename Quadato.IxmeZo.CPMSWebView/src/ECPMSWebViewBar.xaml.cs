@@ -21,9 +21,14 @@ namespace Quadato.IxmeZo.CPMSWebView
         {
             InitializeComponent();
 
-            var withParamLog = CPMSWebViewManager.Instance.GetCpmsFrontendUrl() + "?context=P8View";
+            var cpmsFrontendUrl = CPMSWebViewManager.Instance.GetCpmsFrontendUrl();
+            var withParamLog = cpmsFrontendUrl + "?context=P8View";
 
-            WebBrowser.Source = new Uri(withParamLog);
+            // Like the modal dialog, only load the page if the frontend URL is set
+            if (!string.IsNullOrEmpty(cpmsFrontendUrl))
+            {
+                WebBrowser.Source = new Uri(withParamLog);
+            }
             WebBrowser.CoreWebView2InitializationCompleted += CpmsWebView_CoreWebView2InitializationCompleted;
         }
 

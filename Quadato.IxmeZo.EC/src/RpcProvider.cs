@@ -454,7 +454,7 @@ namespace Quadato.IxmeZo.EC
                     foreach (string text in texts)
                     {
                         sr.WriteLine("  <MT>");
-                        sr.WriteLine("   <T xml:lang=\"" + language + "\">" + text + "</T>");
+                        sr.WriteLine("   <T xml:lang=\"" + language + "\">" + System.Security.SecurityElement.Escape(text) + "</T>");
                         sr.WriteLine("  </MT>");
                     }
                     sr.WriteLine(" </TextSection>");

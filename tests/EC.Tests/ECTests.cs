@@ -139,6 +139,8 @@ namespace EC.Tests
             XEcProjectManager.Instance.CurrentMacroProjectId = (ushort)m_host.OpenProject("Translate").DatabaseIdentifier;
             Assert.Equal("", Rpc("ImportStringIntoDictionary", "Pump\nValve"));
             Assert.Equal("en_US@Valve;", new Translate().TranslateText("Valve", null).GetAsString());
+            Assert.Equal("", Rpc("ImportStringIntoDictionary", "Pump & Valve <DN50>"));
+            Assert.Equal("en_US@Pump & Valve <DN50>;", new Translate().TranslateText("Pump & Valve <DN50>", null).GetAsString());
         }
 
         /// <summary>EvriLia's generation as its Generate runs it without a dispatcher (Generate names Dispatcher.Invoke).</summary>
