@@ -41,13 +41,13 @@ namespace LorroVo.Utils
 		public static bool operator <(W3Version first, W3Version second)
 		{
 			// ordinal
-			return (StringComparer.Ordinal.Compare(first.mRegVersion, second.mRegVersion) > 0);
+			return (StringComparer.Ordinal.Compare(first.mRegVersion, second.mRegVersion) < 0);
 		}
 
 		public static bool operator >(W3Version first, W3Version second)
 		{
 			// ordinal
-			return (StringComparer.Ordinal.Compare(first.mRegVersion, second.mRegVersion) < 0);
+			return (StringComparer.Ordinal.Compare(first.mRegVersion, second.mRegVersion) > 0);
 		}
 	}
 
@@ -67,7 +67,10 @@ namespace LorroVo.Utils
 
 		public static string ProductChar(string registryKeyName)
 		{
-			return productChars[registryKeyName];
+			// null for a product without a mapped char
+			string productChar;
+			productChars.TryGetValue(registryKeyName, out productChar);
+			return productChar;
 		}
 	}
 
@@ -89,6 +92,10 @@ namespace LorroVo.Utils
 					// product keys
 					foreach (string productName in companyKey.GetSubKeyNames())
 					{
+						// a product without a mapped char has no key name
+						if (ProductCharMapper.ProductChar(productName) == null)
+							continue;
+
 						RegistryKey productsKey = companyKey.OpenSubKey(productName);
 
 						// version keys

@@ -120,9 +120,9 @@ namespace Quadato.SOA.Utils
                     {
                         c.CancelAsync();
                         retVal = -1;
-                        if (finished.WaitOne(WAIT_TIME, false))
-                            break;
-                        Application.DoEvents();
+                        // wait until the transfer has released the file
+                        while (!finished.WaitOne(WAIT_TIME, false))
+                            Application.DoEvents();
                         break ;
                     }
                     if (timeoutCounter > 999)
@@ -135,9 +135,9 @@ namespace Quadato.SOA.Utils
                             // download cancel the download
                             c.CancelAsync();
                             retVal = -1;
-                            if (finished.WaitOne(WAIT_TIME, false))
-                                break;
-                            Application.DoEvents();
+                            // wait until the transfer has released the file
+                            while (!finished.WaitOne(WAIT_TIME, false))
+                                Application.DoEvents();
                             // exit the loop
                             break;
                         }
@@ -226,7 +226,7 @@ namespace Quadato.SOA.Utils
             s = s.Replace(Path.DirectorySeparatorChar, '_');
             s = s.Replace(Path.AltDirectorySeparatorChar, '_');
             s = s.Replace(Path.VolumeSeparatorChar, '_');
-            char[] p = Path.GetInvalidPathChars();
+            char[] p = Path.GetInvalidFileNameChars();
             foreach (char c in p)
             {
                 s = s.Replace(c, '_');
