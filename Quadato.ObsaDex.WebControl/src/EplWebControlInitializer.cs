@@ -127,8 +127,9 @@ namespace Quadato.ObsaDex.WebControl
           defaultCefSettings.CachePath = WebControlCacheHelper.GetCefCachePath();
 
           //fix s #1329 1.9 #1 Not possible to move own images to other image locations
-          // in older version (1.7) it was already working 
-          defaultCefSettings.CefCommandLineArgs.Add("disable-web-security");
+          // in older version (1.7) it was already working; local file pages may reach other local files,
+          // the same-origin policy stays on for all other pages
+          defaultCefSettings.CefCommandLineArgs.Add("allow-file-access-from-files");
           defaultCefSettings.CefCommandLineArgs.Add("disable-gpu-compositing");
 
           //IDE-4636

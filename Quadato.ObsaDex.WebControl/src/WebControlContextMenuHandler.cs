@@ -168,10 +168,9 @@ namespace Quadato.ObsaDex.WebControl
                 {
                     Cef.UIThreadTaskFactory.StartNew(delegate
                     {
-                        var contextMenu = CreateMenu(browser);
-
                         chromiumWebBrowser.Dispatcher.Invoke(new Action(() =>
                         {
+                            var contextMenu = CreateMenu(browser);
                             chromiumWebBrowser.ContextMenu = contextMenu;
                         }));
                     });

@@ -50,10 +50,13 @@ namespace Quadato.ObsaDex.WebView2WebControl
 
 		/// <summary>
 		/// The control is passed through as the untyped argument of InitializeInMainThreadSync,
-		/// whose boxed bool result is the initialized state.
+		/// whose boxed bool result is the initialized state. A null control (the parameterless
+		/// constructor) is ignored and leaves the stored control for Shutdown unchanged.
 		/// </summary>
 		public static void Initialize(WebView2 webView2)
 		{
+			if (webView2 == null)
+				return;
 			_webView2 = webView2;
             EMainThreadDispatcher.ExecuteInMainThreadSync(InitializeInMainThreadSync, webView2);
 		}
@@ -98,8 +101,9 @@ namespace Quadato.ObsaDex.WebView2WebControl
         {
 			var webView2 = obj as WebView2;
 
-			// An already initialized control is left unchanged and reported as initialized.
-			Wv2.IsInitialized = webView2.IsInitialized;
+			// A control whose core object already exists is left unchanged and reported as
+			// initialized.
+			Wv2.IsInitialized = webView2.CoreWebView2 != null;
 			if (Wv2.IsInitialized)
 				return Wv2.IsInitialized;
 

@@ -72,11 +72,8 @@ namespace Quadato.ObsaDex.WebView2WebControl
         #region EventHandlers
         private void EplWebView2WebControl_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            var mySender = sender as WebView2;
-            if (mySender != null)
-            {
-                if (!mySender.IsVisible) mySender.Dispose();
-            }
+            // A hidden control (tab switch, collapsed panel) is kept; the owning view disposes it
+            // when it closes.
         }
 
         private void EplWebView2WebControl_Unloaded(object sender, RoutedEventArgs e)
